@@ -1,0 +1,13 @@
+namespace Shared.Legacy.Objects
+{
+    /// <summary>
+    /// Same member order as TypeOfUpdate.
+    /// </summary>
+    public enum OrderChangedType
+    {
+        None,
+        Addition,
+        Removal,
+        Change
+    }
+}

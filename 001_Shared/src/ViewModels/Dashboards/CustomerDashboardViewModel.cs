@@ -1,0 +1,126 @@
+using Xamarin.Forms;
+
+namespace Shared.ViewModels.Dashboards
+{
+    #region Parameters
+
+
+
+
+
+    #endregion Parameters
+
+    #region Models
+
+
+
+
+
+
+
+
+
+
+
+
+
+
+
+
+
+
+
+    #endregion Models
+
+    #region Constants
+
+    #endregion Constants
+
+    #region Requests
+
+
+
+
+
+
+
+
+
+
+
+
+
+
+
+
+
+
+
+
+
+
+
+
+
+
+
+
+    #endregion Requests
+
+    #region Responses
+
+
+
+
+
+
+
+
+
+
+
+
+
+
+
+
+
+
+
+
+
+
+
+
+
+
+
+
+    #endregion Responses
+
+    #region Helpers
+
+
+
+
+
+
+
+
+
+
+
+
+
+
+
+
+
+
+
+
+
+
+
+    #endregion Helpers
+}
