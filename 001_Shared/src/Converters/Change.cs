@@ -6,7 +6,7 @@ namespace Shared.Converters
 	/// Lenient conversions that never throw on bad text. Dictionary overloads return -1, false or
 	/// "" for a missing key. Object overloads return 0 or false when the text does not parse.
 	/// </summary>
-	public class Change
+	public static class Change
 	{
 		public static int ToInt32(Dictionary<string, object> dict, string key)
 		{
@@ -18,7 +18,7 @@ namespace Shared.Converters
 			return -1;
 		}
 
-		public static int ToInt32(object obj)
+		public static int ToInt32(this object obj)
 		{
 			int value = 0;
 			// A null value gives 0, and so does non-integer text such as "12.5".
@@ -36,7 +36,7 @@ namespace Shared.Converters
 			return -1;
 		}
 
-		public static double ToDouble(object obj)
+		public static double ToDouble(this object obj)
 		{
 			double value = 0;
 			// Parsing follows the device culture, so whether "1,5" or "1.5" reads as one and a
@@ -55,7 +55,7 @@ namespace Shared.Converters
 			return -1;
 		}
 
-		public static float ToFloat(object obj)
+		public static float ToFloat(this object obj)
 		{
 			float value = 0;
 			float.TryParse(obj?.ToString() ?? "", out value);
@@ -87,7 +87,7 @@ namespace Shared.Converters
 			return false;
 		}
 
-		public static bool ToBool(object obj)
+		public static bool ToBool(this object obj)
 		{
 			bool value = false;
 			// "1" is mapped to true. Otherwise "true" or "false" in any case parse, and "0", "yes"
