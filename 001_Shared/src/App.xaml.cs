@@ -1,3 +1,4 @@
+using Shared.Barcodes.Honeywell;
 using Shared.Connectivity;
 using Shared.Customization;
 using Shared.Scanners;
@@ -38,7 +39,7 @@ namespace Shared
         public static double ScreenHeight;
         private IFileSystem FileSystem => DependencyService.Get<IFileSystem>();
         HoneywellScanner scanner = new HoneywellScanner();
-        public App(Customization.IBrand brand, Customization.ICustomizer customizer = null)
+        public App(IBrand brand, Customization.ICustomizer customizer = null)
         {
             _brand = brand;
             _customizer = customizer;

@@ -2,6 +2,7 @@ using Shared.Customization;
 using Shared.Delegates;
 using Shared.Extensions;
 using Shared.Ordering.Auxiliary;
+using Customer = Shared.Ordering.Auxiliary.Customer;
 using Shared.Ordering.Headers;
 using Shared.Ordering.Headers.Architects;
 using Shared.Setup;

@@ -1,4 +1,6 @@
 // Stand-in for Plugin.Permissions (not served here): this machine has no camera and no permission prompt, so the camera is never granted.
+using System.Collections.Generic;
+using System.Linq;
 using System.Threading.Tasks;
 using Plugin.Permissions.Abstractions;
 
@@ -12,6 +14,8 @@ namespace Plugin.Permissions
     class MachinePermissions : IPermissions
     {
         public Task<PermissionStatus> CheckPermissionStatusAsync(Permission permission) => Task.FromResult(PermissionStatus.Denied);
+        public Task<Dictionary<Permission, PermissionStatus>> RequestPermissionsAsync(params Permission[] permissions) =>
+            Task.FromResult(permissions.ToDictionary(p => p, p => PermissionStatus.Denied));
     }
 }
 
@@ -31,5 +35,6 @@ namespace Plugin.Permissions.Abstractions
     public interface IPermissions
     {
         Task<PermissionStatus> CheckPermissionStatusAsync(Permission permission);
+        Task<Dictionary<Permission, PermissionStatus>> RequestPermissionsAsync(params Permission[] permissions);
     }
 }

@@ -1,7 +1,7 @@
 using System;
 using System.Linq;
 using System.Threading.Tasks;
-using IxvoNix.DTO.Responses;
+using AirServices.DTO.Responses;
 using Shared.General;
 using Shared.Helpers.Assets;
 using Shared.Helpers.Connectivity;

@@ -1,4 +1,5 @@
 using Shared.Ordering.Auxiliary;
+using Type = System.Type;
 using Shared.ViewCellModels.Items;
 using Syncfusion.DataSource.Extensions;
 using System;

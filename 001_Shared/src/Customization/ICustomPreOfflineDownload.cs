@@ -1,5 +1,4 @@
 using System.Threading.Tasks;
-using FilterReplacer;
 using Shared.Ordering.Auxiliary;
 using Shared.Ordering.Headers;
 using Shared.Setup;

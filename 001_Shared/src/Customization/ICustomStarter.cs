@@ -1,4 +1,3 @@
-using FilterReplacer;
 using Shared.Ordering.Auxiliary;
 using Shared.Ordering.Headers;
 using Shared.Setup;

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Shared.Customization;
-using Shared.Exceptions;
 using Shared.Legacy.Objects;
 using Shared.Ordering.Headers.Architects;
 
@@ -8,6 +7,7 @@ using Xamarin.Forms;
 using Shared.WebApi.Objects;
 using Shared.ViewModels.Creation;
 using Shared.Ordering.Auxiliary;
+using Customer = Shared.Ordering.Auxiliary.Customer;
 using Shared.Ordering.Headers;
 using Shared.Ordering.Headers.Base;
 using Shared.Setup;

@@ -7,6 +7,7 @@ namespace Shared.Enums
     {
         ALWAYS,
         TOGGLE,
-        NEVER
+        NEVER,
+        ONLY
     }
 }

@@ -15,6 +15,14 @@ namespace Shared.Setup
     public class SettingsReader
     {
 
+        /// <summary>
+        /// Names for the OfflineMode values that callers compare against.
+        /// </summary>
+        public static class OfflineModeType
+        {
+            public const OfflineMode OfflineOnly = OfflineMode.ONLY;
+        }
+
         Settings settings;
         public SettingsReader(Settings settings)
         {
@@ -217,6 +225,9 @@ namespace Shared.Setup
                         break;
                     case "never":
                         mode = OfflineMode.NEVER;
+                        break;
+                    case "only":
+                        mode = OfflineMode.ONLY;
                         break;
                     case "simple":
                         mode = OfflineMode.TOGGLE;

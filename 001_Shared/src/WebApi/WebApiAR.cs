@@ -40,7 +40,7 @@ namespace Shared.WebApi
 		}
 
 		public async Task<AirServices.DTO.Responses.ARDetailResponse> Get(
-		Config.User user,
+		Setup.Config.User user,
 		List<Shared.Ordering.Auxiliary.Customer> customers,
 		List<Shared.Ordering.Auxiliary.Type> types)
 		{

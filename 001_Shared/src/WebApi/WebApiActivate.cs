@@ -24,7 +24,7 @@ namespace Shared.WebApi
 		{
 		}
 		
-		public async Task<AirServices.DTO.Responses.ActivateResponseRev> Supplier(Config.User user)
+		public async Task<AirServices.DTO.Responses.ActivateResponseRev> Supplier(Setup.Config.User user)
 		{
 			AirServices.DTO.Requests.ActivateRequest request = null;
 			AirServices.DTO.Responses.ActivateResponseRev response = null;
@@ -60,7 +60,7 @@ namespace Shared.WebApi
 			return response;
 		}
 
-		public async Task<AirServices.DTO.Responses.ActivateResponseRev> Activate(Config.User user)
+		public async Task<AirServices.DTO.Responses.ActivateResponseRev> Activate(Setup.Config.User user)
 		{
 			AirServices.DTO.Requests.ActivateRequest request = null;
 			AirServices.DTO.Responses.ActivateResponseRev response = null;
@@ -88,7 +88,7 @@ namespace Shared.WebApi
 			return response;
 		}
 
-		public async Task<AirServices.DTO.Responses.ActivateResponseRev> Configuration(Config.User user)
+		public async Task<AirServices.DTO.Responses.ActivateResponseRev> Configuration(Setup.Config.User user)
 		{
 			AirServices.DTO.Requests.ActivateRequest request = null;
 			AirServices.DTO.Responses.ActivateResponseRev response = null;
@@ -115,7 +115,7 @@ namespace Shared.WebApi
 			return response;
 		}
 
-		public async Task<AirServices.DTO.Responses.ActivateResponseRev> GetIDDescription(Config.User user, string id)
+		public async Task<AirServices.DTO.Responses.ActivateResponseRev> GetIDDescription(Setup.Config.User user, string id)
 		{
 			AirServices.DTO.Requests.ActivateRequest request = null;
 			AirServices.DTO.Responses.ActivateResponseRev response = null;

@@ -29,7 +29,7 @@ namespace Shared.WebApi
 		}
 
 		public async Task<AirServices.DTO.Responses.CategoryResponseRev> Get(
-		Config.User user,
+		Setup.Config.User user,
 		Order order,
 		List<Category> categories)
 		{
@@ -104,7 +104,7 @@ namespace Shared.WebApi
 		/// Delete has no offline path and needs a non-null order; a null order or value ends in the
 		/// catch and returns false.
 		/// </summary>
-		public async Task<bool> Delete(Config.User user, Order order, Category category)
+		public async Task<bool> Delete(Setup.Config.User user, Order order, Category category)
 		{
 			bool successful = false;
 			AirServices.DTO.Requests.CategoryRequest request = null;

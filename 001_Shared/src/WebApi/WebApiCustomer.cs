@@ -5,7 +5,6 @@ using System.Threading.Tasks;
 using System.Collections.Generic;
 using Newtonsoft.Json;
 using Shared.WebApi.Offline;
-using Shared.Objects.Exceptions;
 using Shared.Setup;
 using Shared.WebApi.Base;
 
@@ -29,7 +28,7 @@ namespace Shared.WebApi
 		}
 
 		public async Task<AirServices.DTO.Responses.GroupResponseRev> Groups(
-		Config.User user,
+		Setup.Config.User user,
 		List<Shared.Ordering.Auxiliary.Group> groups)
 		{
 			AirServices.DTO.Requests.GroupRequest request = null;
@@ -73,7 +72,7 @@ namespace Shared.WebApi
 		}
 
 		public async Task<AirServices.DTO.Responses.CustomerResponseRev> Customers(
-		Config.User user,
+		Setup.Config.User user,
 		List<Shared.Ordering.Auxiliary.Group> groups)
 		{
 			AirServices.DTO.Requests.CustomerRequest request = null;

@@ -28,7 +28,7 @@ namespace Shared.WebApi
 		{
 		}
 
-		public async Task<AirServices.DTO.Responses.HelpResponse> Get(Config.User user, string screen)
+		public async Task<AirServices.DTO.Responses.HelpResponse> Get(Setup.Config.User user, string screen)
 		{
 			AirServices.DTO.Requests.HelpRequest request = null;
 			AirServices.DTO.Responses.HelpResponse response = null;

@@ -2,7 +2,6 @@ using System;
 using System.Threading.Tasks;
 using System.Net.Http;
 using System.Collections.Generic;
-using AirServices.Security;
 using AirServices.DTO.Requests;
 using AirServices.DTO.Responses;
 using AirServices.DTO.Responses.Base;
@@ -12,21 +11,13 @@ using Shared.Ordering;
 using Shared.Ordering.Headers;
 using Shared.Ordering.Elements.Auxiliary;
 using Shared.Setup.Config;
-using Shared.Setup.Task;
 using Shared.Ordering.Filters;
 using Shared.Ordering.Auxiliary;
-using Shared.Setup.Extensions;
-using Shared.Location.ReadWrite;
 using Shared.WebApi;
 using Shared.WebApi.Base;
 using Shared.WebApi.Objects;
-using Shared.WebApi.Extensions;
 using Shared.Serializers;
 using Shared.WebApi.Offline;
-using Shared.Location;
-using Shared.WebApi.Logging;
-using AirServices.Util;
-using Shared.Evaluators;
 
 namespace Shared.WebApi
 {
@@ -69,7 +60,7 @@ namespace Shared.WebApi
         /// caught. A null order passes the Key read but throws at Customers, so it comes back as an
         /// empty failed response.
         /// </summary>
-        public async Task<ItemDetailResponseRev> Lookup(User user, Order order, Ordering.Elements.Item item, double milliseconds)
+        public async Task<ItemDetailResponseRev> Lookup(User user, Order order, Ordering.Elements.Item item, double milliseconds = 0)
         {
             ItemDetailRequest request = null;
             ItemDetailResponseRev response = null;
@@ -161,7 +152,7 @@ namespace Shared.WebApi
         /// settings to offline. That pass answers from local data and never sets calling, so there
         /// are at most two passes. An exception leaves calling false, so a throw never retries.
         /// </summary>
-        public async Task<ItemSearchResponseRev> Search(User user, Order order, Filter filter, String value)
+        public async Task<ItemSearchResponseRev> Search(User user, Order order, Filter filter, String value = "")
         {
             ItemSearchRequest request = null;
             ItemSearchResponseRev response = null;

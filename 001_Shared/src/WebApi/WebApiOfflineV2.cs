@@ -14,10 +14,7 @@ using Shared.Setup.Config;
 using Shared.Ordering.Auxiliary;
 using Shared.Ordering.Elements;
 
-using Shared.Setup.Extensions;
-using Shared.Location.ReadWrite;
 
-using Shared.Notification.Popup;
 
 namespace Shared.WebApi
 {

@@ -2,7 +2,6 @@ using System;
 using System.Threading.Tasks;
 using System.Net.Http;
 using System.Collections.Generic;
-using AirServices.Security;
 using AirServices.DTO.Requests;
 using AirServices.DTO.Responses;
 using AirServices.DTO.Responses.Base;
@@ -10,19 +9,13 @@ using AirServices.DTO.Responses.Base;
 using Shared.Setup;
 using Shared.Ordering;
 using Shared.Setup.Config;
-using Shared.Setup.Task;
 using Shared.Ordering.Filters;
 using Shared.Ordering.Auxiliary;
-using Shared.Setup.Extensions;
-using Shared.Location.ReadWrite;
 using Shared.WebApi;
 using Shared.WebApi.Base;
 using Shared.WebApi.Objects;
-using Shared.WebApi.Extensions;
 using Shared.Serializers;
 using Shared.WebApi.Offline;
-using Shared.Location;
-using Shared.WebApi.Logging;
 
 namespace Shared.WebApi
 {

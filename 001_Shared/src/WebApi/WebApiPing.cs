@@ -8,17 +8,13 @@ using System.Security.Cryptography;
 using AirServices.DTO.Requests;
 using AirServices.DTO.Responses;
 using AirServices.DTO.Responses.Base;
-using AirServices.Security;
 
 using Shared.Setup;
 using Shared.Setup.Config;
 using Shared.Ordering.Auxiliary;
 using Shared.Ordering.Elements;
 
-using Shared.Setup.Extensions;
-using Shared.Location.ReadWrite;
 
-using Shared.Notification.Popup;
 
 namespace Shared.WebApi
 {

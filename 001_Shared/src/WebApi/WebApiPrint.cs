@@ -10,12 +10,10 @@ using System.Net;
 using AirServices.DTO.Requests;
 using AirServices.DTO.Responses;
 
-using Shared.Setup.Extensions;
+using Shared.Setup;
 using Shared.Setup.Config;
 using Shared.Ordering.Auxiliary;
 
-using Shared.LocalHelp;
-using Shared.LocalHelp.Resources;
 using Shared.WebApi.Offline;
 
 namespace Shared.WebApi

@@ -7,7 +7,7 @@ using Xamarin.Forms;
 using Shared.Ordering.Elements;
 using Shared.Extensions;
 using Shared.Background.Enums;
-using IxvoNix.DTO.Responses;
+using AirServices.DTO.Responses;
 using Shared.WebApi;
 using Shared.Ordering.Favorites;
 using Shared.Ordering.Headers;

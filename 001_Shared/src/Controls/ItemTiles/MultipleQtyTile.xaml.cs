@@ -5,7 +5,6 @@ using Xamarin.Forms.Xaml;
 using Shared;
 using Shared.Controls.Buttons;
 using Shared.ViewModels;
-using Shared.ViewModels.Tiles;
 
 namespace Shared.Controls.ItemTiles {
 	[XamlCompilation(XamlCompilationOptions.Compile)]

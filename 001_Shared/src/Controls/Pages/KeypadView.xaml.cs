@@ -1,7 +1,6 @@
 using Shared.Controls.Keyboards;
 using Shared.Controls.Pages;
 using Shared.Delegates;
-using Shared.Pages;
 using Shared.Setup;
 using Shared.ViewModels;
 using Xamarin.Forms;

@@ -3,7 +3,6 @@ using Shared.Controls.Buttons;
 using Shared.Delegates;
 using Shared.General;
 using Shared.ViewPopups.Offline;
-using Shared.Views.ListItems;
 using Shared.Views.Items;
 using Shared.Setup;
 using Shared.WebApi;
@@ -25,7 +24,7 @@ namespace Shared.Helpers.Items
         /// shows and hides the loading indicator. As async void, callers cannot await or catch from
         /// it.
         /// </summary>
-        public async void ShowItems(INavigation navigation, Settings settings, Order order, Item item, TileActionViewModel model, Delegates.Delegates.OnBackDelegate onBack)
+        public async void ShowItems(INavigation navigation, Settings settings, Order order, Item item, TileActionViewModel model, Delegates.Delegates.OnBackDelegate onBack = null)
         {
 
             await LoadingPage.Show("retrieving items...");

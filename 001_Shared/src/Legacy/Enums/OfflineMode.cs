@@ -8,6 +8,7 @@ namespace Shared.Legacy.Enums
     {
         ALWAYS,
         TOGGLE,
-        NEVER
+        NEVER,
+        ONLY
     }
 }

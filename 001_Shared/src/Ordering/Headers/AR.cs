@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using Newtonsoft.Json;
-using Shared.Data.Containers;
 using Shared.Data.Repositories;
 using Shared.Ordering.Auxiliary;
 using Shared.Ordering.Elements;

@@ -11,7 +11,6 @@ using Shared.Background;
 using Shared.Background.Tasks;
 using Shared.Background.Factories;
 using Shared.Connectivity;
-using Shared.WebApi.Tasks.Ordering;
 using Shared.Ordering.Elements;
 using Microsoft.AppCenter.Analytics;
 using System.Collections.Generic;

@@ -1,4 +1,4 @@
-using IxvoNix.DTO.Responses;
+using AirServices.DTO.Responses;
 using Shared.ServiceInterfaces;
 using Shared.Setup;
 using Shared.WebApi;

@@ -4,7 +4,6 @@ using Shared.Commands;
 using Shared.ServiceInterfaces;
 using Shared.Ordering.Headers.Base;
 using Shared.ViewModels.Ordering;
-using Shared.ViewPages.Ordering.Headers;
 using Shared.WebApi.Objects;
 using Shared.Resources;
 
@@ -209,7 +208,7 @@ namespace Shared.ViewCellModels.Dashboards
                         if (!iconSource.Contains("."))
                         {
                             string newSource = LegacyImageLookup.Get(iconSource);
-                            return Xamarin.Forms.ImageSource.FromResource("Shared.Resources.Images." + newSource, null);
+                            return Xamarin.Forms.ImageSource.FromResource("Shared.Resources.Images." + newSource, (System.Reflection.Assembly)null);
                         }
 
                         //try getting it from the file system
@@ -223,7 +222,7 @@ namespace Shared.ViewCellModels.Dashboards
                         }
                         else if (ResourceContainer.ImageResourceExists(iconSource))
                         {
-                            return Xamarin.Forms.ImageSource.FromResource("Shared.Resources.Images." + iconSource, null);
+                            return Xamarin.Forms.ImageSource.FromResource("Shared.Resources.Images." + iconSource, (System.Reflection.Assembly)null);
                         }
                         else
                         {

@@ -6,9 +6,7 @@ using Xamarin.Forms;
 
 using Shared.Commands;
 using Shared.Data.Repositories;
-using Shared.Data.Repositories.Auxiliary;
 using Shared.Delegates;
-using Shared.Messages;
 using Shared.Ordering.Elements;
 using Shared.Ordering.Headers;
 using Shared.ViewModels.Ordering.Submodels;

@@ -4,7 +4,6 @@ using System.Threading.Tasks;
 
 using Shared.Commands;
 using Shared.Data.Repositories;
-using Shared.Data.Repositories.Auxiliary;
 using Shared.Ordering.Elements;
 using Shared.Ordering.Headers;
 using Shared.ViewModels.Ordering.Submodels;

@@ -179,7 +179,7 @@ namespace Shared.ViewCellModels.Instrucitons
                 }
 
                 // Icons are embedded resources named Shared.Resources.Images.<name>.png.
-                return Xamarin.Forms.ImageSource.FromResource("Shared.Resources.Images." + fileName + ".png", null);
+                return Xamarin.Forms.ImageSource.FromResource("Shared.Resources.Images." + fileName + ".png", (System.Reflection.Assembly)null);
             }
         }
 

@@ -1,7 +1,6 @@
 using System;
 using Xamarin.Forms;
 
-using static Shared.Converters.FormatValue;
 
 namespace Shared.ViewCellModels.Items
 {

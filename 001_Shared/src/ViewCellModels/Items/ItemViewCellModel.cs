@@ -19,7 +19,7 @@ using Shared.ViewPopups.History;
 using Shared.ViewPopups.Items;
 using Shared.ViewPopups.Prebooks;
 using Shared.ViewPopups.Images;
-using Shared.Delegates.Delegates;
+using static Shared.Delegates.Delegates;
 using Shared.Helpers.Reflection;
 using Shared.Commands;
 
@@ -1162,7 +1162,7 @@ namespace Shared.ViewCellModels.Items
             MinusCommand = new Command(minusMethod, minusCanExecute);
             SwipeRightCommand = new TapCommand(swipeRightMethod);
             ItemHoldCommand = new TapCommand(itemHoldMethod);
-            UOMCommand = new TapCommand(uomMethod, uomCanExecute, debounce:0);
+            UOMCommand = new TapCommand(uomMethod, uomCanExecute, tapBlockDelay: 0);
             MoreCommand = new TapCommand(moreMethod);
             HistoryCommand = new TapCommand(historyMethod);
             PrebookCommand = new TapCommand(prebookMethod);

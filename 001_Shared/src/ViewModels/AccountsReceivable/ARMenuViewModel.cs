@@ -308,7 +308,7 @@ namespace Shared.ViewModels.AccountsReceivable
                         // nothing.
                         if (instruction != null)
                         {
-                            Ordering.Factories.InstructionViewFactory factory = new Ordering.Factories.InstructionViewFactory();
+                            Shared.Ordering.Factories.InstructionViewFactory factory = new Shared.Ordering.Factories.InstructionViewFactory();
                             Views.Instructions.Interfaces.IInstructionView view = factory.Create(ar, instruction, false);
 
                             if (view != null)
@@ -336,7 +336,7 @@ namespace Shared.ViewModels.AccountsReceivable
             // The send screen is given every header not yet sent, not only this one, together with
             // the current header.
             Shared.Views.Sending.SelectView view =
-                new Views.Sending.SelectView(Ordering.Containers.HeaderContainer.All.FindAll(x => x.Sent == false), ar);
+                new Views.Sending.SelectView(Shared.Ordering.Containers.HeaderContainer.All.FindAll(x => x.Sent == false), ar);
 
             await navigation.PushAsync(view, false);
         }
@@ -389,7 +389,7 @@ namespace Shared.ViewModels.AccountsReceivable
                 ar.Check = 0;
                 ar.CheckNumber = "";
 
-                foreach(Ordering.Elements.Payment payment in ar.All())
+                foreach(Shared.Ordering.Elements.Payment payment in ar.All())
                 {
                     payment.Paid = 0;
                     payment.Save(true);

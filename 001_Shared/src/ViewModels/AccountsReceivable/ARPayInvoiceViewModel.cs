@@ -3,12 +3,12 @@ using Shared.ViewModels.Base;
 namespace Shared.ViewModels.AccountsReceivable
 {
     using Commands;
-    using Ordering.Auxiliary;
-    using Ordering.Containers;
-    using Ordering.Elements;
-    using Ordering.Headers;
+    using Shared.Ordering.Auxiliary;
+    using Shared.Ordering.Containers;
+    using Shared.Ordering.Elements;
+    using Shared.Ordering.Headers;
     using System.Linq;
-    using Header = Ordering.Headers.AR;
+    using Header = Shared.Ordering.Headers.AR;
 
     /// <summary>
     /// Entry screen for applying part of the collected cash and check to one invoice (payment).

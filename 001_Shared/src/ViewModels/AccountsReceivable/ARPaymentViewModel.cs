@@ -6,13 +6,13 @@ namespace Shared.ViewModels.AccountsReceivable
 {
     using Commands;
     using Controls.Panels;
-    using Ordering.Auxiliary;
-    using Ordering.Containers;
-    using Ordering.Elements;
-    using Ordering.Headers;
+    using Shared.Ordering.Auxiliary;
+    using Shared.Ordering.Containers;
+    using Shared.Ordering.Elements;
+    using Shared.Ordering.Headers;
     using System;
     using System.Threading.Tasks;
-    using Header = Ordering.Headers.AR;
+    using Header = Shared.Ordering.Headers.AR;
 
     /// <summary>
     /// Entry screen for the cash and check amounts collected and the check number, with a running

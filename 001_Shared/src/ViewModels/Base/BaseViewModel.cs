@@ -49,7 +49,7 @@ namespace Shared.ViewModels.Base
       BackCommand = new TapCommand(new Action(BackMethod), new Func<Boolean>(BackCanExecute), 1000);
     }
 
-    protected void NotifyPropertyChanged(string property)
+    protected void NotifyPropertyChanged([System.Runtime.CompilerServices.CallerMemberName] string property = null)
     { 
       // The handler is copied to a local first, so a subscriber removed between the null check and
       // the call cannot cause a null reference.
@@ -297,7 +297,7 @@ namespace Shared.ViewModels.Base
 
           string userId = settings.User.Properties.FirstOrDefault(x => x.Key == "UserId")?.Value;
           order.Customers.Add(new Customer() { Number = userId });
-          order.Types.Add(new Ordering.Auxiliary.Type() { Value = "VIEW HISTORY" });
+          order.Types.Add(new Shared.Ordering.Auxiliary.Type() { Value = "VIEW HISTORY" });
 
           WebApiCategory api = new WebApiCategory(settings);
           CategoryResponseRev obj1 = await api.Get(settings.User, null, categorySet);
@@ -369,7 +369,7 @@ namespace Shared.ViewModels.Base
           break; 
  
         case "print receipt": 
-          Ordering.Formats.Format receiptFormat = settings.Bluetooth.ReceiptFormat; 
+          Shared.Ordering.Formats.Format receiptFormat = settings.Bluetooth.ReceiptFormat; 
 
           if (receiptFormat == null)
           { 
@@ -400,7 +400,7 @@ namespace Shared.ViewModels.Base
 
           try
           { 
-            Ordering.Auxiliary.ParameterReader params1 = new Ordering.Auxiliary.ParameterReader(receiptOrder.Parameters);
+            Shared.Ordering.Auxiliary.ParameterReader params1 = new Shared.Ordering.Auxiliary.ParameterReader(receiptOrder.Parameters);
             receiptDelay = params1.PrintingReceiptDelayMillis; 
           }
           catch
@@ -412,7 +412,7 @@ namespace Shared.ViewModels.Base
           break; 
 
         case "print tags": 
-          Ordering.Formats.Format format2 = settings.Bluetooth.LabelFormat; 
+          Shared.Ordering.Formats.Format format2 = settings.Bluetooth.LabelFormat; 
 
           if (format2 == null)
           { 
@@ -435,7 +435,7 @@ namespace Shared.ViewModels.Base
 
           try
           { 
-            Ordering.Auxiliary.ParameterReader params2 = new Ordering.Auxiliary.ParameterReader(tagsOrder.Parameters); 
+            Shared.Ordering.Auxiliary.ParameterReader params2 = new Shared.Ordering.Auxiliary.ParameterReader(tagsOrder.Parameters); 
             tagsDelay = params2.PrintingDelayMillis; 
           }
           catch
@@ -465,7 +465,7 @@ namespace Shared.ViewModels.Base
           break; 
 
         case "print tag": 
-          Ordering.Formats.Format format3 = settings.Bluetooth.LabelFormat; 
+          Shared.Ordering.Formats.Format format3 = settings.Bluetooth.LabelFormat; 
 
           if (format3 == null)
           { 
@@ -487,7 +487,7 @@ namespace Shared.ViewModels.Base
           try
           { 
             // The delay comes from the item's parent order.
-            Ordering.Auxiliary.ParameterReader params3 = new Ordering.Auxiliary.ParameterReader(tagItem.Order.Parameters); 
+            Shared.Ordering.Auxiliary.ParameterReader params3 = new Shared.Ordering.Auxiliary.ParameterReader(tagItem.Order.Parameters); 
             tagDelay = params3.PrintingDelayMillis; 
           }
           catch

@@ -4,7 +4,7 @@ using System.Threading.Tasks;
 using System.Linq;
 using Xamarin.Forms;
 
-using IxvoNix.DTO.Responses;
+using AirServices.DTO.Responses;
 using Shared.ViewModels.Base;
 using Shared.Commands;
 using Shared.Ordering.Elements;

@@ -13,7 +13,7 @@ using Shared.WebApi.Objects;
 using Shared.Views.Items;
 using Shared.Ordering.Elements.Auxiliary;
 using Shared.Controls.Pages;
-using Shared.Delegates.Delegates;
+using static Shared.Delegates.Delegates;
 
 namespace Shared.ViewModels.Categories
 {

@@ -1,5 +1,5 @@
 using Shared.Commands;
-using Shared.Delegates.Delegates;
+using static Shared.Delegates.Delegates;
 using Shared.Ordering.Auxiliary;
 using Shared.Ordering.Elements.Auxiliary;
 using Shared.Ordering.Headers;

@@ -1,5 +1,5 @@
 using Shared.Commands;
-using Shared.Delegates.Delegates;
+using static Shared.Delegates.Delegates;
 using Shared.Ordering.Auxiliary;
 using Shared.Ordering.Elements.Auxiliary;
 using Shared.Ordering.Headers;
@@ -20,7 +20,7 @@ namespace Shared.ViewModels.Categories
     /// </summary>
     public class StartupCategoryViewModel : CategoryViewModel
     {
-        Startup startup;
+        Shared.Ordering.Auxiliary.Startup startup;
 
         public OnDoneDelegate OnDone;
 
@@ -39,7 +39,7 @@ namespace Shared.ViewModels.Categories
             OnDone?.Invoke(startup);
         }     
 
-        public StartupCategoryViewModel(INavigation navigation, Startup startup, Order order, CategorySet categorySet, List<Category> categories, List<Category> previous = null) : base(navigation, order, categorySet, categories, previous)
+        public StartupCategoryViewModel(INavigation navigation, Shared.Ordering.Auxiliary.Startup startup, Order order, CategorySet categorySet, List<Category> categories, List<Category> previous = null) : base(navigation, order, categorySet, categories, previous)
         {
             this.startup = startup;
 

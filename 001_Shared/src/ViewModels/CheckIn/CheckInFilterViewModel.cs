@@ -13,7 +13,7 @@ using AirServices.DTO.Responses;
 using Shared.Commands;
 using Shared.Controls.Pages;
 using Shared.Controls.Panels;
-using Shared.Delegates.Delegates;
+using static Shared.Delegates.Delegates;
 using Shared.Helpers;
 using Shared.ServiceInterfaces;
 using Shared.Setup;
@@ -32,8 +32,8 @@ namespace Shared.ViewModels.CheckIn
     /// </summary>
     public class CheckInFilterViewModel : BaseViewModel
     {
-        Ordering.Headers.Order order;
-        Ordering.Filters.CheckInFilter filter;
+        Shared.Ordering.Headers.Order order;
+        Shared.Ordering.Filters.CheckInFilter filter;
 
         /// <summary>
         /// Filters is the shown subset; filters keeps every package so searches can always start
@@ -170,12 +170,12 @@ namespace Shared.ViewModels.CheckIn
         public TapCommand SearchCommand { get; set; }
         public Command SearchTextChangedCommand { get; set; }
 
-        public CheckInFilterViewModel(INavigation navigation, Ordering.Headers.Order order, Ordering.Filters.CheckInFilter filter) : base(navigation)
+        public CheckInFilterViewModel(INavigation navigation, Shared.Ordering.Headers.Order order, Shared.Ordering.Filters.CheckInFilter filter) : base(navigation)
         {
             this.order = order;
             this.filter = filter;
 
-            foreach (Ordering.Filters.CheckInFilterItem filterItem in filter.Items)
+            foreach (Shared.Ordering.Filters.CheckInFilterItem filterItem in filter.Items)
             {
                 CheckInFilterViewCellModel filterViewCell = new CheckInFilterViewCellModel(order, filterItem);
                 filters.Add(filterViewCell);
@@ -242,7 +242,7 @@ namespace Shared.ViewModels.CheckIn
             }
         }
 
-        public override Ordering.Headers.Order CurrentOrder
+        public override Shared.Ordering.Headers.Order CurrentOrder
         {
             get
             {
@@ -268,7 +268,7 @@ namespace Shared.ViewModels.CheckIn
             await ShowWaitScreen("loading item list...");
 
             CheckInFilterViewCellModel viewCell = obj as CheckInFilterViewCellModel;
-            Ordering.Filters.CheckInFilterItem item = viewCell.Filter;
+            Shared.Ordering.Filters.CheckInFilterItem item = viewCell.Filter;
             // Stores the chosen package abbreviation on the filter before the request, because the
             // whole filter is sent.
             filter.Value = item.Abbrev;

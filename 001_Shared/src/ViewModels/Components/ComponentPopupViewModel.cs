@@ -6,12 +6,8 @@ using Shared.Ordering.Auxiliary;
 using Shared.Ordering.Elements;
 using Shared.Ordering.Elements.Auxiliary;
 using Shared.Ordering.Factories;
-using Shared.Ordering.Specifics;
-using Shared.Config.Components;
-using Shared.Config.Consolidator;
 using Shared.Controls.Panels;
 using Shared.ViewModels.Base;
-using Shared.Controls.FFImageLoading;
 
 namespace Shared.ViewModels.Components
 {

@@ -3,29 +3,20 @@ using System.Collections.Generic;
 using Shared.Setup;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
-using Shared.ViewCells.Creation;
 using Shared.Commands;
 using Shared.ViewModels.Base;
 using Shared.Ordering.Containers;
-using Shared.Comparers;
 using System.Linq;
-using Shared.Validation;
 using Syncfusion.ListView.XForms;
-using Shared.ViewCellModels.Creators;
 using Shared.Legacy.Objects;
 using Shared.ViewCells.Customers;
-using Shared.Spots.Messages;
 using Shared.Ordering.Headers.Architects;
 using Shared.Ordering.Headers.Base;
 using Shared.Ordering.Headers;
 using Shared.Delegates;
 using Shared.Ordering.Creators;
-using Shared.Setup.Builders;
-using Shared.Collections.Workflows.Builders;
 using Shared.Ordering.Auxiliary;
-using Shared.ViewModels.Exceptions;
 using Shared.ServiceInterfaces;
-using Shared.Ordering.Committed;
 
 namespace Shared.ViewModels.Creation
 {

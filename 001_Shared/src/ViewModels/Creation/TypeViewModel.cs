@@ -6,12 +6,11 @@ using Xamarin.Forms;
 
 using Shared.WebApi.Objects;
 using Shared.Commands;
-using Shared.Delegates.Delegates;
+using static Shared.Delegates.Delegates;
 using Shared.Ordering.Containers;
 using Shared.Ordering.Creators;
 using Shared.Ordering.Headers.Architects;
 using Shared.Ordering.Helpers;
-using Shared.Views.Creators;
 
 namespace Shared.ViewModels.Creation
 {
@@ -157,7 +156,7 @@ namespace Shared.ViewModels.Creation
 
                 TypeItemViewCellModel model = obj as TypeItemViewCellModel;
                 TypePromptItem typePromptItem = model.Item;
-                architect.Types.Add(new Ordering.Auxiliary.Type(TypePrompt.Key, typePromptItem.Abbrev, typePromptItem.Description, typePromptItem.AllowOnlyOne, null));
+                architect.Types.Add(new Shared.Ordering.Auxiliary.Type(TypePrompt.Key, typePromptItem.Abbrev, typePromptItem.Description, typePromptItem.AllowOnlyOne, null));
 
                 architect.TypePromptCompleted = false;
                 // The prompt counts as completed only for a leaf choice; a choice with children

@@ -4,16 +4,12 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Threading.Tasks;
 using Shared.Commands;
-using Shared.Constants;
 using Shared.Controls.Buttons;
 using Shared.Controls.Panels;
 using Shared.Customization;
 using Shared.Delegates;
-using Shared.DependencyObjects;
 using Shared.Extensions;
-using Shared.Helpers.Colors;
 using Shared.Helpers.Offline;
-using Shared.Helpers.Texted;
 using Shared.Ordering.Auxiliary;
 using Shared.Ordering.Containers;
 using Shared.Ordering.Creators;
@@ -193,7 +189,7 @@ namespace Shared.ViewModels.Dashboards
             }
 
             var model = obj as DashboardTypeViewCellModel;
-            Item item = model.Item;
+            var item = model.Item;
             Header header = model.Header;
 
             // Uses the header's first customer; a header with no customers throws here.

@@ -14,7 +14,7 @@ using Shared.ViewModels.Base;
 
 namespace Shared.ViewModels.Dashboards
 {
-    public class CustomerDashboardViewModel : BaseViewModel
+    public partial class CustomerDashboardViewModel : BaseViewModel
     {
         #region Members
 

@@ -2,6 +2,8 @@ using Xamarin.Forms;
 
 namespace Shared.ViewModels.Dashboards
 {
+    public partial class CustomerDashboardViewModel
+    {
     #region Parameters
 
 
@@ -123,4 +125,5 @@ namespace Shared.ViewModels.Dashboards
 
 
     #endregion Helpers
+    }
 }

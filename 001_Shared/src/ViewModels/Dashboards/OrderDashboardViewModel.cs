@@ -9,22 +9,18 @@ using Rg.Plugins.Popup.Pages;
 using Rg.Plugins.Popup.Services;
 
 using Shared.Data;
-using Shared.Models;
 using Shared.Commands;
 using Shared.Ordering.Containers;
 using Shared.Ordering.Headers;
 using Shared.Views.Web;
-using Shared.Ordering.Validate;
 using Shared.Delegates;
 using Shared.Extensions;
-using Shared.WebApi.Helpers;
 using Shared.Helpers.Printing;
 using Shared.WebApi.Objects;
 using Shared.Connectivity;
 using Shared.WebApi;
 using Shared.Serializers;
 using Shared.ViewCellModels.Dashboards;
-using Shared.ViewPopups.Data;
 using Shared.ViewPopups.Help;
 using Shared.Controls.Pages;
 using Shared.Controls.Panels;
@@ -38,7 +34,6 @@ using Shared.Helpers.Offline;
 using Shared.ViewModels.Base;
 using Shared.Views.Items;
 using Shared.Views.Help;
-using Shared.Views.Lists;
 using Shared.Dashboard;
 using Shared.Views.Totals;
 using Shared.Resources;
@@ -49,7 +44,6 @@ using Shared.Views.Categories;
 using Shared.Views.Instructions;
 using Shared.Views.Dashboards;
 
-using AirServices.DTO.Helpers;
 using AirServices.DTO.Responses;
 using System.Linq.Expressions;
 

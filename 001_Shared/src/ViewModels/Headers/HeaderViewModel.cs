@@ -8,7 +8,6 @@ using Shared.Controls.Panels;
 using Shared.Customization;
 using Shared.Data.Repositories;
 using Shared.Delegates;
-using Shared.DependencyObjects;
 using Shared.Helpers.Offline;
 using Shared.Ordering.Auxiliary;
 using Shared.Ordering.Containers;

@@ -3,7 +3,6 @@ using System.Linq;
 using Shared.Commands;
 using Shared.Data.Repositories;
 using Shared.Delegates;
-using Shared.DependencyObjects;
 using Shared.Helpers.Printing;
 using Shared.Ordering.Auxiliary;
 using Shared.Ordering.Containers;

@@ -10,7 +10,7 @@ namespace Shared.ViewModels.History
     /// </summary>
     public class HistoryPopupViewModel : Shared.ViewModels.Base.BasePopupViewModel
     {
-        public List<Ordering.Elements.Auxiliary.History> History { get; set; }
+        public List<Shared.Ordering.Elements.Auxiliary.History> History { get; set; }
 
 	    public HistoryPopupViewModel(Item item)
         {

@@ -15,7 +15,7 @@ namespace Shared.ViewModels.Instructions
 
         public Command DoNotShowCommand { get; set; }
 
-        public InstructionMessageViewModel(INavigation navigation, Ordering.Headers.Base.Header header, Instruction instruction, bool keepAliveOnDone)
+        public InstructionMessageViewModel(INavigation navigation, Shared.Ordering.Headers.Base.Header header, Instruction instruction, bool keepAliveOnDone)
             : base(header, instruction, navigation)
         {
             KeepAliveOnDone = keepAliveOnDone;

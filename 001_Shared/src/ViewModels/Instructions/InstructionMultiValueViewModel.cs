@@ -24,7 +24,7 @@ namespace Shared.ViewModels.Instructions
 
         public ObservableCollection<InstructionMultiItemViewModel> Values { get; set; } = new();
 
-        public InstructionMultiValueViewModel(INavigation navigation, Ordering.Headers.Base.Header header, Instruction instruction, bool keepAliveOnDone)
+        public InstructionMultiValueViewModel(INavigation navigation, Shared.Ordering.Headers.Base.Header header, Instruction instruction, bool keepAliveOnDone)
             : base(header, instruction, navigation)
         {
             KeepAliveOnDone = keepAliveOnDone;

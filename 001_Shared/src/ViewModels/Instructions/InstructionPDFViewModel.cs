@@ -31,7 +31,7 @@ namespace Shared.ViewModels.Instructions
         private IFileSystem FileSystem => DependencyService.Get<IFileSystem>();
         private IDownloader Downloader => DependencyService.Get<IDownloader>();
 
-        public InstructionPDFViewModel(INavigation navigation, Ordering.Headers.Base.Header header, Instruction instruction, Grid pdfGrid, bool keepAliveOnDone)
+        public InstructionPDFViewModel(INavigation navigation, Shared.Ordering.Headers.Base.Header header, Instruction instruction, Grid pdfGrid, bool keepAliveOnDone)
             : base(header, instruction, navigation)
         {
             KeepAliveOnDone = keepAliveOnDone;

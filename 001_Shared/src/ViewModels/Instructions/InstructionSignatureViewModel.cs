@@ -13,7 +13,7 @@ namespace Shared.ViewModels.Instructions
     {
         private SignaturePadView signaturePad;
 
-        public InstructionSignatureViewModel(INavigation navigation, Ordering.Headers.Base.Header header, Instruction instruction, SignaturePadView signaturePad, bool keepAliveOnDone)
+        public InstructionSignatureViewModel(INavigation navigation, Shared.Ordering.Headers.Base.Header header, Instruction instruction, SignaturePadView signaturePad, bool keepAliveOnDone)
            : base(header, instruction, navigation)
         {
             KeepAliveOnDone = keepAliveOnDone;

@@ -19,7 +19,7 @@ namespace Shared.ViewModels.Instructions
 
                 // Every assignment is passed through FormatAs for the lower-cased type, including
                 // the initial value set in the constructor.
-                string formattedValue = value.FormatAs(instruction.InstructionParameter.Type.ToLower());
+                string formattedValue = EntryFormatters.FormatAs(value, instruction.InstructionParameter.Type.ToLower());
                 instructionText = formattedValue;
 
                 NotifyPropertyChanged(nameof(InstructionText));
@@ -55,7 +55,7 @@ namespace Shared.ViewModels.Instructions
 
         private string instructionText = "";
 
-        public InstructionTextViewModel(INavigation navigation, Ordering.Headers.Base.Header header, Instruction instruction, bool keepAliveOnDone)
+        public InstructionTextViewModel(INavigation navigation, Shared.Ordering.Headers.Base.Header header, Instruction instruction, bool keepAliveOnDone)
             : base(header, instruction, navigation)
         {
 

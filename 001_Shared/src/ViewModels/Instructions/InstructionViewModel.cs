@@ -3,17 +3,15 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using Xamarin.Forms;
 
-using Shared.Delegates.Delegates;
+using static Shared.Delegates.Delegates;
 using Shared.Commands;
 using Shared.Ordering.Auxiliary;
 using Shared.Ordering.Containers;
 using Shared.ViewCellModels.Instrucitons;
 using Shared.Ordering.Factories;
 using Shared.Ordering.Headers.Base;
-using Shared.Controls.CollectionViews;
 using Shared.Controls.Panels;
 using Shared.ViewModels.Base;
-using Shared.Views.Base;
 
 namespace Shared.ViewModels.Instructions
 {

@@ -7,7 +7,6 @@ using Shared.Commands;
 using Shared.Ordering.Containers;
 using Shared.Ordering.Headers;
 using Shared.Ordering.Headers.Base;
-using Shared.Views.Base;
 using Shared.Views.Instructions;
 using Shared.Views.Sending;
 

@@ -17,12 +17,11 @@ using Shared.Ordering.Enums;
 using Shared.ViewCellModels.Items;
 using Shared.ViewCellModels.Items.Factories;
 using Shared.ViewModels.Base;
-using Shared.Delegates.Delegates;
+using static Shared.Delegates.Delegates;
 using Shared.Commands;
 using Shared.ViewModels.Ordering.Submodels;
 using Shared.Ordering.Headers;
 using Shared.ViewModels.Ordering;
-using Shared.WebViews;
 using Shared.Views.Web;
 using Shared.Views.Ordering.Details;
 using Shared.Views.Instructions;
@@ -38,10 +37,6 @@ using Shared.Controls.Buttons;
 using Shared.Setup.Config;
 using Shared.Controls.Panels;
 using Shared.Controls.Pages;
-using Shared.Ordering.Elements.Items;
-using Shared.Service;
-using Shared.ViewModels.Payments;
-using Shared.Views.Payments;
 using Shared.WebApi;
 
 namespace Shared.ViewModels.Items

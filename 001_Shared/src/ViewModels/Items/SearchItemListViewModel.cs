@@ -4,16 +4,12 @@ using Shared.Ordering.Documents;
 using Shared.Ordering.Elements;
 using Shared.Ordering.Elements.Auxiliary;
 using Shared.Ordering.Headers;
-using Shared.Ordering.Internal;
-using Shared.Ordering.Layouts.Internal;
 using Shared.Views.Items;
 using Shared.ViewCellModels.Items;
 using Shared.WebApi;
 using Shared.WebApi.Objects;
-using Shared.Server;
 using Shared.Ordering.Auxiliary;
 using Shared.Commands;
-using Shared.Controls.Pages.AbstractViews;
 using AirServices.DTO.Responses;
 using Shared.Controls.Panels;
 

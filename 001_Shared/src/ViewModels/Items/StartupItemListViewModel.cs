@@ -7,11 +7,8 @@ using Shared.WebApi;
 using Shared.ViewCellModels.Items;
 using Shared.Commands;
 using Shared.Ordering.Elements.Auxiliary;
-using Shared.Help;
-using Shared.Server.Queuing.Consolidation;
 using AirServices.DTO.Responses;
 using Shared.Ordering.Auxiliary;
-using Shared.Ordering.Internal;
 using Shared.Views.Ordering.Details;
 using Shared.Delegates;
 using Shared.Controls.Panels;
@@ -24,7 +21,7 @@ namespace Shared.ViewModels.Items
     /// </summary>
     public class StartupItemListViewModel : CategoryItemListViewModel
     {
-        Startup startup;
+        Shared.Ordering.Auxiliary.Startup startup;
         bool allowDismissal;
         string dismissalKeyValue = "";
 
@@ -48,7 +45,7 @@ namespace Shared.ViewModels.Items
 
         public StartupItemListViewModel(
             INavigation navigation,
-            Startup startup,
+            Shared.Ordering.Auxiliary.Startup startup,
             Category category, 
             Filter filter,
             Order order,

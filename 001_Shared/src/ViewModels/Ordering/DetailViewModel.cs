@@ -13,28 +13,22 @@ using Shared.Controls.Panels;
 using Xamarin.Forms;
 using Shared.ViewCellModels;
 using Shared.ViewModels.Base;
-using Shared.Helpers.Messaging;
 using Shared.Ordering.Helpers;
 using Shared.Helpers.Barcodes;
-using Shared.Dialogs;
 using Shared.Setup;
 using Shared.ViewModels.Ordering.Submodels;
 using Shared.Ordering.Auxiliary;
 using Shared.Ordering.Elements.Auxiliary;
 using Shared.Ordering.Favorites.Helpers;
 using Shared.Commands;
-using Shared.Views.Popup;
 using Shared.Views.Options.Interfaces;
 using Shared.Delegates;
-using Shared.Controls.Buttons.Factories;
 using Shared.Controls.ItemTiles.Factories;
 using Shared.ViewCellModels.Items;
-using Shared.Popups;
 using Shared.ViewCellModels.Options;
 using Shared.Extensions;
 using Shared.Serializers;
 using Shared.Ordering.Factories;
-using Shared.Error;
 using Shared.Controls.ItemTiles;
 
 namespace Shared.ViewModels.Ordering
@@ -56,10 +50,10 @@ namespace Shared.ViewModels.Ordering
 		protected OrderHeaderHelper header;
 		public override object PrintableObject => item;
 
-		public Delegates.OnDoneDelegate OnDone { get; set; }
-		public Delegates.OnItemDeletedDelegate OnItemDeleted { get; set; }
+		public Delegates.Delegates.OnDoneDelegate OnDone { get; set; }
+		public Delegates.Delegates.OnItemDeletedDelegate OnItemDeleted { get; set; }
 
-		public Delegates.OnItemModifiedDelegate OnItemModified { get; set; }
+		public Delegates.Delegates.OnItemModifiedDelegate OnItemModified { get; set; }
 
 		/// <summary>
 		/// An item can be edited only while its order is neither locked nor sent.
@@ -338,9 +332,9 @@ namespace Shared.ViewModels.Ordering
 			this.QuantityBreakModel = new QuantityBreakModel(item);
 
 			// These values are read but never used.
-			int srp1 = this.item.PrintHelper.SRP1;
-			int srp2 = this.item.PrintHelper.SRP2;
-			int srp3 = this.item.PrintHelper.SRP3;
+			string srp1 = this.item.PrintHelper.SRP1;
+			string srp2 = this.item.PrintHelper.SRP2;
+			string srp3 = this.item.PrintHelper.SRP3;
 
 			this.ItemModel = this.CreateItemViewModel(item);
 			this.ItemModel.AllowActionFlags = false;
@@ -400,7 +394,7 @@ namespace Shared.ViewModels.Ordering
 								return;
 
 							this.optionViewCell = optionsViewCell;
-							view.OnDone = new Delegates.OnDoneDelegate(OnOptionDone);
+							view.OnDone = new Delegates.Delegates.OnDoneDelegate(OnOptionDone);
 
 							this.QuantityKeypadVisible = false;
 							await this.navigation.PushAsync(view.Page, false);
@@ -689,7 +683,7 @@ namespace Shared.ViewModels.Ordering
 
 			if (view == null)
 				return;
-			view.OnDone = new Delegates.OnDoneDelegate(OnOptionDone);
+			view.OnDone = new Delegates.Delegates.OnDoneDelegate(OnOptionDone);
 
 			this.navigation.PushAsync(view.Page, false);
 		}

@@ -32,8 +32,6 @@ using Shared.Ordering.Headers;
 using Shared.Ordering.Headers.Base;
 using Shared.Ordering.Helpers;
 using Shared.Scanners;
-using Shared.Scanners.EngineSettings;
-using Shared.Scanners.EngineSettings.Builders;
 using Shared.ServiceInterfaces;
 using Shared.Setup.Config;
 using Shared.ViewCellModels.Items;
@@ -41,7 +39,6 @@ using Shared.ViewCellModels.Items.Factories;
 using Shared.ViewCells.Items.Factories;
 using Shared.ViewModels.Ordering.Submodels;
 using Shared.ViewPopups.Sorting;
-using Shared.ViewPopups.WaitScreens;
 using Shared.Views.Categories;
 using Shared.Views.Instructions;
 using Shared.Views.Instructions.Interfaces;
@@ -63,7 +60,7 @@ using Xamarin.Forms;
 
 namespace Shared.ViewModels.Ordering
 {
-    public class OrderViewModel : BaseViewModel
+    public class OrderViewModel : Base.BaseViewModel
     {
         #region batch delegates
 
@@ -596,7 +593,7 @@ namespace Shared.ViewModels.Ordering
         }
 
         public virtual bool ShowDoneButton => true;
-        public virtual ImageSource DoneImage => ImageSource.FromResource("Shared.Resources.Images.circle_send.png", null);
+        public virtual ImageSource DoneImage => ImageSource.FromResource("Shared.Resources.Images.circle_send.png", (System.Reflection.Assembly)null);
         public virtual string DoneText => parameterReader.CartSendButtonText;
 
         #endregion
@@ -665,7 +662,7 @@ namespace Shared.ViewModels.Ordering
             {
                 foreach (var orderItem in order.All().FindAll(x => x.Details == null))
                 {
-                    BackgroundTaskHandler.Enqueue(new ItemLookupTask(settings, order, orderItem));
+                    BackgroundTaskHandler.Enqueue(new ItemLookupTask(settings, order, orderItem, 0));
                 }
             }
 
@@ -681,7 +678,7 @@ namespace Shared.ViewModels.Ordering
 
         protected virtual ItemViewCellModel createItemViewCellModel(Item item)
         {
-            return viewCellModelFactory.Create(item, onActionClicked);
+            return viewCellModelFactory.Create(item, onActionClicked, true);
         }
 
         protected virtual List<Item> getAllItemsInOrder()
@@ -1238,7 +1235,7 @@ namespace Shared.ViewModels.Ordering
                         (o) =>
                         {
                             populateItemList();
-                        });
+                        }, null);
 
                     await navigation.PushAsync(page, false);
                     await HideWaitScreen();

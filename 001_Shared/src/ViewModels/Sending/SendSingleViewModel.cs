@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using IxvoNix.DTO.Responses;
+using AirServices.DTO.Responses;
 using Shared;
 using Shared.Background.Tasks;
 using Shared.Commands;
@@ -417,7 +417,7 @@ namespace Shared.ViewModels.Sending
         {
         }
 
-        public void StatusChanged(Status status)
+        public void StatusChanged(Shared.Enums.Status status)
         {
         }
         

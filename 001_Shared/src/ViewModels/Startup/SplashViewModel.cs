@@ -5,8 +5,6 @@ using Shared.Background.Tasks;
 using Shared.Connectivity;
 using Shared.Data.Repositories;
 using Shared.Mapping;
-using Shared.Messaging;
-using Shared.Messaging.Interfaces;
 using Shared.Ordering.Elements;
 using Shared.Ordering.Favorites;
 using Shared.Ordering.Headers;
@@ -76,7 +74,7 @@ namespace Shared.ViewModels.Startup
                     return brandedLogo;
                 }
 
-                return ImageSource.FromResource("Shared.Resources.Images.logo.png", null);
+                return ImageSource.FromResource("Shared.Resources.Images.logo.png", (System.Reflection.Assembly)null);
             }
         }
 

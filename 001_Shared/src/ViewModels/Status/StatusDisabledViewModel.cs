@@ -1,5 +1,3 @@
-using Shared.Messaging;
-using Shared.Messaging.Interfaces;
 using Shared.Setup;
 using Shared.Views;
 using Shared.Views.Activation;

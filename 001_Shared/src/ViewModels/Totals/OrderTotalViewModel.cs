@@ -1,13 +1,10 @@
 using Shared.Commands;
-using Shared.Messaging;
-using Shared.Messaging.Interfaces;
 using Shared.Ordering.Auxiliary;
 using Shared.Ordering.Elements;
 using Shared.Ordering.Filters;
 using Shared.Ordering.Headers;
 using Shared.Ordering.Helpers;
 using Shared.Setup;
-using Shared.ViewCellModels.Payments;
 using Shared.ViewCellModels.Totals;
 using System;
 using System.Collections.Generic;

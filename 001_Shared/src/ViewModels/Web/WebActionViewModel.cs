@@ -1,5 +1,3 @@
-using Shared.Messaging;
-using Shared.Messaging.Interfaces;
 using Shared.ServiceInterfaces;
 using Shared.Setup.Config;
 using System;

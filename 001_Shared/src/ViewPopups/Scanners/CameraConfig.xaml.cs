@@ -1,8 +1,6 @@
 using System;
 using System.Linq;
-using Shared.Base;
 using Shared.Controls.Pages;
-using Shared.Localization;
 using Shared.Ordering.Headers;
 using Shared.ViewModels.Base;
 using Xamarin.Forms;
@@ -13,9 +11,13 @@ namespace Shared.ViewPopups.Scanners
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class CameraConfig : MOBIContentPage
     {
-        public CameraConfig()
+        public CameraConfig(Order order)
         {
             InitializeComponent();
+            NavigationPage.SetHasNavigationBar(this, false);
+
+            // Leaving the page saves the user's scanner overrides.
+            BindingContext = new CameraConfigViewModel(Navigation, order);
         }
     }
 

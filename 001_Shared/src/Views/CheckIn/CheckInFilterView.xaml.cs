@@ -39,7 +39,7 @@ namespace Shared.Views.CheckIn
       this.order = order;
 
       var vm = new CheckInFilterViewModel(this.Navigation, order, filter);
-      vm.CameraVisisbilityApplied = new Delegates.OnCameraVisibilityDelegate(applyCameraVisibility);
+      vm.CameraVisisbilityApplied = new Delegates.Delegates.OnCameraVisibilityDelegate(applyCameraVisibility);
 
       BindingContext = vm;
 		}

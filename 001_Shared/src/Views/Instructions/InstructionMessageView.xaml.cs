@@ -4,7 +4,6 @@ using Shared.Controls.Panels;
 using Shared.Delegates;
 using Shared.Ordering.Auxiliary;
 using Shared.Ordering.Headers.Base;
-using Shared.Resources.Builders;
 using Shared.ViewModels.Instructions;
 using Shared.Views.Instructions.Interfaces;
 using Xamarin.Forms;
@@ -29,7 +28,7 @@ namespace Shared.Views.Instructions
 
             InitializeComponent();
             // The header panel replaces the system navigation bar.
-            NavigationPage.SetHasNavigationBar(this, false);
+            Xamarin.Forms.NavigationPage.SetHasNavigationBar(this, false);
 
 
             // Navigation is passed to the view model, so it must be created after the page exists,

@@ -9,7 +9,7 @@ namespace Shared.Views.Items
 	public partial class ItemBrowseSearchView : Controls.Pages.MOBIContentPage
 	{
 		public Delegates.Delegates.OnDoneDelegate OnDone;
-		public ItemBrowseSearchView (Ordering.Headers.Order order)
+		public ItemBrowseSearchView (Shared.Ordering.Headers.Order order)
 		{
 			InitializeComponent ();
             NavigationPage.SetHasNavigationBar(this, false);

@@ -1,22 +1,16 @@
 using Shared.Behaviors;
 using Shared.Controls.Buttons;
 using Shared.Controls.Pages;
-using Shared.Definitions.Activation.RealTime;
 using Shared.Delegates;
 using Shared.Extensions;
 using Shared.Helpers;
 using Shared.Ordering;
 using Shared.Ordering.Auxiliary;
-using Shared.Ordering.Elements.Attributes;
 using Shared.Ordering.Elements.Auxiliary;
 using Shared.Ordering.Headers;
-using Shared.Services;
-using Shared.Services.Peripherals;
 using System;
 using System.Collections.Generic;
-using Shared.Behaviors.Interfaces;
 using Shared.ViewModels.Items;
-using Shared.WebApi.Enumerations;
 using Shared.WebApi.Objects;
 using Syncfusion.ListView.XForms;
 using Xamarin.Forms;
@@ -25,12 +19,6 @@ using static Shared.Delegates.Delegates;
 
 namespace Shared.Views.Items
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
-    public partial class ItemListView : MOBIContentPage
-    {
-        private enum TypeOfList { LIST, GROUP, CAROUSEL, PDF };
-    }
-
     public class SearchItemListView : ItemListView
     {
         public OnBackDelegate OnBack;
@@ -234,7 +222,7 @@ namespace Shared.Views.Items
     {
         public OnDoneDelegate OnDone;
 
-        public StartupItemListView(Startup startup, Category category, Filter filter, Order order, ItemSetDisplay itemSetDisplay, List<ItemDetail> itemDetails, bool allowDismissal = false, string dismissalKeyValue = "") : base(order, itemSetDisplay, itemDetails)
+        public StartupItemListView(Shared.Ordering.Auxiliary.Startup startup, Category category, Filter filter, Order order, ItemSetDisplay itemSetDisplay, List<ItemDetail> itemDetails, bool allowDismissal = false, string dismissalKeyValue = "") : base(order, itemSetDisplay, itemDetails)
         {
             // allowDismissal and dismissalKeyValue go to the view model unchanged. By default
             // dismissal is off and the key is an empty string.
@@ -280,7 +268,7 @@ namespace Shared.Views.Items
         {
             if (getTypeOfList(itemSetDisplay) == TypeOfList.PDF)
             {
-                return new ItemPDFView(category, order, itemDetails, itemSetDisplay, onDone);
+                return new ItemPDFView(category, order, itemDetails, itemSetDisplay, onDone, false, "");
             }
             else
             {
@@ -295,7 +283,7 @@ namespace Shared.Views.Items
         /// always passes the startup object, and the list branch passes whatever its view model
         /// hands back.
         /// </summary>
-        public static MOBIContentPage Startup(Startup startup, Category category, Filter filter, Order order, ItemSetDisplay itemSetDisplay, List<ItemDetail> itemDetails, OnDoneDelegate onDone, bool allowDismissal = false, string dismissalKeyValue = "")
+        public static MOBIContentPage Startup(Shared.Ordering.Auxiliary.Startup startup, Category category, Filter filter, Order order, ItemSetDisplay itemSetDisplay, List<ItemDetail> itemDetails, OnDoneDelegate onDone, bool allowDismissal = false, string dismissalKeyValue = "")
         {
             if (getTypeOfList(itemSetDisplay) == TypeOfList.PDF)
             {

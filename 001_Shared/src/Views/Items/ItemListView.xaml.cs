@@ -13,36 +13,24 @@ using Syncfusion.GridCommon.ScrollAxis;
 using Syncfusion.Licensing;
 
 using Shared.Setup;
-using Shared.Settings;
 using Shared.Ordering.Headers;
-using Shared.Ordering.Glyphs;
 using Shared.ViewModels.Items;
 using Shared.ViewCellModels.Items;
 using Shared.Controls.Buttons;
 using Shared.Controls.Views;
 using Shared.Controls.Pages;
-using Shared.Controls.ViewCells;
 using Shared.Ordering.Elements.Auxiliary;
 using Shared.Ordering.Auxiliary;
-using Shared.Controls.Labels;
 
 using Shared.Behaviors;
-using Shared.Scanners.Zebra;
 using Shared.WebApi.Objects;
-using Shared.ActionClasses.Components;
-using Shared.ActionClasses.Result.Enums;
 
 using Rg.Plugins.Popup.Services;
 using Rg.Plugins.Popup.Pages;
 using Shared.Scanners.Scandit;
-using Shared.Ordering.Headers.Results;
-using Shared.Repository;
-using ZXing.Net.Mobile.Forms;
 using Shared.Scanners;
 using Syncfusion.SfPdfViewer.XForms;
 using Syncfusion.SfPdfViewer.XForms.Internal;
-using Shared.Ordering.Elements.Auxiliary.Sets;
-using Shared.ViewCellModels.Sets;
 
 #if __IOS__
 using DeviceOrientation = UIKit.UIDeviceOrientation;

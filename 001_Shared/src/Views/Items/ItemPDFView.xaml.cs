@@ -4,7 +4,6 @@ using Shared.ViewModels.Items;
 using Shared.Delegates;
 using Shared.Ordering.Headers;
 using Shared.Setup;
-using Shared.Codes;
 using Shared.Ordering.Auxiliary;
 using Shared.Ordering.Elements.Auxiliary;
 using Shared.Controls.Pages;

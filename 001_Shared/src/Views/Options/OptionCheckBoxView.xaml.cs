@@ -9,7 +9,6 @@ using Shared.Ordering.Elements.Auxiliary;
 using Shared.Controls.Buttons;
 using Shared.ViewModels.Options.Base;
 using Shared.Controls.Pages;
-using Shared.Annotations;
 
 namespace Shared.Views.Options
 {

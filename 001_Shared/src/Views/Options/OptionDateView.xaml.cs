@@ -2,7 +2,6 @@ using Shared.ViewModels.Options;
 using Shared;
 using Shared.Ordering.Elements.Auxiliary;
 using Shared.Ordering.Elements;
-using Shared.Ordering.Elements.Interfaces;
 using Shared.Views.Options.Interfaces;
 using Shared.ViewModels.Options.Base;
 using Shared.Resources;

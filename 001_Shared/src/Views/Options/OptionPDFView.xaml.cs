@@ -4,7 +4,6 @@ using Xamarin.Forms.Xaml;
 using Shared.Controls.Pages;
 using Shared.ServiceInterfaces;
 using Shared.ViewModels.Options;
-using Shared.Schema.Documents;
 using static Shared.Delegates.Delegates;
 using Shared.Controls.Buttons;
 using Shared.Views.Options.Interfaces;
@@ -30,7 +29,7 @@ namespace Shared.Views.Options
         /// <param name="item">The owning item of the option.</param>
         /// <param name="option">The option whose PDF document will be displayed.</param>
         /// <param name="isTileVisible">Whether or not the item tile is visible.</param>
-        public OptionPDFView(Ordering.Elements.Item item, Ordering.Elements.Auxiliary.Option option, bool keepAliveOnDone, bool isTileVisible)
+        public OptionPDFView(Shared.Ordering.Elements.Item item, Shared.Ordering.Elements.Auxiliary.Option option, bool keepAliveOnDone, bool isTileVisible)
         {
             InitializeComponent();
 

@@ -24,7 +24,7 @@ namespace Shared.Views.Options
             }
         }
 
-		public OptionTextView(Ordering.Elements.Item item, Ordering.Elements.Auxiliary.Option option, bool keepAliveOnDone, bool isTileVisible)
+		public OptionTextView(Shared.Ordering.Elements.Item item, Shared.Ordering.Elements.Auxiliary.Option option, bool keepAliveOnDone, bool isTileVisible)
 		{
 			InitializeComponent();
 			Xamarin.Forms.NavigationPage.SetHasNavigationBar(this, false);

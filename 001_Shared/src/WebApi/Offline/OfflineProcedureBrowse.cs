@@ -1,6 +1,7 @@
 using AirServices.DTO.Requests;
 using AirServices.DTO.Responses;
 using Shared.Ordering.Auxiliary;
+using Type = System.Type;
 using Shared.Ordering.Elements.Auxiliary;
 using Shared.Serializers;
 using Shared.WebApi.Objects;

@@ -2,6 +2,7 @@ using AirServices.DTO.Requests;
 using AirServices.DTO.Responses;
 using Shared.Legacy.Objects;
 using Shared.Ordering.Auxiliary;
+using Customer = Shared.Ordering.Auxiliary.Customer;
 using Shared.Serializers;
 using Shared.WebApi.Offline.DB;
 using System.Collections.Generic;

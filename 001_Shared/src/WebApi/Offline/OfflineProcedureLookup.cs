@@ -5,7 +5,6 @@ using Shared.WebApi.Objects;
 using Shared.WebApi.Offline.DB;
 using System.Collections.Generic;
 using AirServices.DTO.Requests;
-using Shared.WebApi.Interfaces;
 using System.Threading.Tasks;
 using Shared.Converters;
 

@@ -4,7 +4,6 @@ using Shared.Serializers;
 using Shared.WebApi.Offline.DB;
 using System.Collections.Generic;
 using AirServices.DTO.Requests;
-using Shared.WebApi.Interfaces;
 using System.Threading.Tasks;
 using Shared.Dashboard;
 

@@ -14,7 +14,7 @@ using Shared.Setup;
 using Shared.ViewModels.Base;
 using Shared.Views.Instructions.Interfaces;
 using BELLABEX.Custom.Views;
-using Shared.Delegates.Delegates;
+using static Shared.Delegates.Delegates;
 
 namespace BELLABEX.Custom.ViewModels
 {

@@ -4,7 +4,7 @@ using Shared.Ordering.Headers;
 using Shared.ViewModels.Base;
 using Xamarin.Forms;
 using Shared.Delegates;
-using Shared.Delegates.Delegates;
+using static Shared.Delegates.Delegates;
 
 namespace BELLABEX.Custom.ViewModels
 {

@@ -6,7 +6,6 @@ using System.Linq;
 using Shared.Commands;
 using Shared.Data.Objects;
 using Shared.Delegates;
-using Shared.Mobility.Workflow.DependencyServices;
 using Shared.Ordering.Auxiliary;
 using Shared.Ordering.Elements;
 using Shared.Ordering.Elements.Auxiliary;

@@ -1,12 +1,10 @@
 using Shared.Controls.Pages;
 using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 using BELLABEX.Custom.ViewCells;
 
 
 namespace BELLABEX.Custom.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class CustomMileageReportView : MOBIContentPage
     {
         DataTemplate CreateMileageTemplate()

@@ -18,6 +18,7 @@ namespace BELLABEX.Custom.Views
             // The page draws its own header with back and send buttons, so the standard bar is
             // hidden to avoid a second header.
             NavigationPage.SetHasNavigationBar(this, false);
+            lstEntries.ItemTemplate = CreateMileageTemplate();
             var vm = new CustomMileageReportViewModel(Navigation, order);
             BindingContext = vm;
         }

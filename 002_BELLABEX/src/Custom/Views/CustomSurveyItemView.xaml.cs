@@ -5,11 +5,9 @@ using Shared;
 using Shared.Controls.Pages;
 using Shared.Ordering.Headers;
 using Shared.Ordering.Auxiliary;
-using Shared.Services;
 
 using BELLABEX.Custom.ViewModels;
 using Shared.Delegates;
-using Shared.BusinessLogic;
 
 namespace BELLABEX.Custom.Views
 {

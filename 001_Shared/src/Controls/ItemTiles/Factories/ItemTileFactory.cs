@@ -15,7 +15,6 @@ using Shared.Ordering.Enums;
 using Shared.Controls.Frames;
 using Shared.Controls.Buttons;
 using Shared.Legacy.Objects;
-using Shared.Ordering.Models;
 using Shared.Setup;
 using Shared.Resources;
 

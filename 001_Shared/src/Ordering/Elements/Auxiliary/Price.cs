@@ -112,7 +112,7 @@ namespace Shared.Ordering.Elements.Auxiliary
                 }
                 // The result is a total for the whole quantity, not a per-unit figure. For
                 // example, Savings2 = 1.50 with Qty 4 gives 6.00.
-                return savings * item.Qty;
+                return (float)(savings * item.Qty);
             }
         }
 
@@ -147,7 +147,7 @@ namespace Shared.Ordering.Elements.Auxiliary
                 }
                 // This is also a total over Qty: SRP1 = 2.50 with Qty 3 gives 7.50. UOM 0 gives 0
                 // here.
-                return srp * item.Qty;
+                return (float)(srp * item.Qty);
             }
         }
 
@@ -245,7 +245,7 @@ namespace Shared.Ordering.Elements.Auxiliary
                 }
 
                 // The result is a total, for example Cost2 = 10 with Qty 3 gives 30.
-                return output * item.Qty;
+                return (float)(output * item.Qty);
             }
         }
 

@@ -4,7 +4,6 @@ using Shared.Delegates;
 using Shared.Ordering.Enums;
 using Shared.Ordering.Headers;
 using Shared.Ordering.Auxiliary;
-using Shared.Utility;
 using Shared.Ordering.Elements;
 
 namespace Shared.ViewCellModels.Items.Factories

@@ -1,7 +1,5 @@
 using System.Threading.Tasks;
-using AirServices.DTO.Ordering.Input;
 using Shared.Audio;
-using Shared.Behavior;
 using Shared.Connectivity;
 using Shared.General;
 using Shared.Helpers.Printing;
@@ -10,11 +8,9 @@ using Shared.Ordering.Elements.Auxiliary;
 using Shared.Ordering.Elements.Handlers.Options;
 using Shared.Ordering.Elements.Helpers;
 using Shared.Ordering.Headers;
-using Shared.ProtoBuf.DataSets;
 using Shared.Serializers;
 using Shared.ServiceInterfaces;
 using Shared.Setup;
-using Shared.Views.Forms;
 using Shared.WebApi;
 using Xamarin.Forms;
 

@@ -3,10 +3,8 @@ using Shared.Background.Tasks;
 using Shared.General;
 using Shared.Ordering.Elements.Auxiliary;
 using Shared.Ordering.Headers;
-using Shared.Ordering.Orders;
 using Shared.Printing;
 using Shared.Setup;
-using Shared.Views.Forms;
 using Xamarin.Forms;
 
 namespace Shared.Ordering.Elements.Handlers.Lookup

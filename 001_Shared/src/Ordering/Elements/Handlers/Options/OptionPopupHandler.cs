@@ -1,15 +1,11 @@
 using System.Collections.Generic;
 using System.Linq;
-using Shared.AutoMapper;
-using Shared.BusinessLogic.Options;
 using Shared.Delegates;
 using static Shared.Delegates.Delegates;
 using Shared.Helpers.Navigation;
 using Shared.Ordering.Elements.Auxiliary;
 using Shared.Ordering.Factories;
 using Shared.Ordering.Headers;
-using Shared.Ordering.Holding;
-using Shared.Views.Forms;
 using Shared.Views.Options;
 using Shared.Views.Options.Interfaces;
 using Shared.Views.Ordering.Details;

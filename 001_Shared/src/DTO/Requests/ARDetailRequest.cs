@@ -1,0 +1,8 @@
+using AirServices.DTO.Base;
+
+namespace AirServices.DTO.Requests
+{
+	public class ARDetailRequest : HeaderRequest
+	{
+	}
+}

@@ -1,0 +1,11 @@
+using AirServices.DTO.Base;
+using Shared.Ordering.Auxiliary;
+using System.Collections.Generic;
+
+namespace AirServices.DTO.Requests
+{
+	public class GroupRequest : Request
+	{
+		public List<Group> Groups { get; set; }
+	}
+}

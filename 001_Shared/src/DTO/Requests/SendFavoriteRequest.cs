@@ -1,0 +1,11 @@
+using AirServices.DTO.Base;
+using Shared.Ordering.Favorites;
+using System.Collections.Generic;
+
+namespace AirServices.DTO.Requests
+{
+	public class SendFavoriteRequest : Request
+	{
+		public List<Favorite> Favorites { get; set; }
+	}
+}

@@ -1,0 +1,8 @@
+using AirServices.DTO.Responses.Base;
+
+namespace AirServices.DTO.Responses
+{
+	public class SendFavoriteResponse : Response
+	{
+	}
+}

@@ -1,0 +1,57 @@
+using System;
+using System.IO;
+using Phone;
+using Shared.Data;
+using Shared.Ordering.Containers;
+using Shared.Setup;
+using Shared.WebApi.Base;
+using Xamarin.Forms;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace BELLABEX.Tests
+{
+    /// <summary>
+    /// The program as the phone starts it: the server stand-in on a free port, and the app created through
+    /// ApplicationFactory on the phone stand-in with a new data folder.
+    /// </summary>
+    public sealed class AppSession : IDisposable
+    {
+        public global::Server.Host Server { get; }
+        public string DataFolder { get; }
+
+        public AppSession(Action<string> prepareDataFolder = null)
+        {
+            DataFolder = Path.Combine(Path.GetTempPath(), "bellabex-test-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(DataFolder);
+            prepareDataFolder?.Invoke(DataFolder);
+            Server = global::Server.Host.Start();
+            WebApiClient.DefaultServiceURL = Server.ServiceUrl;
+            Platform.Init(DataFolder);
+            Platform.RunOnMainThread(() =>
+            {
+                Settings.Instance = null;
+                Database.Instance = null;
+                HeaderContainer.Clear();
+            });
+            Platform.LoadApplication(() => new ApplicationFactory().Create());
+        }
+
+        public T WaitFor<T>(int seconds = 30) where T : Page
+        {
+            Assert.True(Platform.WaitUntil(() => Platform.CurrentPage is T, TimeSpan.FromSeconds(seconds)),
+                "expected " + typeof(T).Name + ", the screen shows " + Platform.CurrentPage?.GetType().Name);
+            return (T)Platform.CurrentPage;
+        }
+
+        public TModel ModelOf<TModel>(Page page) => Platform.RunOnMainThread(() => (TModel)page.BindingContext);
+
+        public void Run(Action action) => Platform.RunOnMainThread(action);
+
+        public void Dispose()
+        {
+            Server.Dispose();
+        }
+    }
+}
