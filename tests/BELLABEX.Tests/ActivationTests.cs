@@ -78,6 +78,9 @@ namespace BELLABEX.Tests
             var message = session.ModelOf<ActivationMessageViewModel>(session.WaitFor<ActivateMessageView>());
             Tap(session, message.NextCommand);
             session.WaitFor<StatusDisabledView>(60);
+            // Enabling ends the page's status polling, which would otherwise restart a later test's app.
+            devices[deviceId]["Disabled"] = false;
+            session.WaitFor<HeaderView>(10);
         }
     }
 }

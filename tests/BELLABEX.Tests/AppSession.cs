@@ -20,6 +20,7 @@ namespace BELLABEX.Tests
     {
         public global::Server.Host Server { get; }
         public string DataFolder { get; }
+        readonly System.Collections.Concurrent.ConcurrentQueue<Page> shown = new System.Collections.Concurrent.ConcurrentQueue<Page>();
 
         public AppSession(Action<string> prepareDataFolder = null)
         {
@@ -35,7 +36,17 @@ namespace BELLABEX.Tests
                 Database.Instance = null;
                 HeaderContainer.Clear();
             });
+            Platform.PageChanged += onPageChanged;
             Platform.LoadApplication(() => new ApplicationFactory().Create());
+        }
+
+        void onPageChanged(Page page) => shown.Enqueue(page);
+
+        /// <summary>Waits until a page of type T has been on screen, however briefly.</summary>
+        public void WaitUntilShown<T>(int seconds = 30) where T : Page
+        {
+            Assert.True(Platform.WaitUntil(() => System.Linq.Enumerable.Any(shown, p => p is T), TimeSpan.FromSeconds(seconds)),
+                typeof(T).Name + " was not shown; the screen shows " + Platform.CurrentPage?.GetType().Name);
         }
 
         public T WaitFor<T>(int seconds = 30) where T : Page
@@ -51,6 +62,7 @@ namespace BELLABEX.Tests
 
         public void Dispose()
         {
+            Platform.PageChanged -= onPageChanged;
             Server.Dispose();
         }
     }

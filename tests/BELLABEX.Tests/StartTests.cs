@@ -14,7 +14,8 @@ namespace BELLABEX.Tests
         public void ANewDeviceStartsAtTheSplashThenSupplierActivation()
         {
             using var session = new AppSession();
-            session.WaitFor<ActivateSupplierView>();
+            session.WaitUntilShown<StartupSplashView>();
+            session.WaitUntilShown<ActivateSupplierView>();
         }
 
         [Fact]

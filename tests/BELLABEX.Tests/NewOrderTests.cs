@@ -1,0 +1,148 @@
+using System;
+using System.Linq;
+using System.Threading;
+using BELLABEX.Custom.ViewCellModels;
+using BELLABEX.Custom.Views;
+using Phone;
+using Shared.Ordering.Containers;
+using Shared.ViewCellModels.Headers;
+using Shared.ViewModels.Activation;
+using Shared.ViewModels.Creation;
+using Shared.ViewModels.Headers;
+using Shared.ViewModels.Ordering;
+using Shared.Views.Activation;
+using Shared.Views.Creation;
+using Shared.Views.Headers;
+using Shared.Views.Ordering;
+using Syncfusion.ListView.XForms;
+using Xamarin.Forms;
+using Xunit;
+
+namespace BELLABEX.Tests
+{
+    public class NewOrderTests
+    {
+        static void Tap(AppSession session, Shared.Commands.TapCommand command, object parameter = null)
+        {
+            Thread.Sleep(1100); // the command ignores a second tap within a second
+            session.Run(() => command.Execute(parameter));
+        }
+
+        /// <summary>The activation steps of ActivationTests: user 1001 as a REP, ending on the home page.</summary>
+        public static HeaderViewModel Activate(AppSession session)
+        {
+            var user = session.ModelOf<ActivationUserViewModel>(session.WaitFor<ActivateUserView>());
+            session.Run(() => user.Text = "1001");
+            Tap(session, user.AddCommand);
+            Assert.True(Platform.WaitUntil(() => user.Users.Count == 1, TimeSpan.FromSeconds(10)));
+            Tap(session, user.NextCommand);
+            var list = session.ModelOf<ActivationListViewModel>(session.WaitFor<ActivateListView>());
+            Tap(session, list.ItemTapped, list.Options.First(o => o.Abbrev == "REP"));
+            var message = session.ModelOf<ActivationMessageViewModel>(session.WaitFor<ActivateMessageView>());
+            Tap(session, message.NextCommand);
+            return session.ModelOf<HeaderViewModel>(session.WaitFor<HeaderView>(60));
+        }
+
+        /// <summary>Picks a group on the group screen the New command (or the side menu) opens.</summary>
+        static void StartNewInGroup(AppSession session, HeaderViewModel home, string groupId, bool fromMenu = false)
+        {
+            if (fromMenu)
+                session.Run(() => home.SlideoutAction("new"));
+            else
+                Tap(session, home.NewCommand);
+            var groups = session.ModelOf<GroupViewModel>(session.WaitFor<GroupSelectView>());
+            Tap(session, groups.GroupTappedCommand, groups.Groups.Single(g => g.ID == groupId));
+        }
+
+        static void TapCustomer(AppSession session, Page page, string number)
+        {
+            Thread.Sleep(1100);
+            session.Run(() =>
+            {
+                var list = page.FindByName<SfListView>("lstCustomers");
+                list.TapItem(((CustomerViewModel)page.BindingContext).Customers.Single(c => c.Number == number));
+            });
+        }
+
+        static HeaderViewModel CreateOrder(AppSession session, HeaderViewModel home)
+        {
+            StartNewInGroup(session, home, "NORTH");
+            TapCustomer(session, session.WaitFor<CustomerSelectView>(), "C101");
+            var types = session.ModelOf<TypeViewModel>(session.WaitFor<TypeSelectView>());
+            Assert.All(types.Items, i => Assert.IsType<ImperialTypeItemViewCellModel>(i));
+            Tap(session, types.TypeTappedCommand, types.Items.Single(i => i.Abbrev == "ORDER"));
+            // Leaving an order with no items discards it, so one item is entered by number.
+            var order = session.ModelOf<OrderViewModel>(session.WaitFor<OrderView>());
+            session.Run(() => order.SearchText = "10001");
+            Tap(session, order.TextDoneCommand);
+            Assert.True(Platform.WaitUntil(() => order.Items.Count == 1, TimeSpan.FromSeconds(10)));
+            Assert.True(Platform.PressBack());
+            return session.ModelOf<HeaderViewModel>(session.WaitFor<HeaderView>());
+        }
+
+        [Fact]
+        public void ANewOrderPickedByGroupCustomerAndTypeOpensAndIsListedAndReopensFromHome()
+        {
+            using var session = new AppSession();
+            var home = CreateOrder(session, Activate(session));
+
+            var row = Assert.Single(home.Headers);
+            Assert.Equal("C101", row.CustomerNumber);
+            Assert.Equal("Regular order", row.OrderType);
+            Tap(session, home.HeaderTappedCommand, row);
+            session.WaitFor<OrderView>();
+        }
+
+        [Fact]
+        public void TheReportsGroupFromTheSideMenuShowsTheCustomCustomerList()
+        {
+            using var session = new AppSession();
+            StartNewInGroup(session, Activate(session), "REPORTS", fromMenu: true);
+            session.WaitFor<CustomCustomerListView>();
+        }
+
+        [Fact]
+        public void DeletingAnOrderFromTheHomeListRemovesItForGood()
+        {
+            using var session = new AppSession();
+            var home = CreateOrder(session, Activate(session));
+            var row = (OrderViewCellModel)Assert.Single(home.Headers);
+
+            Tap(session, row.SwipeRightCommand);
+            Assert.True(Platform.WaitUntil(() => Platform.Dialogs.Count > 0, TimeSpan.FromSeconds(10)));
+            Assert.Equal("Delete?", Platform.Dialogs[0].Title);
+            Platform.Dialogs[0].Press("Yes");
+
+            Assert.True(Platform.WaitUntil(() => home.Headers.Count == 0, TimeSpan.FromSeconds(10)));
+            Assert.True(session.ModelOf<HeaderViewModel>(Platform.CurrentPage).NoHeadersExist);
+            session.Run(() =>
+            {
+                HeaderContainer.Clear();
+                HeaderContainer.Populate(Shared.Setup.Settings.Instance);
+            });
+            Assert.True(Assert.Single(HeaderContainer.All).Deleted);
+        }
+
+        [Fact]
+        public void WithoutTheGroupPromptNewGoesStraightToEveryCustomer()
+        {
+            using var session = new AppSession();
+            session.Server.Api.Data["Parameters"]["prompt group"] = "false";
+            Tap(session, Activate(session).NewCommand);
+            var customers = session.ModelOf<CustomerViewModel>(session.WaitFor<CustomerSelectView>());
+            Assert.Equal(6, customers.Customers.Count);
+        }
+
+        [Fact]
+        public void AOneCustomerGroupSkipsTheCustomerListAndAMileageReportOpensOnItsOwnScreen()
+        {
+            using var session = new AppSession();
+            session.Server.Api.Data["CustomerSet"]["AlwaysShowList"] = false;
+            StartNewInGroup(session, Activate(session), "REPORTS");
+            var types = session.ModelOf<TypeViewModel>(session.WaitFor<TypeSelectView>());
+            Assert.Equal("R1", Platform.RunOnMainThread(() => types.PrimaryHeaderDisplayString).Split(' ')[0]);
+            Tap(session, types.TypeTappedCommand, types.Items.Single(i => i.Abbrev == "MILEAGE"));
+            session.WaitFor<CustomMileageReportView>();
+        }
+    }
+}
