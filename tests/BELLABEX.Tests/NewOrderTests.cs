@@ -105,8 +105,11 @@ namespace BELLABEX.Tests
         public void DeletingAnOrderFromTheHomeListRemovesItForGood()
         {
             using var session = new AppSession();
+            session.Server.Api.Data["Parameters"]["sync background"] = "true";
             var home = CreateOrder(session, Activate(session));
             var row = (OrderViewCellModel)Assert.Single(home.Headers);
+            var orders = session.Server.Api.Orders;
+            Assert.True(Platform.WaitUntil(() => { lock (session.Server.Api) return orders.Count == 1; }, TimeSpan.FromSeconds(30)));
 
             Tap(session, row.SwipeRightCommand);
             Assert.True(Platform.WaitUntil(() => Platform.Dialogs.Count > 0, TimeSpan.FromSeconds(10)));
@@ -121,6 +124,7 @@ namespace BELLABEX.Tests
                 HeaderContainer.Populate(Shared.Setup.Settings.Instance);
             });
             Assert.True(Assert.Single(HeaderContainer.All).Deleted);
+            Assert.True(Platform.WaitUntil(() => { lock (session.Server.Api) return orders.Count == 0; }, TimeSpan.FromSeconds(30)));
         }
 
         [Fact]

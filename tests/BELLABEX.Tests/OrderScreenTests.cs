@@ -110,9 +110,8 @@ namespace BELLABEX.Tests
             session.Run(() => { cell.MinusCommand.Execute(null); cell.MinusCommand.Execute(null); });
             Assert.True(Platform.WaitUntil(() => ServerQty(session, "10001") == 0, TimeSpan.FromSeconds(15)));
             session.Run(() => cell.MinusCommand.Execute(null));
-            Assert.True(Platform.WaitUntil(() => Platform.Dialogs.Count > 0, TimeSpan.FromSeconds(5)));
-            Assert.Equal("Delete?", Platform.Dialogs[0].Title);
-            Platform.Dialogs[0].Press("Yes");
+            Assert.True(Platform.WaitUntil(() => Platform.Dialogs.Any(d => d.Title == "Delete?"), TimeSpan.FromSeconds(5)));
+            Platform.Dialogs.First(d => d.Title == "Delete?").Press("Yes");
             Assert.True(Platform.WaitUntil(() => ServerQty(session, "10001") == null, TimeSpan.FromSeconds(15)));
         }
 
