@@ -61,7 +61,15 @@ public partial class Api
             var item = Arr(prompt["Items"]).First(i => Eq(S(i["Abbrev"]), S(chosen["Value"])));
             prompt = item["HasChildren"]?.GetValue<bool>() == true ? Arr(Data["TypePrompts"]).FirstOrDefault(p => Eq(S(p["Parent"]), S(item["Abbrev"]))) : null;
         }
-        return Ok(new() { ["OrderPrompt"] = prompt?.DeepClone() });
+        var reply = prompt?.DeepClone();
+        int n = 0;
+        // An item without a tile layout of its own is a "type" tile of the dashboard's grid, two to a row.
+        foreach (var item in Arr(reply?["Items"]).Where(i => i["Section"] == null))
+        {
+            (item["Section"], item["Action"], item["Row"], item["Column"]) = ("grid", "type", n / 2, n++ % 2);
+            (item["RowSpan"], item["ColumnSpan"], item["Height"]) = (1, 1, 100);
+        }
+        return Ok(new() { ["OrderPrompt"] = reply });
     }
 
     /// <summary>The entries of Data["OrderParameters"] that apply: "*" first, then one per chosen type value.</summary>

@@ -22,9 +22,10 @@ namespace BELLABEX.Tests
         public string DataFolder { get; }
         readonly System.Collections.Concurrent.ConcurrentQueue<Page> shown = new System.Collections.Concurrent.ConcurrentQueue<Page>();
 
-        public AppSession(Action<string> prepareDataFolder = null)
+        /// <summary>Starts the app on a new data folder, or on dataFolder as a second start of the program.</summary>
+        public AppSession(Action<string> prepareDataFolder = null, string dataFolder = null)
         {
-            DataFolder = Path.Combine(Path.GetTempPath(), "bellabex-test-" + Guid.NewGuid().ToString("N"));
+            DataFolder = dataFolder ?? Path.Combine(Path.GetTempPath(), "bellabex-test-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(DataFolder);
             prepareDataFolder?.Invoke(DataFolder);
             Server = global::Server.Host.Start();
@@ -32,7 +33,8 @@ namespace BELLABEX.Tests
             Platform.Init(DataFolder);
             Platform.RunOnMainThread(() =>
             {
-                Settings.Instance = null;
+                // The cached settings of an earlier session are dropped (setting Instance to null would delete the file).
+                typeof(Settings).GetField("current", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
                 Database.Instance = null;
                 HeaderContainer.Clear();
             });

@@ -7,11 +7,14 @@ using Phone;
 using Shared.Ordering.Containers;
 using Shared.ViewCellModels.Headers;
 using Shared.ViewModels.Activation;
+using Shared.ViewCellModels.Dashboards;
 using Shared.ViewModels.Creation;
+using Shared.ViewModels.Dashboards;
 using Shared.ViewModels.Headers;
 using Shared.ViewModels.Ordering;
 using Shared.Views.Activation;
 using Shared.Views.Creation;
+using Shared.Views.Dashboards;
 using Shared.Views.Headers;
 using Shared.Views.Ordering;
 using Syncfusion.ListView.XForms;
@@ -31,6 +34,12 @@ namespace BELLABEX.Tests
         /// <summary>The activation steps of ActivationTests: user 1001 as a REP, ending on the home page.</summary>
         public static HeaderViewModel Activate(AppSession session)
         {
+            ActivateUser(session);
+            return session.ModelOf<HeaderViewModel>(session.WaitFor<HeaderView>(60));
+        }
+
+        static void ActivateUser(AppSession session)
+        {
             var user = session.ModelOf<ActivationUserViewModel>(session.WaitFor<ActivateUserView>());
             session.Run(() => user.Text = "1001");
             Tap(session, user.AddCommand);
@@ -40,7 +49,6 @@ namespace BELLABEX.Tests
             Tap(session, list.ItemTapped, list.Options.First(o => o.Abbrev == "REP"));
             var message = session.ModelOf<ActivationMessageViewModel>(session.WaitFor<ActivateMessageView>());
             Tap(session, message.NextCommand);
-            return session.ModelOf<HeaderViewModel>(session.WaitFor<HeaderView>(60));
         }
 
         /// <summary>Picks a group on the group screen the New command (or the side menu) opens.</summary>
@@ -52,6 +60,13 @@ namespace BELLABEX.Tests
                 Tap(session, home.NewCommand);
             var groups = session.ModelOf<GroupViewModel>(session.WaitFor<GroupSelectView>());
             Tap(session, groups.GroupTappedCommand, groups.Groups.Single(g => g.ID == groupId));
+        }
+
+        static void PickGroupAndCustomer(AppSession session, string groupId, string number)
+        {
+            var groups = session.ModelOf<GroupViewModel>(session.WaitFor<GroupSelectView>(60));
+            Tap(session, groups.GroupTappedCommand, groups.Groups.Single(g => g.ID == groupId));
+            TapCustomer(session, session.WaitFor<CustomerSelectView>(), number);
         }
 
         static void TapCustomer(AppSession session, Page page, string number)
@@ -81,16 +96,38 @@ namespace BELLABEX.Tests
         }
 
         [Fact]
-        public void ANewOrderPickedByGroupCustomerAndTypeOpensAndIsListedAndReopensFromHome()
+        public void ANewOrderPickedByGroupCustomerAndTypeIsListedAgainAndReopensOnTheNextStart()
         {
-            using var session = new AppSession();
-            var home = CreateOrder(session, Activate(session));
-
+            string folder;
+            using (var first = new AppSession())
+            {
+                Assert.Single(CreateOrder(first, Activate(first)).Headers);
+                folder = first.DataFolder;
+            }
+            using var session = new AppSession(dataFolder: folder);
+            var home = session.ModelOf<HeaderViewModel>(session.WaitFor<HeaderView>(60));
             var row = Assert.Single(home.Headers);
             Assert.Equal("C101", row.CustomerNumber);
             Assert.Equal("Regular order", row.OrderType);
             Tap(session, home.HeaderTappedCommand, row);
-            session.WaitFor<OrderView>();
+            var order = session.ModelOf<OrderViewModel>(session.WaitFor<OrderView>());
+            Assert.True(Platform.WaitUntil(() => order.Items.Count == 1, TimeSpan.FromSeconds(10)));
+            Assert.Equal("10001", order.Items[0].Item.Number);
+        }
+
+        [Fact]
+        public void InDashboardModeTheTypesAreTilesAndATileStartsTheOrder()
+        {
+            using var session = new AppSession();
+            session.Server.Api.Data["Parameters"]["homescreen"] = "dashboard";
+            ActivateUser(session);
+            PickGroupAndCustomer(session, "NORTH", "C101");
+            var tiles = session.WaitFor<TypeDashboardView>();
+            var types = session.ModelOf<TypeDashboardViewModel>(tiles);
+            var order = Platform.RunOnMainThread(() => tiles.FindByName<Grid>("gridButtons").Children
+                .Select(b => (DashboardTypeViewCellModel)b.BindingContext).Single(t => t.Item.Abbrev == "ORDER"));
+            Tap(session, types.ItemTappedCommand, order);
+            session.WaitFor<OrderDashboardView>();
         }
 
         [Fact]

@@ -16,6 +16,8 @@ namespace BELLABEX.Tests
             using var session = new AppSession();
             session.WaitUntilShown<StartupSplashView>();
             session.WaitUntilShown<ActivateSupplierView>();
+            // The brand's supplier code goes out at once; its answer is awaited so that no reply reaches a later test's app.
+            session.WaitFor<ActivateUserView>();
         }
 
         [Fact]
