@@ -19,14 +19,14 @@ namespace BELLABEX.Tests
 {
     public class OrderScreenTests
     {
-        static void Tap(AppSession session, TapCommand command, object parameter = null)
+        internal static void Tap(AppSession session, TapCommand command, object parameter = null)
         {
             Thread.Sleep(1100); // the command ignores a second tap within a second
             session.Run(() => command.Execute(parameter));
         }
 
-        /// <summary>Activates as the user 1001 (REP), then New → North route → Riverside Market → Regular order.</summary>
-        static OrderViewModel OpenNewOrder(AppSession session, bool instantLookup = true)
+        /// <summary>Activates as the user 1001 (REP), then New → North route → Riverside Market → the order type (Regular order).</summary>
+        internal static OrderViewModel OpenNewOrder(AppSession session, bool instantLookup = true, string type = "ORDER")
         {
             if (instantLookup) // items are otherwise looked up by the background queue
                 session.Server.Api.Data["OrderParameters"]["*"]["Parameters"]["queued lookup"] = "false";
@@ -48,17 +48,17 @@ namespace BELLABEX.Tests
             Thread.Sleep(1100);
             session.Run(() => customerPage.FindByName<SfListView>("lstCustomers").TapItem(customers.Customers.First(c => c.Customer.Number == "C100")));
             var types = session.ModelOf<TypeViewModel>(session.WaitFor<TypeSelectView>());
-            Tap(session, types.TypeTappedCommand, types.Items.First(t => t.Item.Abbrev == "ORDER"));
+            Tap(session, types.TypeTappedCommand, types.Items.First(t => t.Item.Abbrev == type));
             return session.ModelOf<OrderViewModel>(session.WaitFor<OrderView>(60));
         }
 
-        static void Enter(AppSession session, OrderViewModel order, string code)
+        internal static void Enter(AppSession session, OrderViewModel order, string code)
         {
             session.Run(() => order.SearchText = code);
             Tap(session, order.SearchCommand);
         }
 
-        static bool Looked(OrderViewModel order, int rows) => Platform.WaitUntil(() => Platform.RunOnMainThread(() =>
+        internal static bool Looked(OrderViewModel order, int rows) => Platform.WaitUntil(() => Platform.RunOnMainThread(() =>
             order.Items.Count == rows && order.Items.All(c => c.Item.Details != null)), TimeSpan.FromSeconds(10));
 
         [Fact]

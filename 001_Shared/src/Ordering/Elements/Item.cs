@@ -215,6 +215,8 @@ namespace Shared.Ordering.Elements
             {
                 if (_item.Order != null) _item.ParentID = _item.Order.ID;
                 _item.ID = repository.Save(_item, applyModifiedDateTime);
+                // The order's live totals recalculate on every saved change of its items.
+                _item.Order?.NotifyItemModified(_item);
             }
 
             public void ForceSave()
