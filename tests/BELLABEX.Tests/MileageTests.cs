@@ -22,6 +22,7 @@ namespace BELLABEX.Tests
             var option = session.ModelOf<OptionTextViewModel>(session.WaitFor<OptionTextView>());
             session.Run(() => option.OptionText = value);
             Tap(session, option.OkayCommand);
+            session.WaitFor<CustomMileageReportView>();
         }
 
         [Fact]
@@ -36,7 +37,6 @@ namespace BELLABEX.Tests
             var row = Assert.Single(report.Entries);
 
             Enter(session, row.MileageStartCommand, "1200");
-            session.WaitFor<CustomMileageReportView>();
             Enter(session, row.MileageEndCommand, "1350");
             Assert.True(Platform.WaitUntil(() => Platform.RunOnMainThread(() => report.TotalMileage == "150"), TimeSpan.FromSeconds(5)));
             Assert.Equal("150", row.TotalMileage);
