@@ -27,6 +27,7 @@ public partial class Api
         AddOrderRoutes();
         AddItemRoutes();
         AddSendingRoutes();
+        AddHelpRoutes();
     }
 
     /// <summary>GET /test/ping gives 1, GET /help/... a help page of the configuration; every other call is a JSON POST.</summary>

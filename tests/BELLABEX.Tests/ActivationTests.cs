@@ -59,7 +59,7 @@ namespace BELLABEX.Tests
 
             Assert.IsType<ActivateUserView>(Platform.CurrentPage);
             Assert.Empty(session.ModelOf<ActivationUserViewModel>(Platform.CurrentPage).Users);
-            Assert.False(System.IO.File.Exists(System.IO.Path.Combine(session.DataFolder, "settings.xml")));
+            Assert.False(System.IO.File.Exists(System.IO.Path.Combine(session.DataFolder, "settings_v2.xml")));
         }
 
         [Fact]

@@ -57,7 +57,7 @@ namespace BELLABEX.Tests
                 Assert.True(read.Offline.InOfflineMode);
 
                 Settings.Instance = null;
-                Assert.False(File.Exists(Path.Combine(folder, "settings.xml")));
+                Assert.False(File.Exists(Path.Combine(folder, "settings_v2.xml")));
                 Assert.False(Settings.Instance.Activated);
             });
         }

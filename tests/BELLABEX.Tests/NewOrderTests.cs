@@ -22,7 +22,7 @@ namespace BELLABEX.Tests
 {
     public class NewOrderTests
     {
-        static void Tap(AppSession session, Shared.Commands.TapCommand command, object parameter = null)
+        internal static void Tap(AppSession session, Shared.Commands.TapCommand command, object parameter = null)
         {
             Thread.Sleep(1100); // the command ignores a second tap within a second
             session.Run(() => command.Execute(parameter));

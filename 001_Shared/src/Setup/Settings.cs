@@ -11,7 +11,7 @@ using Xamarin.Forms;
 
 namespace Shared.Setup {
     /// <summary>
-    /// Device settings persisted as settings.xml; the XmlIgnore members are derived from the server
+    /// Device settings persisted as settings_v2.xml; the XmlIgnore members are derived from the server
     /// configuration and are never saved.
     /// </summary>
     public class Settings
@@ -22,7 +22,7 @@ namespace Shared.Setup {
 
         private static string fileName
 		{
-			get { return fileSystem.Path + "/settings.xml"; }
+			get { return fileSystem.Path + "/settings_v2.xml"; }
 		}
 
 		public static Settings Previous;
