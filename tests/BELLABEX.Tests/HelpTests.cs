@@ -49,6 +49,22 @@ namespace BELLABEX.Tests
             using var zip = ZipFile.OpenRead(Path.Combine(session.DataFolder, "Outbox", "1001_report.zip"));
             Assert.Equal(new[] { "bellabex.db", "settings_v2.xml" }, zip.Entries.Select(e => e.Name));
         }
+
+        [Fact]
+        public void AfterAFailedStartTheReportHoldsTheErrorAndActivateOpensUserSetup()
+        {
+            using var session = new AppSession(folder => File.WriteAllText(Path.Combine(folder, "bellabex.db"), "not a database"));
+            var report = session.ModelOf<PageSafeViewModel>(session.WaitFor<PageSafeView>());
+            Assert.False(report.ShowActivateButton);
+            NewOrderTests.Tap(session, report.SubmitCommand);
+            Assert.True(Platform.WaitUntil(() => Platform.Dialogs.Count > 0, TimeSpan.FromSeconds(20)));
+            Platform.Dialogs[0].Press("Okay");
+            using (var zip = ZipFile.OpenRead(Path.Combine(session.DataFolder, "Outbox", "_report.zip")))
+                Assert.Contains("updating database", new StreamReader(zip.GetEntry("error.txt").Open()).ReadToEnd());
+            Assert.True(report.ShowActivateButton);
+            NewOrderTests.Tap(session, report.ActivateCommand);
+            session.WaitFor<Shared.Views.Activation.ActivateSettingsView>();
+        }
     }
 
     public class UpdateCheckTests
