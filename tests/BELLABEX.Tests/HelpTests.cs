@@ -2,10 +2,20 @@ using System;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
+using System.Text.Json.Nodes;
+using System.Threading;
 using Phone;
+using Rg.Plugins.Popup.Services;
+using Shared.Controls.Buttons;
 using Shared.Setup.Config;
+using Shared.ViewCellModels.Dashboards;
+using Shared.ViewModels.Creation;
+using Shared.ViewModels.Dashboards;
 using Shared.ViewModels.Help;
+using Shared.ViewPopups.Help;
 using Shared.ViewPopups.Scanners;
+using Shared.Views.Creation;
+using Shared.Views.Dashboards;
 using Shared.Views.Help;
 using Shared.Views.Ordering;
 using Xamarin.Forms;
@@ -15,22 +25,57 @@ namespace BELLABEX.Tests
 {
     public class HelpTests
     {
+        /// <summary>Taps the type dashboard's tile of that type abbreviation as its button does.</summary>
+        static void TapTile(AppSession session, Page dashboard, string abbrev)
+        {
+            Thread.Sleep(1100);
+            session.Run(() =>
+            {
+                var tile = dashboard.FindByName<Grid>("gridButtons").Children.OfType<DashboardButton>()
+                    .Single(b => ((DashboardTypeViewCellModel)b.BindingContext).Item.Abbrev == abbrev);
+                tile.Command.Execute(tile.BindingContext);
+            });
+        }
+
         [Fact]
-        public void TheSideMenuListsTheConfigurationsHelpAndAScreensHelpPageShowsTheAddressTheServerGivesForIt()
+        public void TheDashboardsHelpTileShowsTheAddressTheServerGivesItsHtmlTileItsPageAndTheMenuTheConfigurationsLinks()
         {
             using var session = new AppSession();
-            var home = NewOrderTests.Activate(session);
-            session.Run(() => home.SlideoutAction("HELP"));
-            var links = session.ModelOf<SlideoutHelpViewModel>(session.WaitFor<SlideoutHelpView>()).Items;
-            Assert.Equal(new[] { "Getting started", "Sending orders" }, links.Select(h => h.Description));
+            var data = session.Server.Api.Data;
+            data["Parameters"]["homescreen"] = "dashboard";
+            var tiles = data["TypePrompts"][0]["Items"].AsArray();
+            tiles.Add(new JsonObject { ["Abbrev"] = "HELP", ["Description"] = "Help", ["Action"] = "help" });
+            tiles.Add(new JsonObject { ["Abbrev"] = "GUIDE", ["Description"] = "Guide", ["Action"] = "html", ["Parameters"] = "{\"Url\":\"https://example.com/guide.html\"}" });
+            int row = 0;
+            foreach (JsonObject tile in tiles)
+            {
+                tile["Action"] ??= "type";
+                (tile["Section"], tile["Row"], tile["Column"], tile["RowSpan"], tile["ColumnSpan"]) = ("grid", row++, 0, 1, 1);
+            }
+            NewOrderTests.AnswerActivation(session);
+            var groups = session.ModelOf<GroupViewModel>(session.WaitFor<GroupSelectView>(60));
+            NewOrderTests.Tap(session, groups.GroupTappedCommand, groups.Groups.Single(g => g.ID == "NORTH"));
+            NewOrderTests.TapCustomer(session, session.WaitFor<CustomerSelectView>(), "C101");
+            var dashboard = session.WaitFor<TypeDashboardView>();
 
-            // The type dashboard's help tile opens this page for its screen.
-            session.Run(() => Platform.CurrentPage.Navigation.PushAsync(new PageHelpView("TYPE DASHBOARD"), false));
+            TapTile(session, dashboard, "HELP");
             var page = session.WaitFor<PageHelpView>();
             var help = session.ModelOf<PageHelpViewModel>(page);
             Assert.True(Platform.WaitUntil(() => !help.IsLoading, TimeSpan.FromSeconds(10)));
             var source = Platform.RunOnMainThread(() => page.FindByName<Grid>("gridMain").Children.OfType<WebView>().Single().Source);
             Assert.Equal(session.Server.ServiceUrl + "/help/sending.html", Assert.IsType<UrlWebViewSource>(source).Url);
+            Assert.True(Platform.PressBack());
+
+            TapTile(session, session.WaitFor<TypeDashboardView>(), "GUIDE");
+            Assert.True(Platform.WaitUntil(() => PopupNavigation.Instance.PopupStack.Count == 1, TimeSpan.FromSeconds(10)));
+            var popup = Assert.IsType<ButtonHelpPopup>(PopupNavigation.Instance.PopupStack[0]);
+            Assert.Equal("https://example.com/guide.html", Platform.RunOnMainThread(() => ((UrlWebViewSource)popup.FindByName<WebView>("webView").Source).Url));
+
+            session.Run(() => PopupNavigation.Instance.PopAsync(false));
+            var model = session.ModelOf<TypeDashboardViewModel>(dashboard);
+            session.Run(() => model.SlideoutAction("HELP"));
+            var links = session.ModelOf<SlideoutHelpViewModel>(session.WaitFor<SlideoutHelpView>()).Items;
+            Assert.Equal(new[] { "Getting started", "Sending orders" }, links.Select(h => h.Description));
         }
     }
 

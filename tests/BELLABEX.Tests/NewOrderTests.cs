@@ -31,6 +31,13 @@ namespace BELLABEX.Tests
         /// <summary>The activation steps of ActivationTests: user 1001 as a REP, ending on the home page.</summary>
         public static HeaderViewModel Activate(AppSession session)
         {
+            AnswerActivation(session);
+            return session.ModelOf<HeaderViewModel>(session.WaitFor<HeaderView>(60));
+        }
+
+        /// <summary>Answers the activation prompts; the app then restarts on its home screen.</summary>
+        internal static void AnswerActivation(AppSession session)
+        {
             var user = session.ModelOf<ActivationUserViewModel>(session.WaitFor<ActivateUserView>());
             session.Run(() => user.Text = "1001");
             Tap(session, user.AddCommand);
@@ -40,7 +47,6 @@ namespace BELLABEX.Tests
             Tap(session, list.ItemTapped, list.Options.First(o => o.Abbrev == "REP"));
             var message = session.ModelOf<ActivationMessageViewModel>(session.WaitFor<ActivateMessageView>());
             Tap(session, message.NextCommand);
-            return session.ModelOf<HeaderViewModel>(session.WaitFor<HeaderView>(60));
         }
 
         /// <summary>Picks a group on the group screen the New command (or the side menu) opens.</summary>
@@ -54,7 +60,7 @@ namespace BELLABEX.Tests
             Tap(session, groups.GroupTappedCommand, groups.Groups.Single(g => g.ID == groupId));
         }
 
-        static void TapCustomer(AppSession session, Page page, string number)
+        internal static void TapCustomer(AppSession session, Page page, string number)
         {
             Thread.Sleep(1100);
             session.Run(() =>
