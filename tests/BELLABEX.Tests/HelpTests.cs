@@ -12,12 +12,14 @@ using Shared.ViewCellModels.Dashboards;
 using Shared.ViewModels.Creation;
 using Shared.ViewModels.Dashboards;
 using Shared.ViewModels.Help;
+using Shared.ViewModels.Web;
 using Shared.ViewPopups.Help;
 using Shared.ViewPopups.Scanners;
 using Shared.Views.Creation;
 using Shared.Views.Dashboards;
 using Shared.Views.Help;
 using Shared.Views.Ordering;
+using Shared.Views.Web;
 using Xamarin.Forms;
 using Xunit;
 
@@ -25,17 +27,18 @@ namespace BELLABEX.Tests
 {
     public class HelpTests
     {
-        /// <summary>Taps the type dashboard's tile of that type abbreviation as its button does.</summary>
-        static void TapTile(AppSession session, Page dashboard, string abbrev)
+        /// <summary>Taps the dashboard tile whose model matches, as its button does.</summary>
+        static void TapTile(AppSession session, Page dashboard, Func<object, bool> tile)
         {
             Thread.Sleep(1100);
             session.Run(() =>
             {
-                var tile = dashboard.FindByName<Grid>("gridButtons").Children.OfType<DashboardButton>()
-                    .Single(b => ((DashboardTypeViewCellModel)b.BindingContext).Item.Abbrev == abbrev);
-                tile.Command.Execute(tile.BindingContext);
+                var button = dashboard.FindByName<Grid>("gridButtons").Children.OfType<DashboardButton>().Single(b => tile(b.BindingContext));
+                button.Command.Execute(button.BindingContext);
             });
         }
+
+        static Func<object, bool> TypeTile(string abbrev) => m => ((DashboardTypeViewCellModel)m).Item.Abbrev == abbrev;
 
         [Fact]
         public void TheDashboardsHelpTileShowsTheAddressTheServerGivesItsHtmlTileItsPageAndTheMenuTheConfigurationsLinks()
@@ -52,13 +55,16 @@ namespace BELLABEX.Tests
                 tile["Action"] ??= "type";
                 (tile["Section"], tile["Row"], tile["Column"], tile["RowSpan"], tile["ColumnSpan"]) = ("grid", row++, 0, 1, 1);
             }
+            string document = session.Server.ServiceUrl + "/help/start.html";
+            data["OrderParameters"]["*"]["DashboardItems"] = new JsonArray(new JsonObject { ["Text"] = "Guide", ["Action"] = "pdf", ["Section"] = "grid",
+                ["Row"] = 0, ["Column"] = 0, ["RowSpan"] = 1, ["ColumnSpan"] = 1, ["Parameters"] = $"{{\"Url\":\"{document}\"}}" });
             NewOrderTests.AnswerActivation(session);
             var groups = session.ModelOf<GroupViewModel>(session.WaitFor<GroupSelectView>(60));
             NewOrderTests.Tap(session, groups.GroupTappedCommand, groups.Groups.Single(g => g.ID == "NORTH"));
             NewOrderTests.TapCustomer(session, session.WaitFor<CustomerSelectView>(), "C101");
             var dashboard = session.WaitFor<TypeDashboardView>();
 
-            TapTile(session, dashboard, "HELP");
+            TapTile(session, dashboard, TypeTile("HELP"));
             var page = session.WaitFor<PageHelpView>();
             var help = session.ModelOf<PageHelpViewModel>(page);
             Assert.True(Platform.WaitUntil(() => !help.IsLoading, TimeSpan.FromSeconds(10)));
@@ -66,7 +72,7 @@ namespace BELLABEX.Tests
             Assert.Equal(session.Server.ServiceUrl + "/help/sending.html", Assert.IsType<UrlWebViewSource>(source).Url);
             Assert.True(Platform.PressBack());
 
-            TapTile(session, session.WaitFor<TypeDashboardView>(), "GUIDE");
+            TapTile(session, session.WaitFor<TypeDashboardView>(), TypeTile("GUIDE"));
             Assert.True(Platform.WaitUntil(() => PopupNavigation.Instance.PopupStack.Count == 1, TimeSpan.FromSeconds(10)));
             var popup = Assert.IsType<ButtonHelpPopup>(PopupNavigation.Instance.PopupStack[0]);
             Assert.Equal("https://example.com/guide.html", Platform.RunOnMainThread(() => ((UrlWebViewSource)popup.FindByName<WebView>("webView").Source).Url));
@@ -76,6 +82,14 @@ namespace BELLABEX.Tests
             session.Run(() => model.SlideoutAction("HELP"));
             var links = session.ModelOf<SlideoutHelpViewModel>(session.WaitFor<SlideoutHelpView>()).Items;
             Assert.Equal(new[] { "Getting started", "Sending orders" }, links.Select(h => h.Description));
+
+            // The order dashboard's pdf tile downloads its document into the data folder and shows it.
+            Assert.True(Platform.PressBack());
+            TapTile(session, session.WaitFor<TypeDashboardView>(), TypeTile("ORDER"));
+            TapTile(session, session.WaitFor<OrderDashboardView>(), m => ((DashboardViewCellModel)m).Item.Action == "pdf");
+            var pdf = session.ModelOf<WebActionViewModel>(session.WaitFor<WebPDFView>());
+            Assert.True(Platform.WaitUntil(() => pdf.DocumentStream != null, TimeSpan.FromSeconds(10)));
+            Assert.True(File.Exists(Path.Combine(session.DataFolder, "temp", "start.html")));
         }
     }
 
