@@ -41,21 +41,21 @@ namespace BELLABEX.Tests
         static Func<object, bool> TypeTile(string abbrev) => m => ((DashboardTypeViewCellModel)m).Item.Abbrev == abbrev;
 
         [Fact]
-        public void TheDashboardsHelpTileShowsTheAddressTheServerGivesItsHtmlTileItsPageAndTheMenuTheConfigurationsLinks()
+        public void TheDashboardsHelpHtmlAndPdfTilesAndTheMenusHelpShowWhatTheServerGives()
         {
             using var session = new AppSession();
             var data = session.Server.Api.Data;
+            string document = session.Server.ServiceUrl + "/help/start.html";
             data["Parameters"]["homescreen"] = "dashboard";
             var tiles = data["TypePrompts"][0]["Items"].AsArray();
             tiles.Add(new JsonObject { ["Abbrev"] = "HELP", ["Description"] = "Help", ["Action"] = "help" });
-            tiles.Add(new JsonObject { ["Abbrev"] = "GUIDE", ["Description"] = "Guide", ["Action"] = "html", ["Parameters"] = "{\"Url\":\"https://example.com/guide.html\"}" });
+            tiles.Add(new JsonObject { ["Abbrev"] = "GUIDE", ["Description"] = "Guide", ["Action"] = "html", ["Parameters"] = $"{{\"Url\":\"{document}\"}}" });
             int row = 0;
             foreach (JsonObject tile in tiles)
             {
                 tile["Action"] ??= "type";
                 (tile["Section"], tile["Row"], tile["Column"], tile["RowSpan"], tile["ColumnSpan"]) = ("grid", row++, 0, 1, 1);
             }
-            string document = session.Server.ServiceUrl + "/help/start.html";
             data["OrderParameters"]["*"]["DashboardItems"] = new JsonArray(new JsonObject { ["Text"] = "Guide", ["Action"] = "pdf", ["Section"] = "grid",
                 ["Row"] = 0, ["Column"] = 0, ["RowSpan"] = 1, ["ColumnSpan"] = 1, ["Parameters"] = $"{{\"Url\":\"{document}\"}}" });
             NewOrderTests.AnswerActivation(session);
@@ -75,7 +75,7 @@ namespace BELLABEX.Tests
             TapTile(session, session.WaitFor<TypeDashboardView>(), TypeTile("GUIDE"));
             Assert.True(Platform.WaitUntil(() => PopupNavigation.Instance.PopupStack.Count == 1, TimeSpan.FromSeconds(10)));
             var popup = Assert.IsType<ButtonHelpPopup>(PopupNavigation.Instance.PopupStack[0]);
-            Assert.Equal("https://example.com/guide.html", Platform.RunOnMainThread(() => ((UrlWebViewSource)popup.FindByName<WebView>("webView").Source).Url));
+            Assert.Equal(document, Platform.RunOnMainThread(() => ((UrlWebViewSource)popup.FindByName<WebView>("webView").Source).Url));
 
             session.Run(() => PopupNavigation.Instance.PopAsync(false));
             var model = session.ModelOf<TypeDashboardViewModel>(dashboard);
