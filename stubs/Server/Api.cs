@@ -28,6 +28,7 @@ public partial class Api
         AddItemRoutes();
         AddSendingRoutes();
         AddCheckInRoutes();
+        AddHelpRoutes();
     }
 
     /// <summary>GET /test/ping gives 1, GET /help/... a help page of the configuration; every other call is a JSON POST.</summary>

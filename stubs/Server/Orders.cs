@@ -66,8 +66,8 @@ public partial class Api
         // An item without a tile layout of its own is a "type" tile of the dashboard's grid, two to a row.
         foreach (var item in Arr(reply?["Items"]).Where(i => i["Section"] == null))
         {
-            (item["Section"], item["Action"], item["Row"], item["Column"]) = ("grid", "type", n / 2, n++ % 2);
-            (item["RowSpan"], item["ColumnSpan"], item["Height"]) = (1, 1, 100);
+            (item["Section"], item["Row"], item["Column"], item["RowSpan"], item["ColumnSpan"], item["Height"]) = ("grid", n / 2, n++ % 2, 1, 1, 100);
+            item["Action"] ??= "type";
         }
         return Ok(new() { ["OrderPrompt"] = reply });
     }

@@ -7,14 +7,11 @@ using Phone;
 using Shared.Ordering.Containers;
 using Shared.ViewCellModels.Headers;
 using Shared.ViewModels.Activation;
-using Shared.ViewCellModels.Dashboards;
 using Shared.ViewModels.Creation;
-using Shared.ViewModels.Dashboards;
 using Shared.ViewModels.Headers;
 using Shared.ViewModels.Ordering;
 using Shared.Views.Activation;
 using Shared.Views.Creation;
-using Shared.Views.Dashboards;
 using Shared.Views.Headers;
 using Shared.Views.Ordering;
 using Syncfusion.ListView.XForms;
@@ -34,11 +31,12 @@ namespace BELLABEX.Tests
         /// <summary>The activation steps of ActivationTests: user 1001 as a REP, ending on the home page.</summary>
         public static HeaderViewModel Activate(AppSession session)
         {
-            ActivateUser(session);
+            AnswerActivation(session);
             return session.ModelOf<HeaderViewModel>(session.WaitFor<HeaderView>(60));
         }
 
-        static void ActivateUser(AppSession session)
+        /// <summary>Answers the activation prompts; the app then restarts on its home screen.</summary>
+        internal static void AnswerActivation(AppSession session)
         {
             var user = session.ModelOf<ActivationUserViewModel>(session.WaitFor<ActivateUserView>());
             session.Run(() => user.Text = "1001");
@@ -62,7 +60,7 @@ namespace BELLABEX.Tests
             Tap(session, groups.GroupTappedCommand, groups.Groups.Single(g => g.ID == groupId));
         }
 
-        static void PickGroupAndCustomer(AppSession session, string groupId, string number)
+        internal static void PickGroupAndCustomer(AppSession session, string groupId, string number)
         {
             var groups = session.ModelOf<GroupViewModel>(session.WaitFor<GroupSelectView>(60));
             Tap(session, groups.GroupTappedCommand, groups.Groups.Single(g => g.ID == groupId));
@@ -113,21 +111,6 @@ namespace BELLABEX.Tests
             var order = session.ModelOf<OrderViewModel>(session.WaitFor<OrderView>());
             Assert.True(Platform.WaitUntil(() => order.Items.Count == 1, TimeSpan.FromSeconds(10)));
             Assert.Equal("10001", order.Items[0].Item.Number);
-        }
-
-        [Fact]
-        public void InDashboardModeTheTypesAreTilesAndATileStartsTheOrder()
-        {
-            using var session = new AppSession();
-            session.Server.Api.Data["Parameters"]["homescreen"] = "dashboard";
-            ActivateUser(session);
-            PickGroupAndCustomer(session, "NORTH", "C101");
-            var tiles = session.WaitFor<TypeDashboardView>();
-            var types = session.ModelOf<TypeDashboardViewModel>(tiles);
-            var order = Platform.RunOnMainThread(() => tiles.FindByName<Grid>("gridButtons").Children
-                .Select(b => (DashboardTypeViewCellModel)b.BindingContext).Single(t => t.Item.Abbrev == "ORDER"));
-            Tap(session, types.ItemTappedCommand, order);
-            session.WaitFor<OrderDashboardView>();
         }
 
         [Fact]

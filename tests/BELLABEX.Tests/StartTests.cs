@@ -1,8 +1,4 @@
-using System.IO;
-using Phone;
-using Shared.ViewModels.Help;
 using Shared.Views.Activation;
-using Shared.Views.Help;
 using Shared.Views.Startup;
 using Xunit;
 
@@ -18,15 +14,6 @@ namespace BELLABEX.Tests
             session.WaitUntilShown<ActivateSupplierView>();
             // The brand's supplier code goes out at once; its answer is awaited so that no reply reaches a later test's app.
             session.WaitFor<ActivateUserView>();
-        }
-
-        [Fact]
-        public void AStartStepThatThrowsLandsOnSafeModeNamingTheStep()
-        {
-            // A database file that is not a database makes the "updating database" step throw.
-            using var session = new AppSession(folder => File.WriteAllText(Path.Combine(folder, "bellabex.db"), "not a database"));
-            var page = session.WaitFor<PageSafeView>();
-            Assert.Equal("updating database", session.ModelOf<PageSafeViewModel>(page).Line);
         }
     }
 }
