@@ -44,7 +44,7 @@ namespace BELLABEX.Tests
         }
 
         /// <summary>Picks a group on the group screen the New command (or the side menu) opens.</summary>
-        static void StartNewInGroup(AppSession session, HeaderViewModel home, string groupId, bool fromMenu = false)
+        internal static void StartNewInGroup(AppSession session, HeaderViewModel home, string groupId, bool fromMenu = false)
         {
             if (fromMenu)
                 session.Run(() => home.SlideoutAction("new"));
@@ -54,7 +54,7 @@ namespace BELLABEX.Tests
             Tap(session, groups.GroupTappedCommand, groups.Groups.Single(g => g.ID == groupId));
         }
 
-        static void TapCustomer(AppSession session, Page page, string number)
+        internal static void TapCustomer(AppSession session, Page page, string number)
         {
             Thread.Sleep(1100);
             session.Run(() =>

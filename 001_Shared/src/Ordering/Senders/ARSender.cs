@@ -73,7 +73,9 @@ namespace Shared.Ordering.Senders
                 await Task.Delay(1000);
 
                 // The header and unsynced payments must reach the server before CheckAR and
-                // Finish, which act on server-side data.
+                // Finish, which act on server-side data; as in OrderSender, the tasks are made even
+                // when background sync is off.
+                BackgroundTaskFactory.TemporaryAllowTaskCreation = true;
                 BackgroundTaskHandler.Enqueue(ar);
                 var payments = ar.All().FindAll(x => x.RequiresSync);
                 foreach (var payment in payments)
@@ -88,6 +90,7 @@ namespace Shared.Ordering.Senders
                     await BackgroundTaskHandler.AwaitCompletion(null);
                     await BackgroundTaskHandler.Stop(10000d);
                 }
+                BackgroundTaskFactory.TemporaryAllowTaskCreation = false;
 
                 reportStatus(Status.None, "CHECKING CURRENT INVOICE...");
                 await Task.Delay(1000);

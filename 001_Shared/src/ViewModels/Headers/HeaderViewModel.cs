@@ -328,10 +328,10 @@ namespace Shared.ViewModels.Headers
                 return;
             }
 
-            if (App.Customizer != null)
+            // A customizer's starter takes an order, so only an order cell goes to it; an AR cell
+            // goes on to the ARStarter below.
+            if (App.Customizer != null && obj is OrderViewCellModel)
             {
-                // With a customizer present, the cell is cast to OrderViewCellModel; an AR cell
-                // gives null here and the next line throws.
                 var orderViewCellModel = obj as OrderViewCellModel;
                 if (orderViewCellModel.SwipeRightCommand.HappenedRecently)
                 {
