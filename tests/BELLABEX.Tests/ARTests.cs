@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Threading;
 using Phone;
+using Rg.Plugins.Popup.Services;
 using Shared.Commands;
 using Shared.Ordering.Containers;
 using Shared.ViewCellModels.Headers;
@@ -9,6 +10,7 @@ using Shared.ViewModels.AccountsReceivable;
 using Shared.ViewModels.Creation;
 using Shared.ViewModels.Headers;
 using Shared.ViewModels.Sending;
+using Shared.ViewPopups.Headers;
 using Shared.Views.AccountsReceivable;
 using Shared.Views.Creation;
 using Shared.Views.Headers;
@@ -36,13 +38,21 @@ namespace BELLABEX.Tests
             return session.ModelOf<ARMenuViewModel>(session.WaitFor<ARMenuView>());
         }
 
-        /// <summary>Enters the cash taken on the payment screen, then opens the invoice list and pays each invoice in full
-        /// (the pay screen keeps an amount within what is left of the cash).</summary>
-        static ARInvoiceListViewModel PayBothInFull(AppSession session, ARMenuViewModel menu, string cash)
+        /// <summary>Enters the cash and check taken on the payment screen (a check wants its number), then opens the invoice
+        /// list and pays each invoice in full (the pay screen keeps an amount within what is left of the payment).</summary>
+        static ARInvoiceListViewModel PayBothInFull(AppSession session, ARMenuViewModel menu, string cash, string check = "")
         {
             Tap(session, menu.PayCommand);
             var payment = session.ModelOf<ARPaymentViewModel>(session.WaitFor<ARPaymentView>());
-            session.Run(() => payment.CashAmount = cash);
+            session.Run(() => { payment.CashAmount = cash; payment.CheckAmount = check; });
+            if (check != "")
+            {
+                Tap(session, payment.DoneCommand);
+                Assert.True(Platform.WaitUntil(() => Platform.Dialogs.Count > 0, TimeSpan.FromSeconds(10)));
+                Assert.Equal("Check Number Required", Platform.Dialogs[0].Title);
+                Platform.Dialogs[0].Press("Okay");
+                session.Run(() => payment.CheckNumber = "1234");
+            }
             Tap(session, payment.DoneCommand);
             session.WaitFor<ARMenuView>();
             Tap(session, menu.InvoiceCommand);
@@ -58,10 +68,11 @@ namespace BELLABEX.Tests
             return list;
         }
 
-        /// <summary>Send on the AR menu, then send the AR picked on the select screen: its row on the sending screen.</summary>
-        static SendARViewCellModel Send(AppSession session, ARMenuViewModel menu)
+        /// <summary>Send (on the AR menu or the home row's popup), then send the AR picked on the select screen: its row on
+        /// the sending screen.</summary>
+        static SendARViewCellModel Send(AppSession session, TapCommand send)
         {
-            Tap(session, menu.SendCommand);
+            Tap(session, send);
             var select = session.ModelOf<SelectViewModel>(session.WaitFor<SelectView>());
             Assert.True(Assert.Single(select.Headers).Selected);
             Tap(session, select.SendCommand);
@@ -78,7 +89,7 @@ namespace BELLABEX.Tests
             using var session = new AppSession();
             var menu = NewAR(session, NewOrderTests.Activate(session));
             Assert.Contains(menu.HeaderDetails, d => d.Label == "Balance due" && d.Value == "278.55");
-            var list = PayBothInFull(session, menu, "250.00");
+            var list = PayBothInFull(session, menu, "150.00", "100.00");
 
             Platform.RunOnMainThread(() =>
             {
@@ -104,7 +115,7 @@ namespace BELLABEX.Tests
             Tap(session, home.HeaderTappedCommand, row);
             var reopened = session.ModelOf<ARMenuViewModel>(session.WaitFor<ARMenuView>());
             Platform.RunOnMainThread(() => Assert.Equal(("250.00", "250.00", 3), (reopened.PaymentCashText, reopened.InvoicePaidText, reopened.HeaderDetails.Count)));
-            var sent = Send(session, reopened);
+            var sent = Send(session, reopened.SendCommand);
 
             Assert.True(Shows(sent, "CONFIRM:"), Platform.RunOnMainThread(() => sent.StatusText));
             var receivable = session.Server.Api.Receivables[row.AR.Key];
@@ -126,8 +137,12 @@ namespace BELLABEX.Tests
             });
             Assert.True(Platform.PressBack());
             session.WaitFor<ARMenuView>();
+            session.Run(() => menu.SlideoutAction("home"));
+            var row = (ARViewCellModel)Assert.Single(session.ModelOf<HeaderViewModel>(session.WaitFor<HeaderView>()).Headers);
+            Tap(session, row.OptionCommand);
+            Assert.True(Platform.WaitUntil(() => PopupNavigation.Instance.PopupStack.LastOrDefault() is ARHeaderPopup, TimeSpan.FromSeconds(10)));
 
-            var sent = Send(session, menu);
+            var sent = Send(session, session.ModelOf<ARHeaderPopupViewModel>(PopupNavigation.Instance.PopupStack.Last()).SendCommand);
             Assert.True(Shows(sent, "ATTENTION NEEDED"), Platform.RunOnMainThread(() => sent.StatusText));
             Assert.True(string.IsNullOrEmpty(sent.AR.ConfirmationNumber));
             Tap(session, session.ModelOf<SendMultipleViewModel>(Platform.CurrentPage).HeaderTappedCommand, sent);
