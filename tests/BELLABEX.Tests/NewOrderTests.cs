@@ -148,6 +148,18 @@ namespace BELLABEX.Tests
         }
 
         [Fact]
+        public void AGroupWithoutCustomersTakesTheProblemAlertToUserSetup()
+        {
+            using var session = new AppSession();
+            session.Server.Api.Data["Groups"][1]["Customers"] = new System.Text.Json.Nodes.JsonArray();
+            StartNewInGroup(session, Activate(session), "SOUTH");
+            Assert.True(Platform.WaitUntil(() => Platform.Dialogs.Count > 0, TimeSpan.FromSeconds(10)));
+            Assert.Equal("A Problem Has Occurred", Platform.Dialogs[0].Title);
+            Platform.Dialogs[0].Press("User Setup");
+            session.WaitFor<ActivateSettingsView>();
+        }
+
+        [Fact]
         public void WithoutTheGroupPromptNewGoesStraightToEveryCustomer()
         {
             using var session = new AppSession();
