@@ -4,9 +4,7 @@ using BELLABEX.Custom.ViewModels;
 using BELLABEX.Custom.Views;
 using Phone;
 using Shared.Commands;
-using Shared.ViewModels.Creation;
 using Shared.ViewModels.Options;
-using Shared.Views.Creation;
 using Shared.Views.Options;
 using Xunit;
 using static BELLABEX.Tests.NewOrderTests;
@@ -29,10 +27,7 @@ namespace BELLABEX.Tests
         public void ARowsTotalIsItsEndLessItsStartAndAStartAboveTheEndIsRefused()
         {
             using var session = new AppSession();
-            session.Server.Api.Data["CustomerSet"]["AlwaysShowList"] = false;
-            StartNewInGroup(session, Activate(session), "REPORTS");
-            var types = session.ModelOf<TypeViewModel>(session.WaitFor<TypeSelectView>());
-            Tap(session, types.TypeTappedCommand, types.Items.Single(i => i.Abbrev == "MILEAGE"));
+            StartReport(session, "MILEAGE");
             var report = session.ModelOf<CustomMileageReportViewModel>(session.WaitFor<CustomMileageReportView>());
             var row = Assert.Single(report.Entries);
 

@@ -60,6 +60,16 @@ namespace BELLABEX.Tests
             Tap(session, groups.GroupTappedCommand, groups.Groups.Single(g => g.ID == groupId));
         }
 
+        /// <summary>New in the one-customer REPORTS group, whose customer list is skipped, then the report type.</summary>
+        internal static void StartReport(AppSession session, string type)
+        {
+            session.Server.Api.Data["CustomerSet"]["AlwaysShowList"] = false;
+            StartNewInGroup(session, Activate(session), "REPORTS");
+            var types = session.ModelOf<TypeViewModel>(session.WaitFor<TypeSelectView>());
+            Assert.Equal("R1", Platform.RunOnMainThread(() => types.PrimaryHeaderDisplayString).Split(' ')[0]);
+            Tap(session, types.TypeTappedCommand, types.Items.Single(i => i.Abbrev == type));
+        }
+
         internal static void PickGroupAndCustomer(AppSession session, string groupId, string number)
         {
             var groups = session.ModelOf<GroupViewModel>(session.WaitFor<GroupSelectView>(60));
@@ -167,18 +177,6 @@ namespace BELLABEX.Tests
             Tap(session, Activate(session).NewCommand);
             var customers = session.ModelOf<CustomerViewModel>(session.WaitFor<CustomerSelectView>());
             Assert.Equal(6, customers.Customers.Count);
-        }
-
-        [Fact]
-        public void AOneCustomerGroupSkipsTheCustomerListAndAMileageReportOpensOnItsOwnScreen()
-        {
-            using var session = new AppSession();
-            session.Server.Api.Data["CustomerSet"]["AlwaysShowList"] = false;
-            StartNewInGroup(session, Activate(session), "REPORTS");
-            var types = session.ModelOf<TypeViewModel>(session.WaitFor<TypeSelectView>());
-            Assert.Equal("R1", Platform.RunOnMainThread(() => types.PrimaryHeaderDisplayString).Split(' ')[0]);
-            Tap(session, types.TypeTappedCommand, types.Items.Single(i => i.Abbrev == "MILEAGE"));
-            session.WaitFor<CustomMileageReportView>();
         }
     }
 }

@@ -6,10 +6,8 @@ using BELLABEX.Custom.Views;
 using Phone;
 using Shared.Ordering.Containers;
 using Shared.Setup;
-using Shared.ViewModels.Creation;
 using Shared.ViewModels.Headers;
 using Shared.ViewModels.Sending;
-using Shared.Views.Creation;
 using Shared.Views.Headers;
 using Shared.Views.Sending;
 using Xamarin.Forms;
@@ -24,10 +22,7 @@ namespace BELLABEX.Tests
         public void ASurveyAnsweredOnItsDashboardAndSentFromHomeReachesTheServer()
         {
             using var session = new AppSession();
-            session.Server.Api.Data["CustomerSet"]["AlwaysShowList"] = false;
-            StartNewInGroup(session, Activate(session), "REPORTS");
-            var types = session.ModelOf<TypeViewModel>(session.WaitFor<TypeSelectView>());
-            Tap(session, types.TypeTappedCommand, types.Items.Single(i => i.Abbrev == "SURVEY"));
+            StartReport(session, "SURVEY");
             var dashboard = session.WaitFor<CustomSurveyDashboardView>();
             var buttons = Platform.RunOnMainThread(() => dashboard.FindByName<Grid>("gridButtons").Children.OfType<SurveyButton>().ToList());
             Assert.Equal(2, buttons.Count);
