@@ -26,7 +26,7 @@ namespace BELLABEX.Tests
         }
 
         /// <summary>Activates as the user 1001 (REP), then New → North route → Riverside Market → Regular order.</summary>
-        static OrderViewModel OpenNewOrder(AppSession session, bool instantLookup = true)
+        internal static OrderViewModel OpenNewOrder(AppSession session, bool instantLookup = true)
         {
             if (instantLookup) // items are otherwise looked up by the background queue
                 session.Server.Api.Data["OrderParameters"]["*"]["Parameters"]["queued lookup"] = "false";
