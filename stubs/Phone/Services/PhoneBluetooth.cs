@@ -1,5 +1,5 @@
 // Phone stand-in: the Bluetooth printer (IBluetooth); what it is sent is appended to Printer/<printer>.txt
-// in the data folder.
+// in the data folder. A search finds one printer, "BT PRINTER", until it is paired.
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -18,7 +18,7 @@ namespace Phone
             => Path.Combine(Platform.DataFolder, "Printer", string.Concat(printer.Select(c => Path.GetInvalidFileNameChars().Contains(c) ? '_' : c)) + ".txt");
 
         public List<string> ConnectedDevices { get { lock (paired) return paired.ToList(); } }
-        public Task<List<string>> UnpairedDevices() => Task.FromResult(new List<string>());
+        public Task<List<string>> UnpairedDevices() { lock (paired) return Task.FromResult(new[] { "BT PRINTER" }.Except(paired).ToList()); }
         public Task SelectDevice() => Task.CompletedTask;
 
         public Task<bool> PairWith(string address)

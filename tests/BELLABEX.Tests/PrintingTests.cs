@@ -1,0 +1,42 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using Phone;
+using Shared.ViewModels.Printing;
+using Shared.Views.Ordering;
+using Shared.Views.Printing;
+using Xunit;
+
+namespace BELLABEX.Tests
+{
+    public class PrintingTests
+    {
+        [Fact]
+        public void APrinterAndReceiptChosenInPrintSetupPrintTheOrdersLines()
+        {
+            using var session = new AppSession();
+            session.Server.Api.Data["OrderParameters"]["*"]["Parameters"]["print receipts"] = "true";
+            foreach (var item in session.Server.Api.Data["Items"].AsArray()) item["AllowReceiptPrint"] = true;
+            var order = OrderScreenTests.OpenNewOrder(session);
+            TotalsTests.Enter(session, order, "10001", "10002", "10002");
+
+            session.Run(() => order.SlideoutAction("print setup"));
+            var setup = session.ModelOf<PrintSetupViewModel>(session.WaitFor<PrintSetupView>());
+            Assert.True(Platform.WaitUntil(() => setup.ReceiptFormats.Count == 1, TimeSpan.FromSeconds(10)));
+            Thread.Sleep(1100);
+            session.Run(() => setup.SearchCommand.Execute(null));
+            Assert.True(Platform.WaitUntil(() => setup.Printers.Count == 1, TimeSpan.FromSeconds(5)));
+            session.Run(() => { setup.PrinterName = setup.Printers[0]; setup.ReceiptFormat = setup.ReceiptFormats[0]; });
+            Thread.Sleep(1100);
+            session.Run(() => setup.DoneCommand.Execute(null));
+            session.WaitFor<OrderView>();
+
+            session.Run(() => order.SlideoutAction("print receipt"));
+            string file = PhoneBluetooth.PrinterFile("BT PRINTER");
+            Assert.True(Platform.WaitUntil(() => File.Exists(file), TimeSpan.FromSeconds(10)));
+            Assert.Equal($"CONTOSO FOODS\nOrder {Platform.RunOnMainThread(() => order.CurrentOrder.HumanRedableId)}\n10001 Whole milk, 1 gal x1\n10002 2% milk, 1 gal x2\nThank you\n",
+                File.ReadAllText(file));
+        }
+    }
+}
