@@ -67,6 +67,28 @@ namespace BELLABEX.Tests
             Assert.EndsWith("CONFIRM:" + confirmation + ")", ((Shared.ViewCellModels.Headers.OrderViewCellModel)row).StatusText);
         }
         [Fact]
+        public void AQuantityOverTheServersLimitStopsTheSubmitWithAWarningUntilSentAnyway()
+        {
+            using var session = new AppSession();
+            var browse = OpenBrowseOrder(session);
+            var cell = Platform.RunOnMainThread(() => browse.VisibleItems.First(c => c.Item.Number == "10002"));
+            session.Run(() => { cell.PlusCommand.Execute(null); cell.PlusCommand.Execute(null); });
+            session.Server.Api.Data["Items"][1]["MaximumQty"] = 1; // lowered since the app looked the item up
+            session.Run(() => browse.SlideoutAction("send"));
+            var send = session.ModelOf<SendSingleViewModel>(session.WaitFor<SendSingleView>());
+            Assert.True(Until(() => send.IsReadyToSend, 5));
+            Tap(session, send.SubmitCommand);
+            Assert.True(Until(() => Platform.Dialogs.Count > 0, 60));
+            Assert.Equal("You might be interested to know...", Platform.Dialogs[0].Title);
+            Assert.Contains("over the limit of 1", Platform.Dialogs[0].Message);
+            Assert.Null(ServerConfirmation(session));
+
+            Platform.Dialogs[0].Press("Send anyway");
+            Assert.True(Until(() => send.StatusText.Contains("successfully"), 60), send.StatusText);
+            Assert.EndsWith(ServerConfirmation(session), send.StatusText);
+        }
+
+        [Fact]
         public void AnOrderWithAnItemTheServerDoesNotCarryIsNotFinishedAndShowsTheAlert()
         {
             using var session = new AppSession();
