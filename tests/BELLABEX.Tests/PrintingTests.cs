@@ -13,11 +13,12 @@ namespace BELLABEX.Tests
     public class PrintingTests
     {
         [Fact]
-        public void APrinterAndReceiptChosenInPrintSetupPrintTheOrdersLines()
+        public void APrinterAndFormatsChosenInPrintSetupPrintTheOrdersReceiptAndTags()
         {
             using var session = new AppSession();
             session.Server.Api.Data["OrderParameters"]["*"]["Parameters"]["print receipts"] = "true";
-            foreach (var item in session.Server.Api.Data["Items"].AsArray()) item["AllowReceiptPrint"] = true;
+            session.Server.Api.Data["OrderParameters"]["*"]["Parameters"]["print labels"] = "true";
+            foreach (var item in session.Server.Api.Data["Items"].AsArray()) { item["AllowReceiptPrint"] = true; item["AllowTagPrint"] = true; }
             var order = OrderScreenTests.OpenNewOrder(session);
             TotalsTests.Enter(session, order, "10001", "10002", "10002");
 
@@ -27,7 +28,7 @@ namespace BELLABEX.Tests
             Thread.Sleep(1100);
             session.Run(() => setup.SearchCommand.Execute(null));
             Assert.True(Platform.WaitUntil(() => setup.Printers.Count == 1, TimeSpan.FromSeconds(5)));
-            session.Run(() => { setup.PrinterName = setup.Printers[0]; setup.ReceiptFormat = setup.ReceiptFormats[0]; });
+            session.Run(() => { setup.PrinterName = setup.Printers[0]; setup.ReceiptFormat = setup.ReceiptFormats[0]; setup.LabelFormat = setup.LabelFormats[0]; });
             Thread.Sleep(1100);
             session.Run(() => setup.DoneCommand.Execute(null));
             session.WaitFor<OrderView>();
@@ -35,8 +36,12 @@ namespace BELLABEX.Tests
             session.Run(() => order.SlideoutAction("print receipt"));
             string file = PhoneBluetooth.PrinterFile("BT PRINTER");
             Assert.True(Platform.WaitUntil(() => File.Exists(file), TimeSpan.FromSeconds(10)));
-            Assert.Equal($"CONTOSO FOODS\nOrder {Platform.RunOnMainThread(() => order.CurrentOrder.HumanRedableId)}\n10001 Whole milk, 1 gal x1\n10002 2% milk, 1 gal x2\nThank you\n",
-                File.ReadAllText(file));
+            string receipt = $"CONTOSO FOODS\nOrder {Platform.RunOnMainThread(() => order.CurrentOrder.HumanRedableId)}\n10001 Whole milk, 1 gal x1\n10002 2% milk, 1 gal x2\nThank you\n";
+            Assert.True(Platform.WaitUntil(() => File.ReadAllText(file) == receipt, TimeSpan.FromSeconds(10)), File.ReadAllText(file));
+
+            session.Run(() => order.SlideoutAction("print tags"));
+            Assert.True(Platform.WaitUntil(() => File.ReadAllText(file) == receipt + "10001\nWhole milk, 1 gal\n10002\n2% milk, 1 gal\n", TimeSpan.FromSeconds(10)), File.ReadAllText(file));
+            Assert.True(Platform.WaitUntil(() => Platform.RunOnMainThread(() => order.CurrentOrder.All().All(i => i.Printed)), TimeSpan.FromSeconds(5)));
         }
     }
 }
