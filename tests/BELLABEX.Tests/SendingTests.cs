@@ -43,7 +43,9 @@ namespace BELLABEX.Tests
             var types = session.ModelOf<TypeViewModel>(session.WaitFor<TypeSelectView>());
             Tap(session, types.TypeTappedCommand, types.Items.First(t => t.Abbrev == "ORDER"));
             var browse = session.ModelOf<ItemBrowseViewModel>(session.WaitFor<ItemBrowseView>(60));
-            session.Run(() => browse.VisibleItems.First(c => c.Item.Number == "10002").PlusCommand.Execute(null));
+            var cell = Platform.RunOnMainThread(() => browse.VisibleItems.First(c => c.Item.Number == "10002"));
+            session.Run(() => cell.PlusCommand.Execute(null));
+            Assert.Equal(1, cell.Item.Qty);
             return browse;
         }
 
@@ -66,13 +68,15 @@ namespace BELLABEX.Tests
             Assert.True(row.Header.Sent);
             Assert.EndsWith("CONFIRM:" + confirmation + ")", ((Shared.ViewCellModels.Headers.OrderViewCellModel)row).StatusText);
         }
+
         [Fact]
         public void AQuantityOverTheServersLimitStopsTheSubmitWithAWarningUntilSentAnyway()
         {
             using var session = new AppSession();
             var browse = OpenBrowseOrder(session);
             var cell = Platform.RunOnMainThread(() => browse.VisibleItems.First(c => c.Item.Number == "10002"));
-            session.Run(() => { cell.PlusCommand.Execute(null); cell.PlusCommand.Execute(null); });
+            session.Run(() => cell.PlusCommand.Execute(null));
+            Assert.Equal(2, cell.Item.Qty);
             session.Server.Api.Data["Items"][1]["MaximumQty"] = 1; // lowered since the app looked the item up
             session.Run(() => browse.SlideoutAction("send"));
             var send = session.ModelOf<SendSingleViewModel>(session.WaitFor<SendSingleView>());
