@@ -16,9 +16,6 @@ namespace BELLABEX.Tests
         public void APrinterAndFormatsChosenInPrintSetupPrintTheOrdersReceiptAndTags()
         {
             using var session = new AppSession();
-            session.Server.Api.Data["OrderParameters"]["*"]["Parameters"]["print receipts"] = "true";
-            session.Server.Api.Data["OrderParameters"]["*"]["Parameters"]["print labels"] = "true";
-            foreach (var item in session.Server.Api.Data["Items"].AsArray()) { item["AllowReceiptPrint"] = true; item["AllowTagPrint"] = true; }
             var order = OrderScreenTests.OpenNewOrder(session);
             TotalsTests.Enter(session, order, "10001", "10002", "10002");
 

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Threading;
 using Phone;
-using Shared.Commands;
 using Shared.ViewModels.Creation;
 using Shared.ViewModels.Headers;
 using Shared.ViewModels.Items;
@@ -11,20 +10,14 @@ using Shared.Views.Creation;
 using Shared.Views.Headers;
 using Shared.Views.Items;
 using Shared.Views.Sending;
-using Syncfusion.ListView.XForms;
 using Xamarin.Forms;
 using Xunit;
+using static BELLABEX.Tests.NewOrderTests;
 
 namespace BELLABEX.Tests
 {
     public class SendingTests
     {
-        static void Tap(AppSession session, TapCommand command, object parameter = null)
-        {
-            Thread.Sleep(1100); // the command ignores a second tap within a second
-            session.Run(() => command.Execute(parameter));
-        }
-
         static bool Until(Func<bool> condition, int seconds = 30) => Platform.WaitUntil(condition, TimeSpan.FromSeconds(seconds));
 
         static string ServerConfirmation(AppSession session) { lock (session.Server.Api) return session.Server.Api.Orders.Values.Single().Confirmation; }
@@ -32,16 +25,10 @@ namespace BELLABEX.Tests
         /// <summary>A new Browse order (the entry type whose screen sends one order on SendSingleView) for C100 with one 10002.</summary>
         static ItemBrowseViewModel OpenBrowseOrder(AppSession session)
         {
-            session.Server.Api.Data["OrderParameters"]["*"]["Parameters"]["entry type"] = "browse";
-            foreach (var item in session.Server.Api.Data["Items"].AsArray()) item["GroupColor"] = "dde8f5"; // the browse screen colours groups
-            Tap(session, NewOrderTests.Activate(session).NewCommand);
-            var groups = session.ModelOf<GroupViewModel>(session.WaitFor<GroupSelectView>());
-            Tap(session, groups.GroupTappedCommand, groups.Groups.First(g => g.ID == "NORTH"));
-            var customers = session.WaitFor<CustomerSelectView>();
-            Thread.Sleep(1100);
-            session.Run(() => customers.FindByName<SfListView>("lstCustomers").TapItem(((CustomerViewModel)customers.BindingContext).Customers.First(c => c.Number == "C100")));
+            StartNewInGroup(session, Activate(session), "NORTH");
+            TapCustomer(session, session.WaitFor<CustomerSelectView>(), "C100");
             var types = session.ModelOf<TypeViewModel>(session.WaitFor<TypeSelectView>());
-            Tap(session, types.TypeTappedCommand, types.Items.First(t => t.Abbrev == "ORDER"));
+            Tap(session, types.TypeTappedCommand, types.Items.First(t => t.Abbrev == "BROWSE"));
             var browse = session.ModelOf<ItemBrowseViewModel>(session.WaitFor<ItemBrowseView>(60));
             var cell = Platform.RunOnMainThread(() => browse.VisibleItems.First(c => c.Item.Number == "10002"));
             session.Run(() => cell.PlusCommand.Execute(null));
