@@ -27,6 +27,7 @@ public partial class Api
         AddOrderRoutes();
         AddItemRoutes();
         AddSendingRoutes();
+        AddOfflineRoutes();
     }
 
     /// <summary>GET /test/ping gives 1, GET /help/... a help page of the configuration; every other call is a JSON POST.</summary>
@@ -36,12 +37,14 @@ public partial class Api
         string path = request.Path.Value.TrimEnd('/').ToLowerInvariant(), body = await new StreamReader(request.Body).ReadToEndAsync();
         string reply = null, type = "application/json";
         int status = 404;
+        byte[] file = null;
         lock (this)
         {
             server = $"{request.Scheme}://{request.Host}{request.PathBase}";
             if (HttpMethods.IsGet(request.Method) && path == "/test/ping") (reply, type) = ("1", "text/plain");
             else if (HttpMethods.IsGet(request.Method) && path.StartsWith("/help/") && Arr(Data["Help"]).FirstOrDefault(x => Link(x).EndsWith(path)) is { } help)
                 (reply, type) = ($"<html><body><h1>{S(help["Description"])}</h1></body></html>", "text/html");
+            else if ((HttpMethods.IsGet(request.Method) || HttpMethods.IsHead(request.Method)) && OfflineFile(context, path) is { } zip) file = zip;
             else if (HttpMethods.IsPost(request.Method) && routes.TryGetValue(path, out var route))
             {
                 JsonObject json = null;
@@ -49,6 +52,7 @@ public partial class Api
                 if (json == null) status = 400; else reply = route(json).ToJsonString(Writing);
             }
         }
+        if (file != null) { await context.Response.Body.WriteAsync(file); return; }
         if (reply == null) { context.Response.StatusCode = status; return; }
         context.Response.ContentType = type;
         await context.Response.WriteAsync(reply);
