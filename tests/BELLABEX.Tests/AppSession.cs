@@ -18,7 +18,7 @@ namespace BELLABEX.Tests
     /// </summary>
     public sealed class AppSession : IDisposable
     {
-        public global::Server.Host Server { get; }
+        public global::Server.Host Server { get; set; }
         public string DataFolder { get; }
         readonly System.Collections.Concurrent.ConcurrentQueue<Page> shown = new System.Collections.Concurrent.ConcurrentQueue<Page>();
 

@@ -1,0 +1,96 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using Phone;
+using Shared.Commands;
+using Shared.ViewModels.Creation;
+using Shared.ViewModels.Headers;
+using Shared.ViewModels.Items;
+using Shared.ViewModels.Offline;
+using Shared.ViewModels.Ordering;
+using Shared.Views.Creation;
+using Shared.Views.Headers;
+using Shared.Views.Items;
+using Shared.Views.Offline;
+using Shared.Views.Ordering;
+using Syncfusion.ListView.XForms;
+using Xamarin.Forms;
+using Xunit;
+
+namespace BELLABEX.Tests
+{
+    public class OfflineTests
+    {
+        static void Tap(AppSession session, TapCommand command, object parameter = null)
+        {
+            Thread.Sleep(1100); // the command ignores a second tap within a second
+            session.Run(() => command.Execute(parameter));
+        }
+
+        static Dialog Press(string title, string button)
+        {
+            Assert.True(Platform.WaitUntil(() => Platform.Dialogs.Any(d => d.Title == title), TimeSpan.FromSeconds(30)),
+                title + " was not asked; open: " + string.Join(", ", Platform.Dialogs.Select(d => d.Title)));
+            var dialog = Platform.Dialogs.First(d => d.Title == title);
+            dialog.Press(button);
+            return dialog;
+        }
+
+        [Fact]
+        public void AfterADownloadAnOrderIsMadeOfflineFromTheDataAndReachesTheServerOnceItIsBack()
+        {
+            using var session = new AppSession();
+            session.Server.Api.Data["Parameters"]["sync background"] = "true";
+            session.Server.Api.Data["OrderParameters"]["*"]["Parameters"]["queued lookup"] = "false";
+            var home = NewOrderTests.Activate(session);
+
+            // Offline setup from the side menu asks the server for a package and downloads it.
+            session.Run(() => home.SlideoutAction("offline"));
+            Tap(session, session.ModelOf<OfflineViewModelV2>(session.WaitFor<OfflineViewV2>()).RequestCommand);
+            Press("Download Complete", "Okay");
+            session.WaitFor<HeaderView>();
+            Assert.True(File.Exists(Path.Combine(session.DataFolder, "Offline", "offline.sql")));
+            lock (session.Server.Api) Assert.Equal(new[] { "1001" }, session.Server.Api.OfflineDownloads);
+
+            // Without the server, New offers to go offline; the groups, customers and types come from the package.
+            string url = session.Server.Url;
+            session.Server.Dispose();
+            Tap(session, home.NewCommand);
+            Press("No Connection", "Go Offline");
+            var groups = session.ModelOf<GroupViewModel>(session.WaitFor<GroupSelectView>());
+            Assert.Equal(new[] { "NORTH", "REPORTS" }, groups.Groups.Select(g => g.ID)); // the South route is another rep's
+            Tap(session, groups.GroupTappedCommand, groups.Groups.First(g => g.ID == "NORTH"));
+            var customerPage = session.WaitFor<CustomerSelectView>();
+            var customers = session.ModelOf<CustomerViewModel>(customerPage);
+            Thread.Sleep(1100);
+            session.Run(() => customerPage.FindByName<SfListView>("lstCustomers").TapItem(customers.Customers.First(c => c.Customer.Number == "C100")));
+            var types = session.ModelOf<TypeViewModel>(session.WaitFor<TypeSelectView>());
+            Tap(session, types.TypeTappedCommand, types.Items.First(t => t.Item.Abbrev == "ORDER"));
+            var order = session.ModelOf<OrderViewModel>(session.WaitFor<OrderView>(60));
+
+            // An item is looked up by its UPC, and items are searched by text, in the downloaded database.
+            session.Run(() => order.SearchText = "071123000024");
+            Tap(session, order.SearchCommand);
+            Assert.True(Platform.WaitUntil(() => Platform.RunOnMainThread(() => order.Items.Count == 1 && order.Items[0].Item.Details != null), TimeSpan.FromSeconds(10)));
+            Assert.Equal("2% milk, 1 gal", order.Items[0].Item.Details.Description);
+            session.Run(() => order.SlideoutAction("search"));
+            var search = session.ModelOf<SearchItemListViewModel>(session.WaitFor<SearchItemListView>());
+            session.Run(() => search.SearchText = "MILK");
+            Tap(session, search.SearchCommand);
+            Assert.True(Platform.WaitUntil(() => Platform.RunOnMainThread(() => search.ListItems.Count == 3), TimeSpan.FromSeconds(10)));
+            Assert.True(Platform.PressBack()); // the first back clears the results
+            Assert.True(Platform.WaitUntil(() => Platform.RunOnMainThread(() => search.ListItems.Count == 0), TimeSpan.FromSeconds(5)));
+            Thread.Sleep(1100);
+            Assert.True(Platform.PressBack());
+            session.WaitFor<OrderView>();
+            Assert.True(Platform.PressBack());
+            session.WaitFor<HeaderView>();
+
+            // The order waits in the background queue until the server answers again.
+            session.Server = global::Server.Host.Start(url);
+            Assert.True(Platform.WaitUntil(() => { lock (session.Server.Api) return session.Server.Api.Orders.Values.Any(o => o.Customer == "C100" && o.Live.Count() == 1); },
+                TimeSpan.FromSeconds(60)), "the order did not reach the server");
+        }
+    }
+}
