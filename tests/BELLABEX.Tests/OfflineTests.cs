@@ -28,14 +28,14 @@ namespace BELLABEX.Tests
             session.Run(() => command.Execute(parameter));
         }
 
-        static Dialog Press(string title, string button)
+        static Dialog Asked(string title)
         {
             Assert.True(Platform.WaitUntil(() => Platform.Dialogs.Any(d => d.Title == title), TimeSpan.FromSeconds(30)),
                 title + " was not asked; open: " + string.Join(", ", Platform.Dialogs.Select(d => d.Title)));
-            var dialog = Platform.Dialogs.First(d => d.Title == title);
-            dialog.Press(button);
-            return dialog;
+            return Platform.Dialogs.First(d => d.Title == title);
         }
+
+        static void Press(string title, string button) => Asked(title).Press(button);
 
         [Fact]
         public void AfterADownloadAnOrderIsMadeOfflineFromTheDataAndReachesTheServerOnceItIsBack()
@@ -91,6 +91,31 @@ namespace BELLABEX.Tests
             session.Server = global::Server.Host.Start(url);
             Assert.True(Platform.WaitUntil(() => { lock (session.Server.Api) return session.Server.Api.Orders.Values.Any(o => o.Customer == "C100" && o.Live.Count() == 1); },
                 TimeSpan.FromSeconds(60)), "the order did not reach the server");
+        }
+
+        [Fact]
+        public void WithoutDataNoConnectionOffersOnlyCheckAgainWhichThenDownloadsTheNewPackageAtTheFirstStep()
+        {
+            using var session = new AppSession();
+            session.Server.Api.Data["Parameters"]["offline auto online"] = "true";
+            session.Server.Api.Data["Parameters"]["offline auto"] = "true";
+            var home = NewOrderTests.Activate(session);
+            string url = session.Server.Url;
+            session.Server.Dispose();
+            Tap(session, home.NewCommand);
+            var noConnection = Asked("No Connection");
+            Assert.Equal(new[] { "Check Again", "Return Home" }, noConnection.Buttons);
+
+            // The server is back with a package built for the user (as its own schedule would).
+            session.Server = global::Server.Host.Start(url);
+            using (var http = new System.Net.Http.HttpClient())
+                Assert.True(http.PostAsync(session.Server.ServiceUrl + "/offline/request", new System.Net.Http.StringContent(
+                    "{\"User\":{\"SupplierCode\":\"9110\",\"Properties\":[{\"Key\":\"UserId\",\"Value\":\"1001\"}]}}")).Result.IsSuccessStatusCode);
+            noConnection.Press("Check Again");
+            session.WaitFor<GroupSelectView>();
+            Assert.True(File.Exists(Path.Combine(session.DataFolder, "Offline", "item_lookup")));
+            lock (session.Server.Api) Assert.Equal(new[] { "1001" }, session.Server.Api.OfflineDownloads);
+            Assert.False(Platform.RunOnMainThread(() => Shared.Setup.Settings.Instance.IsOffline));
         }
     }
 }
