@@ -35,7 +35,8 @@ public partial class Api
         if (users.FirstOrDefault(u => FindUser(u) == null) is { } unknown) return Fail($"User '{unknown}' was not found.");
         foreach (var user in users)
         {
-            var built = DateTime.UtcNow.AddTicks(-(DateTime.UtcNow.Ticks % TimeSpan.TicksPerSecond));
+            var now = DateTime.UtcNow;
+            var built = now.AddTicks(-(now.Ticks % TimeSpan.TicksPerSecond));
             if (OfflinePackages.TryGetValue(user, out var old) && built <= old.Built) built = old.Built.AddSeconds(1);
             OfflinePackages[S(FindUser(user)["Id"])] = (OfflineZip(user), built);
         }

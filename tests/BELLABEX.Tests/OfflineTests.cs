@@ -94,11 +94,11 @@ namespace BELLABEX.Tests
         }
 
         [Fact]
-        public void WithoutDataNoConnectionOffersOnlyCheckAgainWhichThenDownloadsTheNewPackageAtTheFirstStep()
+        public void WithoutDataNoConnectionOffersOnlyCheckAgainAndANewOrdersFirstStepDownloadsANewPackageAskingOnceThereIsData()
         {
             using var session = new AppSession();
             session.Server.Api.Data["Parameters"]["offline auto online"] = "true";
-            session.Server.Api.Data["Parameters"]["offline auto"] = "true";
+            session.Server.Api.Data["Parameters"]["offline auto prompt"] = "true";
             var home = NewOrderTests.Activate(session);
             string url = session.Server.Url;
             session.Server.Dispose();
@@ -106,16 +106,32 @@ namespace BELLABEX.Tests
             var noConnection = Asked("No Connection");
             Assert.Equal(new[] { "Check Again", "Return Home" }, noConnection.Buttons);
 
-            // The server is back with a package built for the user (as its own schedule would).
+            // The server is back with a package built for the user.
             session.Server = global::Server.Host.Start(url);
-            using (var http = new System.Net.Http.HttpClient())
-                Assert.True(http.PostAsync(session.Server.ServiceUrl + "/offline/request", new System.Net.Http.StringContent(
-                    "{\"User\":{\"SupplierCode\":\"9110\",\"Properties\":[{\"Key\":\"UserId\",\"Value\":\"1001\"}]}}")).Result.IsSuccessStatusCode);
+            Build(session);
             noConnection.Press("Check Again");
             session.WaitFor<GroupSelectView>();
             Assert.True(File.Exists(Path.Combine(session.DataFolder, "Offline", "item_lookup")));
             lock (session.Server.Api) Assert.Equal(new[] { "1001" }, session.Server.Api.OfflineDownloads);
             Assert.False(Platform.RunOnMainThread(() => Shared.Setup.Settings.Instance.IsOffline));
+
+            // A newer package is downloaded at the next new order once the user agrees.
+            Assert.True(Platform.PressBack());
+            session.WaitFor<HeaderView>();
+            Thread.Sleep(1100);
+            Build(session);
+            Tap(session, home.NewCommand);
+            Press("Data Update Needed", "Yes");
+            session.WaitFor<GroupSelectView>();
+            lock (session.Server.Api) Assert.Equal(new[] { "1001", "1001" }, session.Server.Api.OfflineDownloads);
+        }
+
+        /// <summary>Has the server build user 1001's package, as its own schedule would.</summary>
+        static void Build(AppSession session)
+        {
+            using var http = new System.Net.Http.HttpClient();
+            Assert.True(http.PostAsync(session.Server.ServiceUrl + "/offline/request", new System.Net.Http.StringContent(
+                "{\"User\":{\"SupplierCode\":\"9110\",\"Properties\":[{\"Key\":\"UserId\",\"Value\":\"1001\"}]}}")).Result.IsSuccessStatusCode);
         }
     }
 }
