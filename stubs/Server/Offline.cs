@@ -20,11 +20,16 @@ public partial class Api
     void AddOfflineRoutes()
     {
         routes["/offline/request"] = OfflineRequest;
-        routes["/offline/complete"] = r => Refuse(r) is { } error ? Fail(error) : Ok(new() { ["Message"] = Note(OfflineDownloads, [UserOf(r)]) });
-        routes["/offline/log"] = r => Refuse(r) is { } error ? Fail(error) : Ok(new() { ["Message"] = Note(OfflineLog, (r["Entries"] as JsonArray ?? []).Select(S)) });
+        routes["/offline/complete"] = r => Note(r, OfflineDownloads, [UserOf(r)]);
+        routes["/offline/log"] = r => Note(r, OfflineLog, (r["Entries"] as JsonArray ?? []).Select(S));
     }
 
-    static string Note(List<string> list, IEnumerable<string> lines) { list.AddRange(lines); return ""; }
+    JsonNode Note(JsonObject request, List<string> list, IEnumerable<string> lines)
+    {
+        if (Refuse(request) is { } error) return Fail(error);
+        list.AddRange(lines);
+        return Ok(new());
+    }
 
     /// <summary>Builds the package of each user given (the request's Customers holds user IDs; the sender when none).
     /// A rebuild is dated at least a second after the one it replaces, so the app can tell them apart.</summary>
