@@ -16,23 +16,18 @@ using Shared.Views.Creation;
 using Shared.Views.Headers;
 using Shared.Views.Sending;
 using Xunit;
+using static BELLABEX.Tests.NewOrderTests;
 
 namespace BELLABEX.Tests
 {
     /// <summary>Accounts receivable: an AR header for C100 (invoices INV-5001 182.40 and INV-5002 96.15 in data.json).</summary>
     public class ARTests
     {
-        static void Tap(AppSession session, TapCommand command, object parameter = null)
-        {
-            Thread.Sleep(1100); // the command ignores a second tap within a second
-            session.Run(() => command.Execute(parameter));
-        }
-
         /// <summary>New, group NORTH, customer C100, type "Collect payment": the menu of the AR header made.</summary>
         static ARMenuViewModel NewAR(AppSession session, HeaderViewModel home)
         {
-            NewOrderTests.StartNewInGroup(session, home, "NORTH");
-            NewOrderTests.TapCustomer(session, session.WaitFor<CustomerSelectView>(), "C100");
+            StartNewInGroup(session, home, "NORTH");
+            TapCustomer(session, session.WaitFor<CustomerSelectView>(), "C100");
             var types = session.ModelOf<TypeViewModel>(session.WaitFor<TypeSelectView>());
             Tap(session, types.TypeTappedCommand, types.Items.Single(i => i.Abbrev == "AR"));
             return session.ModelOf<ARMenuViewModel>(session.WaitFor<ARMenuView>());
@@ -87,7 +82,7 @@ namespace BELLABEX.Tests
         public void APaymentAppliedToTwoInvoicesLeavesTheRightBalanceOnEach()
         {
             using var session = new AppSession();
-            var menu = NewAR(session, NewOrderTests.Activate(session));
+            var menu = NewAR(session, Activate(session));
             Assert.Contains(menu.HeaderDetails, d => d.Label == "Balance due" && d.Value == "278.55");
             var list = PayBothInFull(session, menu, "150.00", "100.00");
 
@@ -102,7 +97,7 @@ namespace BELLABEX.Tests
         public void AnARReopenedFromTheHomeListIsSentAndGetsTheServersConfirmation()
         {
             using var session = new AppSession();
-            var menu = NewAR(session, NewOrderTests.Activate(session));
+            var menu = NewAR(session, Activate(session));
             PayBothInFull(session, menu, "250.00");
             Assert.True(Platform.PressBack());
             var menuAgain = session.ModelOf<ARMenuViewModel>(session.WaitFor<ARMenuView>());
@@ -128,7 +123,7 @@ namespace BELLABEX.Tests
         public void APaymentLargerThanTheInvoicesLeavesAnUnappliedDifferenceThatTheSenderWarnsOfUntilBypassed()
         {
             using var session = new AppSession();
-            var menu = NewAR(session, NewOrderTests.Activate(session));
+            var menu = NewAR(session, Activate(session));
             var list = PayBothInFull(session, menu, "300.00");
             Platform.RunOnMainThread(() =>
             {

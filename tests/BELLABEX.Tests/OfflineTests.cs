@@ -3,7 +3,6 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using Phone;
-using Shared.Commands;
 using Shared.ViewModels.Creation;
 using Shared.ViewModels.Headers;
 using Shared.ViewModels.Items;
@@ -14,20 +13,14 @@ using Shared.Views.Headers;
 using Shared.Views.Items;
 using Shared.Views.Offline;
 using Shared.Views.Ordering;
-using Syncfusion.ListView.XForms;
 using Xamarin.Forms;
 using Xunit;
+using static BELLABEX.Tests.NewOrderTests;
 
 namespace BELLABEX.Tests
 {
     public class OfflineTests
     {
-        static void Tap(AppSession session, TapCommand command, object parameter = null)
-        {
-            Thread.Sleep(1100); // the command ignores a second tap within a second
-            session.Run(() => command.Execute(parameter));
-        }
-
         static Dialog Asked(string title)
         {
             Assert.True(Platform.WaitUntil(() => Platform.Dialogs.Any(d => d.Title == title), TimeSpan.FromSeconds(30)),
@@ -43,7 +36,7 @@ namespace BELLABEX.Tests
             using var session = new AppSession();
             session.Server.Api.Data["Parameters"]["sync background"] = "true";
             session.Server.Api.Data["OrderParameters"]["*"]["Parameters"]["queued lookup"] = "false";
-            var home = NewOrderTests.Activate(session);
+            var home = Activate(session);
 
             // Offline setup from the side menu asks the server for a package and downloads it.
             session.Run(() => home.SlideoutAction("offline"));
@@ -61,10 +54,7 @@ namespace BELLABEX.Tests
             var groups = session.ModelOf<GroupViewModel>(session.WaitFor<GroupSelectView>());
             Assert.Equal(new[] { "NORTH", "REPORTS" }, groups.Groups.Select(g => g.ID)); // the South route is another rep's
             Tap(session, groups.GroupTappedCommand, groups.Groups.First(g => g.ID == "NORTH"));
-            var customerPage = session.WaitFor<CustomerSelectView>();
-            var customers = session.ModelOf<CustomerViewModel>(customerPage);
-            Thread.Sleep(1100);
-            session.Run(() => customerPage.FindByName<SfListView>("lstCustomers").TapItem(customers.Customers.First(c => c.Customer.Number == "C100")));
+            TapCustomer(session, session.WaitFor<CustomerSelectView>(), "C100");
             var types = session.ModelOf<TypeViewModel>(session.WaitFor<TypeSelectView>());
             Tap(session, types.TypeTappedCommand, types.Items.First(t => t.Item.Abbrev == "ORDER"));
             var order = session.ModelOf<OrderViewModel>(session.WaitFor<OrderView>(60));
@@ -99,7 +89,7 @@ namespace BELLABEX.Tests
             using var session = new AppSession();
             session.Server.Api.Data["Parameters"]["offline auto online"] = "true";
             session.Server.Api.Data["Parameters"]["offline auto prompt"] = "true";
-            var home = NewOrderTests.Activate(session);
+            var home = Activate(session);
             string url = session.Server.Url;
             session.Server.Dispose();
             Tap(session, home.NewCommand);
