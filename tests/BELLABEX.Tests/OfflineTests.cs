@@ -1,13 +1,16 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Text.Json.Nodes;
 using System.Threading;
 using Phone;
+using Shared.ViewModels.Categories;
 using Shared.ViewModels.Creation;
 using Shared.ViewModels.Headers;
 using Shared.ViewModels.Items;
 using Shared.ViewModels.Offline;
 using Shared.ViewModels.Ordering;
+using Shared.Views.Categories;
 using Shared.Views.Creation;
 using Shared.Views.Headers;
 using Shared.Views.Items;
@@ -114,6 +117,46 @@ namespace BELLABEX.Tests
             Press("Data Update Needed", "Yes");
             session.WaitFor<GroupSelectView>();
             lock (session.Server.Api) Assert.Equal(new[] { "1001", "1001" }, session.Server.Api.OfflineDownloads);
+        }
+
+        [Fact]
+        public void DownloadOnTheSetupScreenFetchesTheNewerPackageWhoseListsAndBrowseAnswerWhileTheServerIsStopped()
+        {
+            using var session = new AppSession();
+            var home = Activate(session);
+            Build(session);
+            Download(session, home);
+
+            // An item is added on the server and the package rebuilt: DOWNLOAD fetches the newer one.
+            session.Server.Api.Data["Items"].AsArray().Add(JsonNode.Parse("{\"Number\":\"10010\",\"Description\":\"Iced tea, 12 pk\",\"GroupId\":\"BEVERAGE\",\"GroupDescription\":\"Beverages\",\"CategoryId1\":\"BEVERAGE\",\"CategoryId2\":\"BEVERAGE\"}"));
+            Build(session);
+            Download(session, home);
+            lock (session.Server.Api) Assert.Equal(new[] { "1001", "1001" }, session.Server.Api.OfflineDownloads);
+
+            // Offline, the order's lists and a browse list come from the downloaded database.
+            session.Server.Dispose();
+            Tap(session, home.NewCommand);
+            Press("No Connection", "Go Offline");
+            PickGroupAndCustomer(session, "NORTH", "C100");
+            var types = session.ModelOf<TypeViewModel>(session.WaitFor<TypeSelectView>());
+            Tap(session, types.TypeTappedCommand, types.Items.First(t => t.Item.Abbrev == "ORDER"));
+            var order = session.ModelOf<OrderViewModel>(session.WaitFor<OrderView>(60));
+            session.Run(() => order.SlideoutAction("lists"));
+            var lists = session.ModelOf<OrderCategoryViewModel>(session.WaitFor<OrderCategoryView>());
+            Assert.Equal(new[] { "*", "DAIRY", "BAKERY", "BEVERAGE" }, lists.Categories.Select(c => c.Category.ID));
+            Tap(session, lists.CategoryTappedCommand, lists.Categories.First(c => c.Category.ID == "BEVERAGE"));
+            var browse = session.ModelOf<ItemBrowseViewModel>(session.WaitFor<ItemBrowseView>());
+            Assert.Equal(new[] { "10007", "10008", "10010" }, Platform.RunOnMainThread(() => browse.VisibleItems.Select(c => c.Item.Number).OrderBy(n => n).ToArray()));
+        }
+
+        /// <summary>DOWNLOAD on the offline setup screen once it has seen the server's package; ends at home.</summary>
+        static void Download(AppSession session, HeaderViewModel home)
+        {
+            session.Run(() => home.SlideoutAction("offline"));
+            var setup = session.ModelOf<OfflineViewModelV2>(session.WaitFor<OfflineViewV2>());
+            Assert.True(Platform.WaitUntil(() => Platform.RunOnMainThread(() => setup.IsDownloadVisible), TimeSpan.FromSeconds(10)));
+            Tap(session, setup.DownloadCommand);
+            session.WaitFor<HeaderView>();
         }
 
         /// <summary>Has the server build user 1001's package, as its own schedule would.</summary>

@@ -45,5 +45,34 @@ namespace BELLABEX.Tests
                 Assert.False(string.IsNullOrEmpty(answers["VISITED"]));
             }
         }
+
+        [Fact]
+        public void AnItemListQuestionCountsTheChosenItemsAndStartOverDeletesTheSurvey()
+        {
+            using var session = new AppSession();
+            session.Server.Api.Data["OrderParameters"]["SURVEY"]["Instructions"].AsArray().Add(System.Text.Json.Nodes.JsonNode.Parse(
+                "{\"Key\":\"CHECKS\",\"Description\":\"Checks done\",\"Type\":\"htmllist\",\"Parameter\":\"{\\\"HtmlItemHeight\\\":60,\\\"HtmlFontSize\\\":16}\",\"Items\":[{\"ParentKey\":\"CHECKS\",\"Abbrev\":\"DATES\",\"Description\":\"Dates\"},{\"ParentKey\":\"CHECKS\",\"Abbrev\":\"PRICES\",\"Description\":\"Prices\"}]}"));
+            StartReport(session, "SURVEY");
+            var dashboard = session.WaitFor<CustomSurveyDashboardView>();
+            var button = Platform.RunOnMainThread(() => dashboard.FindByName<Grid>("gridButtons").Children.OfType<SurveyButton>().Last());
+            session.Run(() => button.OnTapped(button));
+            var list = session.ModelOf<CustomSurveyItemsViewModel>(session.WaitFor<CustomSurveyItemView>());
+            Assert.Equal(new[] { "Dates", "Prices" }, list.Items.Select(i => i.HtmlDetail));
+            session.Run(() => list.ItemTappedCommand.Execute(list.Items[1]));
+            Assert.True(list.Items[1].IsSolved);
+            Tap(session, list.BackCommand); // DONE
+            session.WaitFor<CustomSurveyDashboardView>();
+            Assert.Equal("1 of 2 solved", Platform.RunOnMainThread(() => ((SurveyButtonViewCellModel)button.BindingContext).Response));
+
+            // START OVER, once agreed, deletes the survey with its answers and returns home.
+            session.Run(() => session.ModelOf<CustomSurveyDashboardViewModel>(dashboard).SlideoutAction("start over"));
+            Assert.True(Platform.WaitUntil(() => Platform.Dialogs.Any(d => d.Title == "Delete?"), TimeSpan.FromSeconds(10)));
+            Platform.Dialogs.First(d => d.Title == "Delete?").Press("Yes");
+            Assert.True(session.ModelOf<HeaderViewModel>(session.WaitFor<HeaderView>()).NoHeadersExist);
+            session.Run(() => { HeaderContainer.Clear(); HeaderContainer.Populate(Settings.Instance); });
+            var survey = Assert.Single(HeaderContainer.All);
+            Assert.True(survey.Deleted);
+            Assert.Equal(new[] { "PRICES" }, survey.Instructions.Last().ValueSet); // the choice was saved as it was made
+        }
     }
 }
