@@ -146,5 +146,37 @@ namespace BELLABEX.Tests
             Platform.Dialogs[0].Press("Send anyway");
             Assert.True(Shows(sent, "CONFIRM:"), Platform.RunOnMainThread(() => sent.StatusText));
         }
+
+        [Fact]
+        public void ClearAllEmptiesTheSavedPaymentAndTheARDeletedFromHomeLeavesTheServer()
+        {
+            using var session = new AppSession();
+            session.Server.Api.Data["Parameters"]["sync background"] = "true";
+            var menu = NewAR(session, Activate(session));
+            Tap(session, menu.PayCommand);
+            var payment = session.ModelOf<ARPaymentViewModel>(session.WaitFor<ARPaymentView>());
+            session.Run(() => { payment.CashAmount = "50.00"; payment.CheckAmount = "20.00"; payment.CheckNumber = "77"; });
+            Tap(session, payment.DoneCommand);
+            session.WaitFor<ARMenuView>();
+            Tap(session, menu.PayCommand);
+            payment = session.ModelOf<ARPaymentViewModel>(session.WaitFor<ARPaymentView>());
+            Assert.Equal(("50.00", "20.00", "77"), (payment.CashAmount, payment.CheckAmount, payment.CheckNumber));
+            Tap(session, payment.SlideoutCommand, "clear all");
+            Tap(session, payment.DoneCommand);
+            session.WaitFor<ARMenuView>();
+            Platform.RunOnMainThread(() => Assert.Equal(("0.00", "0.00"), (menu.PaymentCashText, menu.PaymentCheckText)));
+
+            session.Run(() => menu.SlideoutAction("home"));
+            var home = session.ModelOf<HeaderViewModel>(session.WaitFor<HeaderView>());
+            var row = (ARViewCellModel)Assert.Single(home.Headers);
+            Assert.True(string.IsNullOrEmpty(row.AR.CheckNumber));
+            var stored = session.Server.Api.Receivables;
+            Assert.True(Platform.WaitUntil(() => { lock (session.Server.Api) return stored.Values.Any(r => (double)r.Header["Cash"] == 0); }, TimeSpan.FromSeconds(30)));
+            Tap(session, row.SwipeRightCommand);
+            Assert.True(Platform.WaitUntil(() => Platform.Dialogs.Count > 0, TimeSpan.FromSeconds(10)));
+            Platform.Dialogs[0].Press("Yes");
+            Assert.True(Platform.WaitUntil(() => home.Headers.Count == 0, TimeSpan.FromSeconds(10)));
+            Assert.True(Platform.WaitUntil(() => { lock (session.Server.Api) return stored.Count == 0; }, TimeSpan.FromSeconds(30)));
+        }
     }
 }
