@@ -37,7 +37,9 @@ public partial class Api
     }
 
     /// <summary>An item of data.json by its number or one of its UPCs.</summary>
-    JsonObject FindItem(string value) => Arr(Data["Items"]).FirstOrDefault(i =>
+    JsonObject FindItem(string value) => FindItems(value).FirstOrDefault();
+    /// <summary>Every item of data.json a code matches (a UPC may be shared).</summary>
+    IEnumerable<JsonObject> FindItems(string value) => Arr(Data["Items"]).Where(i =>
         new[] { "Number", "UPC1", "UPC2", "UPC3", "UPC4" }.Any(k => !string.IsNullOrEmpty(S(i[k])) && Eq(S(i[k]), value)));
     JsonObject FindCategory(string id) => Arr(Data["Categories"]).FirstOrDefault(c => Eq(S(c["ID"]), id));
     string UserOf(JsonObject request) => Split(Prop(request, "UserId")).FirstOrDefault();
@@ -68,7 +70,8 @@ public partial class Api
     {
         if (Refuse(request) is { } error) return Fail(error);
         string value = S(request["Value"])?.Trim();
-        return FindItem(value) is { } item ? Ok(new() { ["ItemDetails"] = List([item]), ["ItemSetDisplay"] = Data["ItemSetDisplay"].DeepClone() })
+        var items = FindItems(value).ToList();
+        return items.Count > 0 ? Ok(new() { ["ItemDetails"] = List(items), ["ItemSetDisplay"] = Data["ItemSetDisplay"].DeepClone() })
             : new JsonObject { ["Status"] = 2, ["Message"] = $"Item '{value}' was not found." };
     }
 

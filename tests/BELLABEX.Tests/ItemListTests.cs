@@ -4,9 +4,11 @@ using System.Linq;
 using Phone;
 using Shared.ViewModels.Categories;
 using Shared.ViewModels.Items;
+using Shared.ViewModels.Options;
 using Shared.ViewModels.Ordering;
 using Shared.Views.Categories;
 using Shared.Views.Items;
+using Shared.Views.Options;
 using Shared.Views.Ordering;
 using Shared.Views.Ordering.Details;
 using Xamarin.Forms;
@@ -78,6 +80,37 @@ namespace BELLABEX.Tests
             session.WaitFor<OrderView>();
             Assert.Empty(Listed(session.ModelOf<FavoriteItemListViewModel>(Menu<FavoriteItemListView>(session, order, "favorites"))));
             Assert.True(Platform.WaitUntil(() => ServerFavorites(session).Count == 0, TimeSpan.FromSeconds(15)));
+        }
+
+        [Fact]
+        public void AnOptionThatNeedsAnAnswerPopsUpOnLookupAndKeepsTheAnswer()
+        {
+            using var session = new AppSession();
+            var order = OpenNewOrder(session);
+            Enter(session, order, "10010");
+            var option = session.ModelOf<OptionTextViewModel>(session.WaitFor<OptionTextView>());
+            session.Run(() => option.OptionText = "thin");
+            Tap(session, option.OkayCommand);
+            session.WaitFor<OrderView>();
+            var line = Platform.RunOnMainThread(() => order.Items.Single().Item);
+            Assert.Equal("thin", Platform.RunOnMainThread(() => line.Details.OptionList.Single().Value));
+        }
+
+        [Fact]
+        public void ACodeOfSeveralItemsOffersThemAndThePickBecomesTheLine()
+        {
+            using var session = new AppSession();
+            session.Server.Api.Data["OrderParameters"]["*"]["Parameters"]["mult popup"] = "true";
+            var order = OpenNewOrder(session);
+            Enter(session, order, "071123000200");
+            var pick = session.ModelOf<MultipleItemListViewModel>(session.WaitFor<MultipleItemListView>());
+            Assert.Equal(new[] { "10010", "10011" }, Listed(pick));
+            session.Run(() => pick.ListItems.Single(c => c.Item.Number == "10011").PlusCommand.Execute(null));
+            Tap(session, pick.DoneCommand);
+            session.WaitFor<OrderView>();
+            Assert.True(Platform.WaitUntil(() => Platform.RunOnMainThread(() =>
+                order.Items.Count == 1 && order.Items[0].Item.Number == "10011" && order.Items[0].Item.Qty == 1), TimeSpan.FromSeconds(10)));
+            Assert.Equal(new[] { "10011" }, Platform.RunOnMainThread(() => order.CurrentOrder.All().Where(i => !i.Deleted).Select(i => i.Number)));
         }
 
         static HashSet<string> ServerFavorites(AppSession session)

@@ -23,7 +23,7 @@ namespace BELLABEX.Tests
         static string ServerConfirmation(AppSession session) { lock (session.Server.Api) return session.Server.Api.Orders.Values.Single().Confirmation; }
 
         /// <summary>A new Browse order (the entry type whose screen sends one order on SendSingleView) for C100 with one 10002.</summary>
-        static ItemBrowseViewModel OpenBrowseOrder(AppSession session)
+        internal static ItemBrowseViewModel OpenBrowseOrder(AppSession session)
         {
             StartNewInGroup(session, Activate(session), "NORTH");
             TapCustomer(session, session.WaitFor<CustomerSelectView>(), "C100");
