@@ -128,7 +128,7 @@ namespace BELLABEX.Tests
             Download(session, home);
 
             // An item is added on the server and the package rebuilt: DOWNLOAD fetches the newer one.
-            session.Server.Api.Data["Items"].AsArray().Add(JsonNode.Parse("{\"Number\":\"10010\",\"Description\":\"Iced tea, 12 pk\",\"GroupId\":\"BEVERAGE\",\"GroupDescription\":\"Beverages\",\"CategoryId1\":\"BEVERAGE\",\"CategoryId2\":\"BEVERAGE\"}"));
+            session.Server.Api.Data["Items"].AsArray().Add(JsonNode.Parse("{\"Number\":\"10012\",\"Description\":\"Iced tea, 12 pk\",\"GroupId\":\"BEVERAGE\",\"GroupDescription\":\"Beverages\",\"CategoryId1\":\"BEVERAGE\",\"CategoryId2\":\"BEVERAGE\"}"));
             Build(session);
             Download(session, home);
             lock (session.Server.Api) Assert.Equal(new[] { "1001", "1001" }, session.Server.Api.OfflineDownloads);
@@ -146,7 +146,7 @@ namespace BELLABEX.Tests
             Assert.Equal(new[] { "*", "DAIRY", "BAKERY", "BEVERAGE" }, lists.Categories.Select(c => c.Category.ID));
             Tap(session, lists.CategoryTappedCommand, lists.Categories.First(c => c.Category.ID == "BEVERAGE"));
             var browse = session.ModelOf<ItemBrowseViewModel>(session.WaitFor<ItemBrowseView>());
-            Assert.Equal(new[] { "10007", "10008", "10010" }, Platform.RunOnMainThread(() => browse.VisibleItems.Select(c => c.Item.Number).OrderBy(n => n).ToArray()));
+            Assert.Equal(new[] { "10007", "10008", "10012" }, Platform.RunOnMainThread(() => browse.VisibleItems.Select(c => c.Item.Number).OrderBy(n => n).ToArray()));
         }
 
         /// <summary>DOWNLOAD on the offline setup screen once it has seen the server's package; ends at home.</summary>
