@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using System.Text.Json.Nodes;
-using System.Threading;
 using Phone;
 using Shared.Setup;
 using Shared.ViewModels.Activation;
@@ -9,17 +8,12 @@ using Shared.Views.Activation;
 using Shared.Views.Headers;
 using Shared.Views.Status;
 using Xunit;
+using static BELLABEX.Tests.NewOrderTests;
 
 namespace BELLABEX.Tests
 {
     public class ActivationTests
     {
-        static void Tap(AppSession session, Shared.Commands.TapCommand command, object parameter = null)
-        {
-            Thread.Sleep(1100); // the command ignores a second tap within a second
-            session.Run(() => command.Execute(parameter));
-        }
-
         static void AnswerUserPrompt(AppSession session, string userId)
         {
             var vm = session.ModelOf<ActivationUserViewModel>(session.WaitFor<ActivateUserView>());

@@ -6,6 +6,7 @@ using Shared.ViewModels.Ordering;
 using Shared.Views.Ordering;
 using Shared.Views.Ordering.Details;
 using Xunit;
+using static BELLABEX.Tests.NewOrderTests;
 using static BELLABEX.Tests.OrderScreenTests;
 
 namespace BELLABEX.Tests

@@ -10,6 +10,7 @@ using Shared.Views.Instructions;
 using Shared.Views.Ordering;
 using Xamarin.Forms;
 using Xunit;
+using static BELLABEX.Tests.NewOrderTests;
 using static BELLABEX.Tests.OrderScreenTests;
 
 namespace BELLABEX.Tests

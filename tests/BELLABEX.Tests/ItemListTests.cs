@@ -13,6 +13,7 @@ using Shared.Views.Ordering;
 using Shared.Views.Ordering.Details;
 using Xamarin.Forms;
 using Xunit;
+using static BELLABEX.Tests.NewOrderTests;
 using static BELLABEX.Tests.OrderScreenTests;
 
 namespace BELLABEX.Tests

@@ -1,52 +1,24 @@
 using System;
 using System.Linq;
-using System.Threading;
 using Phone;
-using Shared.Commands;
-using Shared.ViewModels.Activation;
 using Shared.ViewModels.Creation;
-using Shared.ViewModels.Headers;
 using Shared.ViewModels.Ordering;
-using Shared.Views.Activation;
 using Shared.Views.Creation;
-using Shared.Views.Headers;
 using Shared.Views.Ordering;
-using Syncfusion.ListView.XForms;
-using Xamarin.Forms;
 using Xunit;
+using static BELLABEX.Tests.NewOrderTests;
 
 namespace BELLABEX.Tests
 {
     public class OrderScreenTests
     {
-        internal static void Tap(AppSession session, TapCommand command, object parameter = null)
-        {
-            Thread.Sleep(1100); // the command ignores a second tap within a second
-            session.Run(() => command.Execute(parameter));
-        }
-
         /// <summary>Activates as the user 1001 (REP), then New → North route → Riverside Market → the order type (Regular order).</summary>
         internal static OrderViewModel OpenNewOrder(AppSession session, bool instantLookup = true, string type = "ORDER")
         {
             if (instantLookup) // items are otherwise looked up by the background queue
                 session.Server.Api.Data["OrderParameters"]["*"]["Parameters"]["queued lookup"] = "false";
-            var user = session.ModelOf<ActivationUserViewModel>(session.WaitFor<ActivateUserView>());
-            session.Run(() => user.Text = "1001");
-            Tap(session, user.AddCommand);
-            Assert.True(Platform.WaitUntil(() => user.Users.Count == 1, TimeSpan.FromSeconds(10)));
-            Tap(session, user.NextCommand);
-            var list = session.ModelOf<ActivationListViewModel>(session.WaitFor<ActivateListView>());
-            Tap(session, list.ItemTapped, list.Options.First(o => o.Abbrev == "REP"));
-            var message = session.ModelOf<ActivationMessageViewModel>(session.WaitFor<ActivateMessageView>());
-            Tap(session, message.NextCommand);
-
-            Tap(session, session.ModelOf<HeaderViewModel>(session.WaitFor<HeaderView>(60)).NewCommand);
-            var groups = session.ModelOf<GroupViewModel>(session.WaitFor<GroupSelectView>());
-            Tap(session, groups.GroupTappedCommand, groups.Groups.First(g => g.ID == "NORTH"));
-            var customerPage = session.WaitFor<CustomerSelectView>();
-            var customers = session.ModelOf<CustomerViewModel>(customerPage);
-            Thread.Sleep(1100);
-            session.Run(() => customerPage.FindByName<SfListView>("lstCustomers").TapItem(customers.Customers.First(c => c.Customer.Number == "C100")));
+            StartNewInGroup(session, Activate(session), "NORTH");
+            TapCustomer(session, session.WaitFor<CustomerSelectView>(), "C100");
             var types = session.ModelOf<TypeViewModel>(session.WaitFor<TypeSelectView>());
             Tap(session, types.TypeTappedCommand, types.Items.First(t => t.Item.Abbrev == type));
             return session.ModelOf<OrderViewModel>(session.WaitFor<OrderView>(60));
