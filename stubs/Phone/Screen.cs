@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using System.Runtime.CompilerServices;
+using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 
@@ -94,9 +95,16 @@ namespace Phone
 
         internal static void Closed(Dialog dialog) { lock (dialogs) dialogs.Remove(dialog); }
 
-        // The back key: the top page handles it (a NavigationPage pops), else a modal page closes.
+        // The back key: the top popup takes it first and closes unless it handles it; then the top page
+        // handles it (a NavigationPage pops), else a modal page closes.
         public static bool Back()
         {
+            var popup = PopupNavigation.Instance.PopupStack.LastOrDefault();
+            if (popup != null)
+            {
+                if (!popup.SendBackButtonPressed()) _ = PopupNavigation.Instance.PopAsync();
+                return true;
+            }
             var top = shown.FirstOrDefault();
             if (top == null) return false;
             if (top.SendBackButtonPressed()) return true;

@@ -7,5 +7,8 @@ namespace Rg.Plugins.Popup.Pages
     public class PopupPage : ContentPage
     {
         public IPopupAnimation Animation { get; set; }
+
+        // False lets the back key close the popup; a popup that handles back itself returns true.
+        protected override bool OnBackButtonPressed() => false;
     }
 }

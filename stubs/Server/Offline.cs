@@ -91,7 +91,7 @@ public partial class Api
                 Table(db, list, settings.SelectMany(s => Arr(s.Entry[list]).Select(x => With(x, ("TypeValue", s.Type)))), "TypeValue");
             Table(db, "InstructionItems", settings.SelectMany(s => Arr(s.Entry["Instructions"]).SelectMany(x => Arr(x["Items"]).Select(i => With(i, ("TypeValue", s.Type), ("ParentKey", S(x["Key"])))))), "TypeValue", "ParentKey");
             Table(db, "Categories", Arr(Data["Categories"]), "ID", "Parent");
-            Table(db, "Items", Arr(Data["Items"]).Select(i => With(i, ("ItemLookupId", S(i["Number"])))), "ItemLookupId", "Number", "Description", "UPC1", "UPC2", "UPC3", "UPC4", "CategoryId1", "CategoryId2");
+            Table(db, "Items", Arr(Data["Items"]).Select(i => With(Merge(ItemDefaults, i), ("ItemLookupId", S(i["Number"])))), "ItemLookupId", "Number", "Description", "UPC1", "UPC2", "UPC3", "UPC4", "CategoryId1", "CategoryId2");
             Table(db, "Invoices", Arr(Data["Invoices"]).Where(i => numbers.Contains(S(i["Customer"]) ?? "")), "Customer", "Number", "Date", "Description", "Total");
             Table(db, "ReceiptFormats", Arr(Data["ReceiptFormats"]), "Name", "Format");
             Table(db, "BrowseFilters", Arr(Data["Browse"]?["Filters"]), "Id");
@@ -107,6 +107,24 @@ public partial class Api
         }
         Directory.Delete(folder, true);
         return zip.ToArray();
+    }
+
+    /// <summary>
+    /// The numbers of an item that the online answer may leave out, as the app then takes them (its item detail's own
+    /// values); the package's item rows carry them, since the app reads a missing column as -1.
+    /// </summary>
+    static readonly JsonObject ItemDefaults = JsonNode.Parse("""
+        { "DefaultUOM": 1, "RetailCount1": 1, "RetailCount2": 1, "RetailCount3": 1, "DefaultQty": 1, "ParDivisor": 1,
+          "MinimumQty1": 0, "MinimumQty2": 0, "MinimumQty3": 0, "MaximumQty": 0, "ParQty": 0, "CheckInQty": 0, "HtmlFontSize": 0,
+          "Cost1": 0, "Cost2": 0, "Cost3": 0, "SRP1": 0, "SRP2": 0, "SRP3": 0, "Savings1": 0, "Savings2": 0, "Savings3": 0 }
+        """).AsObject();
+
+    /// <summary>A copy of the first object with the second's members over it.</summary>
+    static JsonObject Merge(JsonObject under, JsonObject over)
+    {
+        var row = (JsonObject)under.DeepClone();
+        foreach (var (key, value) in over) row[key] = value?.DeepClone();
+        return row;
     }
 
     /// <summary>A table of the rows' plain values (the columns given first, then every other one met) and their Sort order.</summary>

@@ -72,9 +72,16 @@ namespace BELLABEX.Tests
             var message = session.ModelOf<ActivationMessageViewModel>(session.WaitFor<ActivateMessageView>());
             Tap(session, message.NextCommand);
             session.WaitFor<StatusDisabledView>(60);
+            string saved = System.IO.Path.Combine(session.DataFolder, "disabled_settings.xml");
+            System.IO.File.Copy(System.IO.Path.Combine(session.DataFolder, "settings_v2.xml"), saved);
             // Enabling ends the page's status polling, which would otherwise restart a later test's app.
             devices[deviceId]["Disabled"] = false;
             session.WaitFor<HeaderView>(10);
+
+            // Started again while its saved settings say disabled, the device shows the disabled page until the server enables it.
+            using var restart = new AppSession(folder => System.IO.File.Copy(saved, System.IO.Path.Combine(folder, "settings_v2.xml"), true), session.DataFolder);
+            restart.WaitUntilShown<StatusDisabledView>(60);
+            restart.WaitFor<HeaderView>(30);
         }
     }
 }

@@ -48,7 +48,14 @@ namespace BELLABEX.Tests
             using var session = new AppSession();
             var order = OpenNewOrder(session, type: "PAR");
             Assert.IsType<ParOrderViewModel>(order);
-            var detail = OpenDetail(session, order, "10001");
+            Enter(session, order, "10001");
+            Assert.True(Looked(order, 1));
+            // The row's PAR + before on hand is counted: the uncounted on hand counts as 0.
+            var row = (ParItemViewCellModel)Platform.RunOnMainThread(() => order.Items.Single());
+            session.Run(() => row.PARIncrement.Execute(null));
+            Assert.Equal(1, row.Item.Qty);
+            Tap(session, order.ItemTappedCommand, row);
+            var detail = session.ModelOf<DetailViewModel>(session.WaitFor<DetailView>());
             Assert.IsType<ParOrderDetailViewModel>(detail);
             var tile = (ParItemViewDetailModel)detail.ItemModel;
             session.Run(() => tile.PARIncrement.Execute(null));

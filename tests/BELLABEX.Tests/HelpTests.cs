@@ -82,6 +82,19 @@ namespace BELLABEX.Tests
             var pdf = session.ModelOf<WebActionViewModel>(session.WaitFor<WebPDFView>());
             Assert.True(Platform.WaitUntil(() => pdf.DocumentStream != null, TimeSpan.FromSeconds(10)));
             Assert.True(File.Exists(Path.Combine(session.DataFolder, "temp", "start.html")));
+
+            // A customer whose one type is picked by itself opens that type's dashboard of its open orders.
+            var report = data["TypePrompts"][2];
+            report["AlwaysShow"] = false;
+            report["Items"].AsArray().RemoveAt(0);
+            data["CustomerSet"]["AlwaysShowList"] = false;
+            Assert.True(Platform.PressBack());
+            session.WaitFor<OrderDashboardView>();
+            NewOrderTests.TapMenuLine(session, "HOME");
+            var groups = session.ModelOf<GroupViewModel>(session.WaitFor<GroupSelectView>());
+            NewOrderTests.Tap(session, groups.GroupTappedCommand, groups.Groups.Single(g => g.ID == "REPORTS"));
+            var active = session.ModelOf<ActiveDashboardViewModel>(session.WaitFor<ActiveDashboardView>());
+            Assert.Equal("Store survey - CREATE NEW", Platform.RunOnMainThread(() => active.NewButtonText));
         }
     }
 

@@ -4,6 +4,8 @@ using System.Threading;
 using BELLABEX.Custom.ViewCellModels;
 using BELLABEX.Custom.Views;
 using Phone;
+using Rg.Plugins.Popup.Services;
+using Shared.Controls.Panels;
 using Shared.Ordering.Containers;
 using Shared.ViewCellModels.Headers;
 using Shared.ViewModels.Activation;
@@ -27,6 +29,24 @@ namespace BELLABEX.Tests
             Thread.Sleep(1100); // the command ignores a second tap within a second
             session.Run(() => command.Execute(parameter));
         }
+
+        /// <summary>Opens the side menu (☰) of the page on screen and taps its line with the given text.</summary>
+        internal static void TapMenuLine(AppSession session, string text)
+        {
+            Thread.Sleep(1100);
+            session.Run(() =>
+            {
+                var button = Platform.CurrentPage.Descendants().OfType<HeaderPanel>().First().FindByName<Label>("lblMenu");
+                ((TapGestureRecognizer)button.GestureRecognizers[0]).SendTapped(button);
+                var line = PopupNavigation.Instance.PopupStack.Last().Descendants().OfType<Label>().Single(l => l.Text == text);
+                ((TapGestureRecognizer)((View)line.Parent).GestureRecognizers[0]).SendTapped((View)line.Parent);
+            });
+        }
+
+        /// <summary>The texts of the totals panel in a list's first row, as the row shows them.</summary>
+        internal static string[] FirstRowTotals(Page page, string list) => Platform.RunOnMainThread(() =>
+            ((ViewCell)((ITemplatedItemsView<Cell>)page.FindByName<ListView>(list)).TemplatedItems[0]).View.Descendants()
+                .OfType<TotalPanel>().Single().Children.OfType<Label>().Select(l => l.Text).ToArray());
 
         /// <summary>The activation steps of ActivationTests: user 1001 as a REP, ending on the home page.</summary>
         public static HeaderViewModel Activate(AppSession session)
@@ -53,7 +73,7 @@ namespace BELLABEX.Tests
         internal static void StartNewInGroup(AppSession session, HeaderViewModel home, string groupId, bool fromMenu = false)
         {
             if (fromMenu)
-                session.Run(() => home.SlideoutAction("new"));
+                TapMenuLine(session, "START A NEW ORDER");
             else
                 Tap(session, home.NewCommand);
             var groups = session.ModelOf<GroupViewModel>(session.WaitFor<GroupSelectView>());
@@ -113,10 +133,12 @@ namespace BELLABEX.Tests
                 folder = first.DataFolder;
             }
             using var session = new AppSession(dataFolder: folder);
-            var home = session.ModelOf<HeaderViewModel>(session.WaitFor<HeaderView>(60));
+            var page = session.WaitFor<HeaderView>(60);
+            var home = session.ModelOf<HeaderViewModel>(page);
             var row = Assert.Single(home.Headers);
             Assert.Equal("C101", row.CustomerNumber);
             Assert.Equal("Regular order", row.OrderType);
+            Assert.Equal(new[] { "Items", "1", "Quantity", "1", "Cost", "$3.10", "", "" }, FirstRowTotals(page, "lstHeaders"));
             Tap(session, home.HeaderTappedCommand, row);
             var order = session.ModelOf<OrderViewModel>(session.WaitFor<OrderView>());
             Assert.True(Platform.WaitUntil(() => order.Items.Count == 1, TimeSpan.FromSeconds(10)));

@@ -42,7 +42,7 @@ namespace BELLABEX.Tests
             var home = Activate(session);
 
             // Offline setup from the side menu asks the server for a package and downloads it.
-            session.Run(() => home.SlideoutAction("offline"));
+            TapMenuLine(session, "OFFLINE SETUP");
             Tap(session, session.ModelOf<OfflineViewModelV2>(session.WaitFor<OfflineViewV2>()).RequestCommand);
             Press("Download Complete", "Okay");
             session.WaitFor<HeaderView>();
@@ -67,6 +67,8 @@ namespace BELLABEX.Tests
             Tap(session, order.SearchCommand);
             Assert.True(Platform.WaitUntil(() => Platform.RunOnMainThread(() => order.Items.Count == 1 && order.Items[0].Item.Details != null), TimeSpan.FromSeconds(10)));
             Assert.Equal("2% milk, 1 gal", order.Items[0].Item.Details.Description);
+            Assert.Equal(1, order.Items[0].Item.UOM); // its default unit, priced as online
+            Assert.True(Platform.WaitUntil(() => Platform.RunOnMainThread(() => order.TotalModel.Values.Contains("$3.05")), TimeSpan.FromSeconds(5)));
             session.Run(() => order.SlideoutAction("search"));
             var search = session.ModelOf<SearchItemListViewModel>(session.WaitFor<SearchItemListView>());
             session.Run(() => search.SearchText = "MILK");
@@ -152,7 +154,7 @@ namespace BELLABEX.Tests
         /// <summary>DOWNLOAD on the offline setup screen once it has seen the server's package; ends at home.</summary>
         static void Download(AppSession session, HeaderViewModel home)
         {
-            session.Run(() => home.SlideoutAction("offline"));
+            TapMenuLine(session, "OFFLINE SETUP");
             var setup = session.ModelOf<OfflineViewModelV2>(session.WaitFor<OfflineViewV2>());
             Assert.True(Platform.WaitUntil(() => Platform.RunOnMainThread(() => setup.IsDownloadVisible), TimeSpan.FromSeconds(10)));
             Tap(session, setup.DownloadCommand);

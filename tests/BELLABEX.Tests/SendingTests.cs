@@ -94,8 +94,10 @@ namespace BELLABEX.Tests
             Tap(session, order.DoneCommand);
             var select = session.ModelOf<SelectViewModel>(session.WaitFor<SelectView>());
             Tap(session, select.SendCommand);
-            var sending = session.ModelOf<SendMultipleViewModel>(session.WaitFor<SendMultipleView>());
+            var sendingPage = session.WaitFor<SendMultipleView>();
+            var sending = session.ModelOf<SendMultipleViewModel>(sendingPage);
             var cell = (Shared.ViewCellModels.Headers.SendOrderViewCellModel)Platform.RunOnMainThread(() => sending.Headers.Single());
+            Assert.Contains("$3.10", FirstRowTotals(sendingPage, "lstHeaders"));
             Assert.True(Until(() => cell.StatusText == "ATTENTION NEEDED", 60), cell.StatusText);
             Tap(session, sending.HeaderTappedCommand, cell);
             Assert.True(Until(() => Platform.Dialogs.Count > 0, 10));

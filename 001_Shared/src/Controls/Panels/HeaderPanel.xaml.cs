@@ -148,10 +148,12 @@ namespace Shared.Controls.Panels
             {
                 // The menu closes before the action runs, as the action may open another page.
                 await PopupNavigation.Instance.PopAsync(false);
+                // A line's key goes on where it has one; an image file name there is its icon, not a key.
+                string key = string.IsNullOrEmpty(item.Icon) || item.Icon.EndsWith(".png") ? item.Text : item.Icon;
                 var command = SlideoutCommand;
-                if (command != null && command.CanExecute(item.Text))
+                if (command != null && command.CanExecute(key))
                 {
-                    command.Execute(item.Text);
+                    command.Execute(key);
                 }
             };
             line.GestureRecognizers.Add(tap);

@@ -297,7 +297,7 @@ namespace Shared.Ordering.Creators
                 // Removing by prompt key keeps one type per key. Appending makes the new type the
                 // last one, which later steps read.
                 architect.Types.RemoveAll(x => x.Key == prompt.Key);
-                architect.Types.Add(new Auxiliary.Type(prompt.Key, type.Abbrev, type.Description, type.AllowOnlyOne));
+                architect.Types.Add(new Auxiliary.Type(prompt.Key, type.Abbrev, type.Description, type.AllowOnlyOne, type));
 
                 // An item with children leaves the step open, so Next runs nextType again for the
                 // child level with the accumulated Types.

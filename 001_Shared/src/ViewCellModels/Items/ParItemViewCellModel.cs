@@ -1,3 +1,4 @@
+using System;
 using System.Windows.Input;
 using Xamarin.Forms;
 
@@ -96,7 +97,8 @@ namespace Shared.ViewCellModels.Items
 		/// </summary>
 		protected virtual void applyQuantities()
 		{
-			double qty = Item.PAR - Item.QtyOnHand;
+			// An on-hand never counted (-1) counts as 0, as QOHQuantity shows it.
+			double qty = Item.PAR - Math.Max(Item.QtyOnHand, 0);
 			if (qty < 0) qty = 0;
 			Item.Qty = qty;
 		}

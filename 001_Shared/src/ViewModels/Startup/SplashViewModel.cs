@@ -4,6 +4,7 @@ using Shared.Background.Factories;
 using Shared.Background.Tasks;
 using Shared.Connectivity;
 using Shared.Data.Repositories;
+using Shared.Helpers.Connectivity;
 using Shared.Mapping;
 using Shared.Ordering.Elements;
 using Shared.Ordering.Favorites;
@@ -223,6 +224,15 @@ namespace Shared.ViewModels.Startup
                     if (reader.OfflineMode == SettingsReader.OfflineModeType.OfflineOnly)
                     {
                         settings.IsOffline = true;
+                    }
+
+                    // A device the server disabled stays disabled across restarts; its screen
+                    // restarts the app once the server enables it again.
+                    var disableHelper = new DisableHelper();
+                    if (disableHelper.IsDisabled)
+                    {
+                        disableHelper.ShowDisabledScreen();
+                        return;
                     }
 
                     //******************************
