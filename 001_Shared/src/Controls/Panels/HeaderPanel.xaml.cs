@@ -53,7 +53,7 @@ namespace Shared.Controls.Panels
         }
 
         /// <summary>
-        /// Runs with the Text of the menu line tapped.
+        /// Runs with the key of the menu line tapped, or its Text where it has none.
         /// </summary>
         public static readonly BindableProperty SlideoutCommandProperty = BindableProperty.Create("SlideoutCommand", typeof(ICommand), typeof(HeaderPanel), null);
         public ICommand SlideoutCommand
