@@ -7,12 +7,10 @@ using Shared.Commands;
 using Shared.Ordering.Containers;
 using Shared.ViewCellModels.Headers;
 using Shared.ViewModels.AccountsReceivable;
-using Shared.ViewModels.Creation;
 using Shared.ViewModels.Headers;
 using Shared.ViewModels.Sending;
 using Shared.ViewPopups.Headers;
 using Shared.Views.AccountsReceivable;
-using Shared.Views.Creation;
 using Shared.Views.Headers;
 using Shared.Views.Sending;
 using Xunit;
@@ -26,10 +24,7 @@ namespace BELLABEX.Tests
         /// <summary>New, group NORTH, customer C100, type "Collect payment": the menu of the AR header made.</summary>
         static ARMenuViewModel NewAR(AppSession session, HeaderViewModel home)
         {
-            StartNewInGroup(session, home, "NORTH");
-            TapCustomer(session, session.WaitFor<CustomerSelectView>(), "C100");
-            var types = session.ModelOf<TypeViewModel>(session.WaitFor<TypeSelectView>());
-            Tap(session, types.TypeTappedCommand, types.Items.Single(i => i.Abbrev == "AR"));
+            StartNewOfType(session, home, "C100", "AR");
             return session.ModelOf<ARMenuViewModel>(session.WaitFor<ARMenuView>());
         }
 

@@ -80,6 +80,15 @@ namespace BELLABEX.Tests
             Tap(session, groups.GroupTappedCommand, groups.Groups.Single(g => g.ID == groupId));
         }
 
+        /// <summary>New, group NORTH, the customer, then the type; the header made opens next.</summary>
+        internal static void StartNewOfType(AppSession session, HeaderViewModel home, string customer, string type)
+        {
+            StartNewInGroup(session, home, "NORTH");
+            TapCustomer(session, session.WaitFor<CustomerSelectView>(), customer);
+            var types = session.ModelOf<TypeViewModel>(session.WaitFor<TypeSelectView>());
+            Tap(session, types.TypeTappedCommand, types.Items.Single(i => i.Abbrev == type));
+        }
+
         /// <summary>New in the one-customer REPORTS group, whose customer list is skipped, then the report type.</summary>
         internal static void StartReport(AppSession session, string type)
         {

@@ -1,9 +1,7 @@
 using System;
 using System.Linq;
 using Phone;
-using Shared.ViewModels.Creation;
 using Shared.ViewModels.Ordering;
-using Shared.Views.Creation;
 using Shared.Views.Ordering;
 using Xunit;
 using static BELLABEX.Tests.NewOrderTests;
@@ -17,10 +15,7 @@ namespace BELLABEX.Tests
         {
             if (instantLookup) // items are otherwise looked up by the background queue
                 session.Server.Api.Data["OrderParameters"]["*"]["Parameters"]["queued lookup"] = "false";
-            StartNewInGroup(session, Activate(session), "NORTH");
-            TapCustomer(session, session.WaitFor<CustomerSelectView>(), "C100");
-            var types = session.ModelOf<TypeViewModel>(session.WaitFor<TypeSelectView>());
-            Tap(session, types.TypeTappedCommand, types.Items.First(t => t.Item.Abbrev == type));
+            StartNewOfType(session, Activate(session), "C100", type);
             return session.ModelOf<OrderViewModel>(session.WaitFor<OrderView>(60));
         }
 

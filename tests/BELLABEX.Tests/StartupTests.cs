@@ -3,12 +3,10 @@ using System.Linq;
 using System.Text.Json.Nodes;
 using Phone;
 using Shared.ViewModels.Categories;
-using Shared.ViewModels.Creation;
 using Shared.ViewModels.Headers;
 using Shared.ViewModels.Items;
 using Shared.ViewModels.Ordering;
 using Shared.Views.Categories;
-using Shared.Views.Creation;
 using Shared.Views.Headers;
 using Shared.Views.Items;
 using Shared.Views.Ordering;
@@ -19,14 +17,6 @@ namespace BELLABEX.Tests
 {
     public class StartupTests
     {
-        static void NewRegularOrder(AppSession session, HeaderViewModel home)
-        {
-            StartNewInGroup(session, home, "NORTH");
-            TapCustomer(session, session.WaitFor<CustomerSelectView>(), "C101");
-            var types = session.ModelOf<TypeViewModel>(session.WaitFor<TypeSelectView>());
-            Tap(session, types.TypeTappedCommand, types.Items.Single(i => i.Abbrev == "ORDER"));
-        }
-
         [Fact]
         public void ANewOrdersStartupsShowInTurnBeforeItAndOneDismissedStaysAway()
         {
@@ -35,7 +25,7 @@ namespace BELLABEX.Tests
                 new JsonObject { ["Label"] = "Dairy lists", ["Action"] = "lists", ["Parameters"] = "{\"Category\":[\"DAIRY\"]}" },
                 new JsonObject { ["Label"] = "Bakery", ["Action"] = "items", ["Parameters"] = "{\"Category\":[\"BAKERY\"],\"AllowDismissal\":true}" }) };
             var home = Activate(session);
-            NewRegularOrder(session, home);
+            StartNewOfType(session, home, "C101", "ORDER");
 
             // The lists start-up: a list under it opens its items, whose COMPLETE goes on to the next start-up.
             var lists = session.ModelOf<StartupCategoryViewModel>(session.WaitFor<StartupCategoryView>());
@@ -54,7 +44,7 @@ namespace BELLABEX.Tests
             home = session.ModelOf<HeaderViewModel>(session.WaitFor<HeaderView>());
 
             // Next time the dismissed one is skipped: Done on the lists opens the order.
-            NewRegularOrder(session, home);
+            StartNewOfType(session, home, "C101", "ORDER");
             lists = session.ModelOf<StartupCategoryViewModel>(session.WaitFor<StartupCategoryView>());
             Tap(session, lists.DoneCommand);
             session.ModelOf<OrderViewModel>(session.WaitFor<OrderView>());
