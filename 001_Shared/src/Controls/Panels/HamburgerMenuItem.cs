@@ -1,8 +1,8 @@
 namespace Shared.Controls.Panels
 {
     /// <summary>
-    /// One line of the header's slide-out menu. Tapping it sends Text to the page's
-    /// SlideoutCommand; an empty Text is a gap between groups of lines. Alert and Warning mark the
+    /// One line of the header's slide-out menu. Tapping it sends its key (Icon, unless that is an
+    /// image file name) or else its Text to the page's SlideoutCommand; an empty Text is a gap between groups of lines. Alert and Warning mark the
     /// line (red, amber) for something still required or worth a look.
     /// </summary>
     public class HamburgerMenuItem
