@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using Phone;
+using Shared.Ordering.Elements;
 using Shared.ViewCellModels.Items;
 using Shared.ViewModels.Ordering;
 using Shared.Views.Ordering;
@@ -60,6 +61,7 @@ namespace BELLABEX.Tests
             var tile = (ParItemViewDetailModel)detail.ItemModel;
             session.Run(() => tile.PARIncrement.Execute(null));
             Keys(session, detail, "10");
+            Assert.Equal(10, detail.ItemModel.Item.Qty);
             session.Run(() => tile.QOHIncrement.Execute(null));
             Keys(session, detail, "4");
             Assert.Equal(6, detail.ItemModel.Item.Qty);
@@ -70,6 +72,16 @@ namespace BELLABEX.Tests
             Enter(session, order, "10001");
             Assert.True(Platform.WaitUntil(() => Platform.RunOnMainThread(() => order.Items.Single().Item.Qty == 5), TimeSpan.FromSeconds(5)));
             Assert.Equal(5, Platform.RunOnMainThread(() => order.Items.Single().Item.QtyOnHand));
+
+            // A second item never counted: its first rescan counts one on hand.
+            Enter(session, order, "10005");
+            Assert.True(Looked(order, 2));
+            var bread = (ParItemViewCellModel)Platform.RunOnMainThread(() => order.Items.Single(i => i.Item.Number == "10005"));
+            session.Run(() => { bread.PARIncrement.Execute(null); bread.PARIncrement.Execute(null); });
+            Enter(session, order, "10005");
+            Item Bread() => Platform.RunOnMainThread(() => order.Items.Single(i => i.Item.Number == "10005").Item);
+            Assert.True(Platform.WaitUntil(() => Bread().QtyOnHand == 1, TimeSpan.FromSeconds(5)));
+            Assert.Equal(1, Bread().Qty);
         }
     }
 }

@@ -186,7 +186,8 @@ namespace Shared.ViewModels.Ordering
         /// </summary>
         void calculateQuantity()
         {
-            double qty = item.PAR - item.QtyOnHand;
+            // An on-hand never counted (-1) counts as 0.
+            double qty = item.PAR - Math.Max(item.QtyOnHand, 0);
             if (qty < 0) qty = 0;
             item.Qty = qty;
         }

@@ -29,6 +29,7 @@ namespace Shared.ViewModels.Ordering
         /// </summary>
         protected override void incrementItemQuantity(Item item, ItemViewCellModel itemViewCellModel, string scannedvalue)
         {
+            if (item.QtyOnHand < 0) item.QtyOnHand = 0;
             item.QtyOnHand = item.QtyOnHand + 1;
 
             double qty = item.PAR - item.QtyOnHand;

@@ -49,6 +49,7 @@ namespace Shared.ViewModels.Ordering
             {
                 // Without UOM scanning, on hand goes up by one and the order quantity becomes
                 // max(PAR − on hand, 0).
+                if (item.QtyOnHand < 0) item.QtyOnHand = 0;
                 item.QtyOnHand = item.QtyOnHand + 1;
 
                 double qty = item.PAR - item.QtyOnHand;
