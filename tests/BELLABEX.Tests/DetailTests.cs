@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using Phone;
-using Shared.Ordering.Elements;
 using Shared.ViewCellModels.Items;
 using Shared.ViewModels.Ordering;
 using Shared.Views.Ordering;
@@ -79,9 +78,8 @@ namespace BELLABEX.Tests
             var bread = (ParItemViewCellModel)Platform.RunOnMainThread(() => order.Items.Single(i => i.Item.Number == "10005"));
             session.Run(() => { bread.PARIncrement.Execute(null); bread.PARIncrement.Execute(null); });
             Enter(session, order, "10005");
-            Item Bread() => Platform.RunOnMainThread(() => order.Items.Single(i => i.Item.Number == "10005").Item);
-            Assert.True(Platform.WaitUntil(() => Bread().QtyOnHand == 1, TimeSpan.FromSeconds(5)));
-            Assert.Equal(1, Bread().Qty);
+            Assert.True(Platform.WaitUntil(() => Platform.RunOnMainThread(() => bread.Item.QtyOnHand == 1), TimeSpan.FromSeconds(5)));
+            Assert.Equal(1, bread.Item.Qty);
         }
     }
 }
