@@ -203,6 +203,9 @@ namespace Shared.Background.Tasks
 				BackgroundTask existing = queue.FirstOrDefault(x => x.Key == task.Key);
 				if (existing != null)
 				{
+					if (requeued)
+						return;
+
 					queue.Remove(existing);
 				}
 
