@@ -135,9 +135,8 @@ namespace Shared.Background.Tasks
                         item.OriginalDescription = response.ItemDetails[0].Description;
 
                         item.Number = response.ItemDetails[0].Substitute;
-                        item.Save(true);
-
                         successful = false;
+                        item.Save(true);
                     }
                     else
                     {
