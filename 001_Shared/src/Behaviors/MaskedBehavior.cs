@@ -8,7 +8,8 @@ namespace Shared.Behaviors
     public class MaskedBehavior : Behavior<Entry>
     {
         public static readonly BindableProperty MaskProperty =
-            BindableProperty.Create("Mask", typeof(string), typeof(MaskedBehavior), null);
+            BindableProperty.Create("Mask", typeof(string), typeof(MaskedBehavior), null,
+                propertyChanged: (bindable, oldValue, newValue) => ((MaskedBehavior)bindable).SetPositions());
 
         public string Mask
         {
