@@ -178,7 +178,7 @@ namespace Shared.Connectivity
             if (!settingsReader.GetSettings().IsOffline && status != null && !status.HasConnection) forceNewAssessment = true;
 
             //Resets the assessment frequency.
-            assessmentFrequencySeconds = 0;
+            assessmentFrequencySeconds = settingsReader.ConnectionCheckFrequencySeconds;
             // Also true when no status exists yet. The forced flag covers a last result without a
             // connection while online.
             if (forceNewAssessment || status == null || DateTime.Now.Subtract(status.AssessmentTime).TotalSeconds >= assessmentFrequencySeconds)
