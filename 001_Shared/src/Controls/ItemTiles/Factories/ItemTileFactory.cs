@@ -424,7 +424,8 @@ namespace Shared.Controls.ItemTiles.Factories
                     return new Xamarin.Forms.Rect(0, 0, 1, 1);
                 }
 
-                return new Xamarin.Forms.Rect(System.Convert.ToDouble(temp[0]), System.Convert.ToDouble(temp[1]), System.Convert.ToDouble(temp[2]), System.Convert.ToDouble(temp[3]));
+                System.Globalization.CultureInfo inv = System.Globalization.CultureInfo.InvariantCulture;
+                return new Xamarin.Forms.Rect(System.Convert.ToDouble(temp[0], inv), System.Convert.ToDouble(temp[1], inv), System.Convert.ToDouble(temp[2], inv), System.Convert.ToDouble(temp[3], inv));
             }
 
             public string Margin { get; set; } // Similar to a Thickness - Example: "0, 0, 0, 0"
