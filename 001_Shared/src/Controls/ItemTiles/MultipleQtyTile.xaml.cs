@@ -210,7 +210,7 @@ namespace Shared.Controls.ItemTiles {
 			// runs the decrement. This makes the minus target larger than the 60-unit button.
 			AbsoluteLayout.SetLayoutBounds(minusHelper, new Rectangle(1, 78, 70, 80));
 			AbsoluteLayout.SetLayoutFlags(minusHelper, AbsoluteLayoutFlags.XProportional);
-			minusHelper.SetBinding(VisualElement.IsVisibleProperty, "ShowMinusButton");
+			minusHelper.SetBinding(VisualElement.IsVisibleProperty, minusVisiblePath);
 			AddTapCommand(minusHelper, decrementPath);
 			column.Children.Add(minusHelper);
 
