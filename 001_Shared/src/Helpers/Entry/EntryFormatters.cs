@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 
 namespace Shared.Helpers.Entry
 {
@@ -23,9 +24,9 @@ namespace Shared.Helpers.Entry
         }
 
         /// <summary>
-        /// Digits are read as cents: dots are dropped and the last two digits become decimals. So
-        /// "123" becomes "1.23", "5" becomes "0.05" and "1.2" becomes "0.12". Text that fails to
-        /// parse gives "0.00".
+        /// Digits are read as cents: the device culture's decimal separator is dropped and put back
+        /// before the last two digits. So, with a dot, "123" becomes "1.23", "5" becomes "0.05"
+        /// and "1.2" becomes "0.12". Text that fails to parse gives "0.00".
         /// </summary>
         public static string AsPrice(string input)
         {
@@ -35,14 +36,15 @@ namespace Shared.Helpers.Entry
 
             string retVal = input;
 
-            retVal = retVal.Replace(".", "");
+            string separator = CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator;
+            retVal = retVal.Replace(separator, "");
 
             if (retVal.Length < 3)
             {
                 retVal = retVal.PadLeft(3, '0');
             }
 
-            retVal = retVal.Insert(retVal.Length - 2, ".");
+            retVal = retVal.Insert(retVal.Length - 2, separator);
 
             float n = 0;
 
