@@ -25,6 +25,8 @@ namespace Shared.Creators.Headers
         protected Settings settings;
         protected AR ar;
 
+        public Delegates.Delegates.OnHeaderCreatedDelegate HeaderCreated { get; set; }
+
         public ARCreator(INavigation navigation, Settings settings, AR ar)
         {
             this.navigation = navigation;
@@ -68,6 +70,7 @@ namespace Shared.Creators.Headers
             HeaderContainer.All.Add(ar);
             await LoadingPage.Hide();
 
+            HeaderCreated?.Invoke(ar);
             new ARStarter(navigation, settings, ar).Start();
         }
     }

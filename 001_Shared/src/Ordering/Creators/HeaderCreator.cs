@@ -419,6 +419,7 @@ namespace Shared.Ordering.Creators
             if (paramReader.TypeOfHeader == TypeOfHeader.AR)
             {
                 ARCreator creator = new ARCreator(navigation, settings, new AR(settings.User, architect));
+                creator.HeaderCreated = (obj) => { OnHeaderCreated?.Invoke(obj); };
                 creator.Next();
                 return;
             }
