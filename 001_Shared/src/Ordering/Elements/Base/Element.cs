@@ -316,9 +316,8 @@ namespace Shared.Ordering.Elements.Auxiliary
                 {
                     sColor = option.OptionParameter.DisplayColor;
                 }
-                // Unlike Color, a display colour here overrides the option colour because it is
-                // checked second.
-                if ((display != null) && (!string.IsNullOrEmpty(display.Color)))
+                // As in Color, the option colour takes precedence over the display colour.
+                else if ((display != null) && (!string.IsNullOrEmpty(display.Color)))
                 {
                     sColor = display.Color;
                 }
