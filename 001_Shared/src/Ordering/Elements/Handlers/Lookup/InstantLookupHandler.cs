@@ -104,7 +104,7 @@ namespace Shared.Ordering.Elements.Handlers.Lookup
 
                 // The chain records every number visited, so reaching one again stops the loop
                 // instead of cycling forever.
-                if (item.SubstitutionChain.Contains(response.ItemDetails[0].Substitute))
+                if (("," + item.SubstitutionChain).Contains("," + response.ItemDetails[0].Substitute + ","))
                 {
                     break;                  // Sub from AirCheck may create a circular reference... so break out
                 }
