@@ -172,6 +172,10 @@ namespace Shared.Ordering.Senders
             {
                 reportStatus(Status.Failed, "UNKNOWN ERROR OCCURRED");
             }
+            finally
+            {
+                if (!successful && cancelling) cancelled = true;
+            }
 
             return successful;
         }
