@@ -283,10 +283,10 @@ namespace Shared.ViewCellModels.Items
 
 			Item.Qty = qty;
 
-			Item.Save(true); //force save for backgrounding condition
-			// For a par-type order header, this call recomputes Qty by the UOM formula after the
-			// save, without saving again.
+			// For a par-type order header, this call recomputes Qty by the UOM formula, so the save
+			// follows it.
 			NotifyInputPropertiesChanged();
+			Item.Save(true); //force save for backgrounding condition
 		}
 
 		private void updateUOMOrderQuantity(bool saveItem = true, bool updateInputProperties = true)
