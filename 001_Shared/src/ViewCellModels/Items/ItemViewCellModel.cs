@@ -60,6 +60,7 @@ namespace Shared.ViewCellModels.Items
             htmlDetail3 = "";
             htmlDetail4 = "";
             htmlDetail5 = "";
+            htmlSquareDisplay = "";
         }
 
         public double ItemTileHeight
@@ -197,7 +198,7 @@ namespace Shared.ViewCellModels.Items
                 // first build.
                 if (String.IsNullOrEmpty(htmlDisplay) && Item.Details != null)
                 {
-                    string output = applyItemDataToHtmlString(Item.Details.HtmlDisplay, false);
+                    string output = applyItemDataToHtmlString(Item.Details.HtmlDisplay ?? "", false);
                     htmlDisplay = output;
                 }
                 return htmlDisplay;
@@ -1190,6 +1191,7 @@ namespace Shared.ViewCellModels.Items
             {
                 htmlDisplay = "";
                 htmlSquareDisplay = "";
+                RebuildHtml();
             }
 
             NotifyPropertyChanged(propertyName);
