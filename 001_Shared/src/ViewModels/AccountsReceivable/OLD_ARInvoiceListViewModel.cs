@@ -185,7 +185,7 @@ namespace Shared.ViewModels.AccountsReceivable
             get
             {
                 if (partial != null)
-                    return partial.Paid.ToString("F2");
+                    return (partial.Total - partial.Paid).ToString("F2");
                 return "";
             }
         }
