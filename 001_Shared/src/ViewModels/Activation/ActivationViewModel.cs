@@ -216,6 +216,11 @@ namespace Shared.ViewModels.Activation
 						RestartApplication();
 					}
 				}
+				else
+				{
+					await HideWaitScreen();
+					await displayErrorMessage(response);
+				}
 			}
 		}
 
