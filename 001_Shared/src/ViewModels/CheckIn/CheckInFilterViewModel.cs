@@ -316,10 +316,10 @@ namespace Shared.ViewModels.CheckIn
         {
             CameraScan.ScanResult result = obj as CameraScan.ScanResult;
 
-            // The camera is paused while a scan is handled, so one scan is processed at a time.
+            // The camera is paused while a scan is handled, so one scan is processed at a time; it is
+            // resumed when no package matches or when this page appears again.
             this.CameraScanPaused = true;
             await handleAsScan(result.Value);
-            this.CameraScanPaused = false;
         }
 
         private async Task onScanned(string value)
@@ -358,6 +358,7 @@ namespace Shared.ViewModels.CheckIn
             else
             {
                 await Xamarin.Forms.Application.Current.MainPage.DisplayAlert("Not Found", "No matching tote/package " + trimmed, "Okay");
+                this.CameraScanPaused = false;
                 return;
             }
         }
