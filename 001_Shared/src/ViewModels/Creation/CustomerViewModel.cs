@@ -51,9 +51,9 @@ namespace Shared.ViewModels.Creation
         {
             get
             {
-                // Height comes from the first shown customer, so an empty list throws here; 0 or
+                // Height comes from the first shown customer, or 0 when the list is empty; 0 or
                 // less falls back to 88.
-                var val = Customers.First().HtmlTileHeight;
+                var val = Customers.FirstOrDefault()?.HtmlTileHeight ?? 0;
 
                 if (val > 0)
                 {
