@@ -231,11 +231,11 @@ namespace Shared.ViewModels.Dashboards
             {
                 var result = new ObservableCollection<HamburgerMenuItem>();
 
-                // order.ParameterReader is read before the null check below, so a null order
-                // throws here. A non-empty Dash3BarOptions replaces the whole default menu with
+                // A null order gives no Dash3BarOptions, so the default menu is built. A non-empty
+                // Dash3BarOptions replaces the whole default menu with
                 // comma-separated "title:param" entries. Only the text before the first colon
                 // becomes the title and only the text after it becomes the param.
-                var dashOptions = order.ParameterReader.Dash3BarOptions;
+                var dashOptions = order?.ParameterReader.Dash3BarOptions;
                 if (string.IsNullOrEmpty(dashOptions))
                 {
                     result.Add(new HamburgerMenuItem("HOME"));
@@ -417,12 +417,12 @@ namespace Shared.ViewModels.Dashboards
 
         /// <summary>
         /// A sent order leaves the dashboard at once. A deleted order is replaced by a fresh
-        /// instance before any totals are read. The order.Deleted check is reached even when order
-        /// is null, for example after delete() set it to null.
+        /// instance before any totals are read. A null order, for example after delete() set it
+        /// to null, also leaves the dashboard at once.
         /// </summary>
         public async override void ViewAppearing(bool firstAppearance)
         {
-            if (order != null && order.Sent == true)
+            if (order == null || order.Sent == true)
             {
                 BackMethod();
                 return;
@@ -843,14 +843,19 @@ namespace Shared.ViewModels.Dashboards
                 }
             }
 
+            if (categories.Count == 0)
+            {
+                await HideWaitScreen();
+                return;
+            }
+
             {
                 var filter = new Filter(categories);
 
                 var webApiItems = new WebApiItem(settings);
                 var response = await webApiItems.Search(settings.User, order, filter, "");
 
-                // categories.Last() throws when the tile has no DashboardParameters, because the
-                // list is then empty.
+                // A tile with no categories returned above, so the list is not empty here.
                 var itemView = ItemListViewFactory.Category(order, categories.Last(), filter, response.ItemSetDisplay, response.ItemDetails, null, null, true, true, true);
                 await navigation.PushAsync(itemView, false);
             }
