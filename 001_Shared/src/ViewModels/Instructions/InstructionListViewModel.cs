@@ -46,9 +46,11 @@ namespace Shared.ViewModels.Instructions
             if (!string.IsNullOrEmpty(instruction.Value))
             {
                 this.Items.ForEach(x => x.Selected = false);
-                // The saved Value must match some item's Abbrev. Every other item is cleared
+                // The saved Value is matched against each item's Abbrev. Every other item is cleared
                 // first, so at most one is marked.
-                this.Items.FirstOrDefault(x => x.Abbrev == instruction.Value).Selected = true;
+                var match = this.Items.FirstOrDefault(x => x.Abbrev == instruction.Value);
+                if (match != null)
+                    match.Selected = true;
             }
 
             SearchTextChangedCommand = new Command(searchTextChangedMethod);
