@@ -581,6 +581,8 @@ namespace Shared.ViewModels.Items
         private void insertViewCell(ItemViewCellModel viewCell, int index, ItemGroupViewCellModel group)
         {
             VisibleItems.Insert(index, viewCell);
+            VisibleItems = new List<ItemViewCellModel>(VisibleItems);
+            NotifyPropertyChanged("VisibleItems");
         }
 
         private void OnListQuantityDone(object obj)
