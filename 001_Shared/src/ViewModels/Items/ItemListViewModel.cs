@@ -1024,7 +1024,7 @@ namespace Shared.ViewModels.Items
 
             // Pauses camera scanning while this value is matched and acted on.
             CameraScanPaused = true;
-            performFindSearch(result.Value, true);
+            await performFindSearch(result.Value, true);
             CameraScanPaused = false;
         }
 
@@ -1465,6 +1465,7 @@ namespace Shared.ViewModels.Items
                     int index = -1;
                     ItemGroupViewCellModel group = null;
 
+                    int allIndex = allItems.IndexOf(viewCell);
                     removeViewCell(viewCell, out index, out group);
                     string originalNumber = item.Number;
                     string originalDescription = item.Details.Description;
@@ -1506,6 +1507,10 @@ namespace Shared.ViewModels.Items
 
 
                     insertViewCell(model, index, group);
+                    if (allIndex >= 0)
+                    {
+                        allItems[allIndex] = model;
+                    }
                 }
                 else
                 {
