@@ -719,7 +719,8 @@ namespace Shared.ViewModels.Ordering
 				initialFocusRequested = true;
 
 				await Task.Delay(250);
-				this.QuantityKeypadVisible = true;
+				if (this.IsKeypadButtonVisible)
+					this.QuantityKeypadVisible = true;
 			}
 		}
 
