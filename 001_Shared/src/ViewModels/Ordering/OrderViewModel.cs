@@ -1141,7 +1141,7 @@ namespace Shared.ViewModels.Ordering
                         {
                             scannedvalue = Barcode.ExpandUPCE0(scannedvalue);
                         }
-                        if (scannedvalue == item.Details.UPC1)
+                        if (item.Details != null && scannedvalue == item.Details.UPC1)
                         {
                             if (item.UOM1OnHand < 0)
                             {
@@ -1415,9 +1415,9 @@ namespace Shared.ViewModels.Ordering
 
         /// <summary>
         /// Core entry path for typed and scanned values. The reader is disabled first and
-        /// re-enabled only by completeSearch after a 250 ms delay, so every exit that should resume
-        /// scanning must go through completeSearch. The empty-value return skips it and leaves the
-        /// reader disabled.
+        /// re-enabled after a 250 ms delay by completeSearch or enableReader, so every exit that
+        /// should resume scanning must go through one of them. The empty-value return calls
+        /// enableReader directly.
         /// </summary>
         private async Task<ItemViewCellModel> performSearch(bool scanned)
         {
@@ -1427,6 +1427,7 @@ namespace Shared.ViewModels.Ordering
             string value = getSearchValue(out milliseconds);
             if (string.IsNullOrEmpty(value))
             {
+                enableReader();
                 return null;
             }
 
@@ -1541,7 +1542,7 @@ namespace Shared.ViewModels.Ordering
                     //urm handling...
                     if (Setup.Settings.Instance.User.SupplierCode.ToLower() == "urm")
                     {
-                        if (!completedMultiplePrompt)
+                        if (!completedMultiplePrompt && item.Details != null)
                         {                            
                             Option qtyListOption = item.Details.OptionList.FirstOrDefault(x => ((x.Popup) && (x.Type.ToLower() == "listqty")));
                             if (qtyListOption != null && item.Details.OptionList.Count == 1)
