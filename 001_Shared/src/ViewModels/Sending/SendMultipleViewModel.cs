@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
+using System.Threading.Tasks;
 using Shared;
 using Shared.Background.Tasks;
 using Shared.Commands;
@@ -308,7 +309,14 @@ namespace Shared.ViewModels.Sending
                 header.ForceSave();
 
                 if (yes)
+                {
+                    // A send still running finishes first, so the resend does not run beside it.
+                    while (!sendComplete)
+                    {
+                        await Task.Delay(100);
+                    }
                     send(header);
+                }
             }
             else if (message != null)
             {
