@@ -173,6 +173,7 @@ namespace Shared.ViewModels.Sending
 
             if (sendImmediately)
             {
+                sendImmediately = false;
                 sendingStarted = false;
                 IsPreparingToSend = false;
                 IsReadyToSend = true;
@@ -303,9 +304,9 @@ namespace Shared.ViewModels.Sending
                 else
                     action = warning.NoAction;
 
-                // warning.NoAction or YesAction must not be null here, since Bypass is read from
-                // the chosen action.
-                warning.Bypassed = action.Bypass;
+                // Bypass is read from the chosen action when one is set.
+                if (action != null)
+                    warning.Bypassed = action.Bypass;
                 header.ForceSave();
             }
             else if (message != null)
@@ -542,6 +543,7 @@ namespace Shared.ViewModels.Sending
                 {
                     BackColor = new Color(1, 0, 0, 0.5);
                     StatusText = "Sorry, but there was a problem submitting your order.  Please try again later.";
+                    sendingStarted = false;
                 }
                 else
                 {
