@@ -569,7 +569,7 @@ namespace Shared.WebApi.Offline.DB{
 						foreach (JProperty prop in item.Properties()) {
 							string nameval = prop.Value.ToString().ToLower ();
 							string searchval = searchvalue.ToLower ();
-							if (prop.Value.ToString ().ToLower () == searchvalue.ToLower ()) {
+							if (string.Equals (prop.Name, searchfield, StringComparison.OrdinalIgnoreCase) && prop.Value.ToString ().ToLower () == searchvalue.ToLower ()) {
 								result = item.ToString ();
 							}
 						}
