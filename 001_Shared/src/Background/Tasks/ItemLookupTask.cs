@@ -122,7 +122,7 @@ namespace Shared.Background.Tasks
                     }
                     else if(response.ItemDetails[0].HasSubstitute
                             && response.ItemDetails.Count == 1
-                            && !item.SubstitutionChain.Contains(response.ItemDetails[0].Substitute)
+                            && !("," + item.SubstitutionChain).Contains("," + response.ItemDetails[0].Substitute + ",")
                            )
                     {
                         // Appends the looked-up number to the chain and switches to the
