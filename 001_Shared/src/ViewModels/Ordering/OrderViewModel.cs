@@ -1225,6 +1225,11 @@ namespace Shared.ViewModels.Ordering
                     {
                         categories.Add(new Category() { ID = item });
                     }
+                    if (categories.Count == 0)
+                    {
+                        await HideWaitScreen();
+                        break;
+                    }
                     int numberOfCategories = categories.Count;
                     var filter = new Filter(categories);
 
