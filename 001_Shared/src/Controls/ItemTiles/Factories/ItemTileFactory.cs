@@ -442,7 +442,8 @@ namespace Shared.Controls.ItemTiles.Factories
                     return new Thickness(0);
                 }
 
-                return new Thickness(System.Convert.ToDouble(temp[0]), System.Convert.ToDouble(temp[1]), System.Convert.ToDouble(temp[2]), System.Convert.ToDouble(temp[3]));
+                System.Globalization.CultureInfo inv = System.Globalization.CultureInfo.InvariantCulture;
+                return new Thickness(System.Convert.ToDouble(temp[0], inv), System.Convert.ToDouble(temp[1], inv), System.Convert.ToDouble(temp[2], inv), System.Convert.ToDouble(temp[3], inv));
             }
 
             public string Padding { get; set; } // Similar to a Thickness - Example: "0, 0, 0, 0"
@@ -459,7 +460,8 @@ namespace Shared.Controls.ItemTiles.Factories
                     return new Thickness(0);
                 }
 
-                return new Thickness(System.Convert.ToDouble(temp[0]), System.Convert.ToDouble(temp[1]), System.Convert.ToDouble(temp[2]), System.Convert.ToDouble(temp[3]));
+                System.Globalization.CultureInfo inv = System.Globalization.CultureInfo.InvariantCulture;
+                return new Thickness(System.Convert.ToDouble(temp[0], inv), System.Convert.ToDouble(temp[1], inv), System.Convert.ToDouble(temp[2], inv), System.Convert.ToDouble(temp[3], inv));
             }
 
             public string Flags { get; set; } // Similar to an AbsoluteLayout flags - Example: "XProportional, YProportional, WidthProportional, HeightProportional"
@@ -572,7 +574,7 @@ namespace Shared.Controls.ItemTiles.Factories
             public double GetPlusWidthPercent()
             {
                 double percent = 0.33;
-                if (!double.TryParse(PlusWidthPercent, out percent))
+                if (!double.TryParse(PlusWidthPercent, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out percent))
                 {
                     percent = 0.33;
                 }
@@ -583,7 +585,7 @@ namespace Shared.Controls.ItemTiles.Factories
             public double GetMinusWidthPercent()
             {
                 double percent = 0.33;
-                if (!double.TryParse(MinusWidthPercent, out percent))
+                if (!double.TryParse(MinusWidthPercent, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out percent))
                 {
                     percent = 0.33;
                 }
@@ -594,7 +596,7 @@ namespace Shared.Controls.ItemTiles.Factories
             public double GetQtyWidthPercent()
             {
                 double percent = 0.34;
-                if (!double.TryParse(QtyWidthPercent, out percent))
+                if (!double.TryParse(QtyWidthPercent, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out percent))
                 {
                     percent = 0.34;
                 }
