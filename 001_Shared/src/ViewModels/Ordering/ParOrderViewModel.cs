@@ -28,7 +28,7 @@ namespace Shared.ViewModels.Ordering
                 // A short UPC-E code is expanded first so that it can equal the stored full-length
                 // UPC1.
                 if (Barcode.IsUPCE0(scannedvalue)) scannedvalue = Barcode.ExpandUPCE0(scannedvalue);
-                if (scannedvalue == item.Details.UPC1)
+                if (item.Details != null && scannedvalue == item.Details.UPC1)
                 {
                     if (item.UOM1OnHand < 0) item.UOM1OnHand = 0;
                     item.UOM1OnHand = item.UOM1OnHand + 1;
