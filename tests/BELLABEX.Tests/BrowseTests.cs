@@ -40,5 +40,27 @@ namespace BELLABEX.Tests
             Tap(session, sorts.ApplyCommand);
             Assert.Equal(new[] { "10009", "10004", "10003", "10002", "10001" }, Visible(browse));
         }
+
+        [Fact]
+        public void AnAcceptedSubstituteTakesTheTappedRowsPlaceOnScreen()
+        {
+            using var session = new AppSession();
+            var browse = SendingTests.OpenBrowseOrder(session);
+            var page = Platform.CurrentPage;
+            var discontinued = Platform.RunOnMainThread(() => browse.VisibleItems.Single(c => c.Item.Number == "10009"));
+            NewOrderTests.Tap(session, discontinued.ItemTappedCommand, discontinued);
+            Assert.True(Platform.WaitUntil(() => Platform.Dialogs.Count > 0, TimeSpan.FromSeconds(10)));
+            Assert.Equal("Substitute Item", Platform.Dialogs[0].Title);
+            Platform.Dialogs[0].Press("Yes");
+            var detail = session.ModelOf<Shared.ViewModels.Ordering.DetailViewModel>(session.WaitFor<Shared.Views.Ordering.Details.DetailView>());
+            NewOrderTests.Tap(session, detail.DoneCommand);
+            session.WaitFor<Shared.Views.Items.ItemBrowseView>();
+
+            // The rows the list shows, not only the view model's list, carry the substitute.
+            var rows = Platform.RunOnMainThread(() => ((Grid)((ScrollView)page.FindByName<Syncfusion.ListView.XForms.SfListView>("lstItems").Children[0]).Content)
+                .Children.Select(v => v.BindingContext).OfType<Shared.ViewCellModels.Items.ItemViewCellModel>().Select(c => c.Item.Number).ToArray());
+            Assert.DoesNotContain("10009", rows);
+            Assert.Equal(2, rows.Count(n => n == "10001"));
+        }
     }
 }
