@@ -46,6 +46,16 @@ namespace BELLABEX.Tests
             var milk = session.ModelOf<CategoryItemListViewModel>(session.WaitFor<CategoryItemListView>());
             Assert.Equal(new[] { "10001", "10002", "10009" }, Listed(milk));
 
+            // A substitute accepted for a tapped row stays in its place when the list is filtered by typing.
+            var discontinued = Platform.RunOnMainThread(() => milk.ListItems.Single(c => c.Item.Number == "10009"));
+            Tap(session, discontinued.ItemTappedCommand, discontinued);
+            Assert.True(Platform.WaitUntil(() => Platform.Dialogs.Count > 0, TimeSpan.FromSeconds(10)));
+            Platform.Dialogs[0].Press("Yes");
+            Tap(session, session.ModelOf<DetailViewModel>(session.WaitFor<DetailView>()).DoneCommand);
+            var milkPage = session.WaitFor<CategoryItemListView>();
+            session.Run(() => milkPage.FindByName<Entry>("searchEntry").Text = "whole");
+            Assert.Equal(new[] { "10001", "10001" }, Listed(milk));
+
             // Search from the order screen: the text finds the items that hold it.
             session.Run(() => { while (Platform.CurrentPage is not OrderView) Platform.CurrentPage.Navigation.PopAsync(false); });
             var search = session.ModelOf<SearchItemListViewModel>(Menu<SearchItemListView>(session, order, "search"));
