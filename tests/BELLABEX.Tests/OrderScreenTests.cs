@@ -57,6 +57,10 @@ namespace BELLABEX.Tests
             Platform.Dialogs[0].Press("Okay");
             Assert.Empty(session.ModelOf<OrderViewModel>(Platform.CurrentPage).Items);
             Assert.DoesNotContain(Platform.RunOnMainThread(() => order.CurrentOrder.All()), i => !i.Deleted);
+
+            // An entry of nothing but a control character searches for nothing and turns the reader back on.
+            Enter(session, order, "\t");
+            Assert.True(Platform.WaitUntil(() => PhoneScanner.Enabled, TimeSpan.FromSeconds(5)));
         }
 
         [Fact]
