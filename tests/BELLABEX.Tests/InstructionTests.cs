@@ -35,6 +35,17 @@ namespace BELLABEX.Tests
         }
 
         [Fact]
+        public void AListAnswerThatMatchesNoItemOpensTheListWithNothingChosen()
+        {
+            using var session = new AppSession();
+            session.Server.Api.Data["OrderParameters"]["*"]["Instructions"][1]["Value"] = "TUE";
+            var list = OpenInstructions(session, OpenNewOrder(session));
+            Tap(session, list.InstructionTappedCommand, list.Instructions.Single(i => i.Instruction.Key == "DELIVERY"));
+            var page = session.WaitFor<InstructionListView>();
+            Assert.DoesNotContain(((InstructionListViewModel)page.BindingContext).Items, i => i.Selected);
+        }
+
+        [Fact]
         public void EachEditorsAnswerClearsItsRequiredFlagAndIsKeptByTheReopenedOrder()
         {
             using var session = new AppSession();
