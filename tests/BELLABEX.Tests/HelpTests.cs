@@ -51,7 +51,8 @@ namespace BELLABEX.Tests
             tiles.Add(new JsonObject { ["Abbrev"] = "HELP", ["Description"] = "Help", ["Action"] = "help" });
             tiles.Add(new JsonObject { ["Abbrev"] = "GUIDE", ["Description"] = "Guide", ["Action"] = "html", ["Parameters"] = $"{{\"Url\":\"{document}\"}}" });
             data["OrderParameters"]["*"]["DashboardItems"] = new JsonArray(new JsonObject { ["Text"] = "Guide", ["Action"] = "pdf", ["Section"] = "grid",
-                ["Row"] = 0, ["Column"] = 0, ["RowSpan"] = 1, ["ColumnSpan"] = 1, ["Parameters"] = $"{{\"Url\":\"{document}\"}}" });
+                ["Row"] = 0, ["Column"] = 0, ["RowSpan"] = 1, ["ColumnSpan"] = 1, ["Parameters"] = $"{{\"Url\":\"{document}\"}}" },
+                new JsonObject { ["Text"] = "Items", ["Action"] = "items", ["Section"] = "grid", ["Row"] = 0, ["Column"] = 1, ["RowSpan"] = 1, ["ColumnSpan"] = 1 });
             NewOrderTests.AnswerActivation(session);
             NewOrderTests.PickGroupAndCustomer(session, "NORTH", "C101");
             var dashboard = session.WaitFor<TypeDashboardView>();
@@ -89,6 +90,10 @@ namespace BELLABEX.Tests
             report["Items"].AsArray().RemoveAt(0);
             data["CustomerSet"]["AlwaysShowList"] = false;
             Assert.True(Platform.PressBack());
+            // An items tile that names no category opens nothing and leaves no wait screen.
+            TapTile(session, session.WaitFor<OrderDashboardView>(), m => ((DashboardViewCellModel)m).Item.Action == "items");
+            Assert.True(Platform.WaitUntil(() => PopupNavigation.Instance.PopupStack.Count == 0, TimeSpan.FromSeconds(5)));
+            Assert.Empty(Platform.Errors);
             session.WaitFor<OrderDashboardView>();
             NewOrderTests.TapMenuLine(session, "HOME");
             var groups = session.ModelOf<GroupViewModel>(session.WaitFor<GroupSelectView>());
