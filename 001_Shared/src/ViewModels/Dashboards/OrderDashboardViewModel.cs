@@ -837,9 +837,9 @@ namespace Shared.ViewModels.Dashboards
             var categories = new List<Category>();
             if (item.DashboardParameters != null)
             {
-                foreach (var molly in item.DashboardParameters.Category)
+                foreach (var categoryId in item.DashboardParameters.Category)
                 {
-                    categories.Add(new Category(molly));
+                    categories.Add(new Category(categoryId));
                 }
             }
 
@@ -889,9 +889,9 @@ namespace Shared.ViewModels.Dashboards
             var categories = new List<Category>();
             if (item.DashboardParameters != null)
             {
-                foreach (var molly in item.DashboardParameters.Category)
+                foreach (var categoryId in item.DashboardParameters.Category)
                 {
-                    categories.Add(new Category(molly));
+                    categories.Add(new Category(categoryId));
                 }
             }
 
