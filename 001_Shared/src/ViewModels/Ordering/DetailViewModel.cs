@@ -346,9 +346,9 @@ namespace Shared.ViewModels.Ordering
 					new Option("substitute", item.OriginalItem, item.OriginalDescription)));
 			}
 
-			foreach (Option razzle in item.Details.OptionList)
+			foreach (Option option in item.Details.OptionList)
 			{
-				this.Options.Add(new OptionViewCellModel(razzle));
+				this.Options.Add(new OptionViewCellModel(option));
 			}
 
 			this.OptionTappedCommand = new TapCommand(this.optionTappedMethod, this.optionTappedCanExecute);
