@@ -33,34 +33,34 @@ namespace Shared.Views.Web
 
                     // Only one viewer is created per page, chosen by typeOfAction; any other
                     // WebActionType value leaves row 1 empty.
-                    SfPdfViewer bob = new SfPdfViewer()
+                    SfPdfViewer pdfViewer = new SfPdfViewer()
                     {
                         
                     };
 
                     // Row 1 is the "*" row between the 50-high header and the 60-high DONE bar, so
                     // the viewer fills the remaining height.
-                    Grid.SetRow(bob, 1);
-                    bob.HyperlinkClicked += Viewer_HyperlinkClicked;
+                    Grid.SetRow(pdfViewer, 1);
+                    pdfViewer.HyperlinkClicked += Viewer_HyperlinkClicked;
                     // Binds by name to the view model's DocumentStream, which resolves once
                     // BindingContext is set at the end of the constructor.
-                    bob.SetBinding(SfPdfViewer.InputFileStreamProperty, "DocumentStream");
+                    pdfViewer.SetBinding(SfPdfViewer.InputFileStreamProperty, "DocumentStream");
 
-                    grid.Children.Add(bob);
+                    grid.Children.Add(pdfViewer);
 
                     break;
                 case WebActionType.Html:
 
-                    WebView mike = new WebView()
+                    WebView webView = new WebView()
                     {
 
                     };
 
-                    mike.Navigating += View_Navigating;
-                    Grid.SetRow(mike, 1);
-                    mike.SetBinding(WebView.SourceProperty, "Url");
+                    webView.Navigating += View_Navigating;
+                    Grid.SetRow(webView, 1);
+                    webView.SetBinding(WebView.SourceProperty, "Url");
 
-                    grid.Children.Add(mike);
+                    grid.Children.Add(webView);
 
                     break;
             }
