@@ -135,44 +135,44 @@ namespace Shared.Ordering.Auxiliary
             {
                 // Reads the same key as TypeOfHeaderValue, which returns the raw lowercased string
                 // instead of the enum.
-                string st_t = getParameterValue("entry type");
-                if (st_t == "browse")
+                string entryType = getParameterValue("entry type");
+                if (entryType == "browse")
                 {
                     return TypeOfHeader.Browse;
                 }
-                else if (st_t == "ar")
+                else if (entryType == "ar")
                 {
                     return TypeOfHeader.AR;
                 }
-                else if (st_t == "par")
+                else if (entryType == "par")
                 {
                     return TypeOfHeader.Par;
                 }
-                else if (st_t == "parbuild")
+                else if (entryType == "parbuild")
                 {
                     return TypeOfHeader.ParBuild;
                 }
-                else if (st_t == "parmult")
+                else if (entryType == "parmult")
                 {
                     return TypeOfHeader.ParMultipleQty;
                 }
-                else if (st_t == "parpercent")
+                else if (entryType == "parpercent")
                 {
                     return TypeOfHeader.ParPercent;
                 }
-                else if (st_t == "multipleqty")
+                else if (entryType == "multipleqty")
                 {
                     return TypeOfHeader.MultipleQty;
                 }
-                else if (st_t == "checkin")
+                else if (entryType == "checkin")
                 {
                     return TypeOfHeader.CheckIn;
                 }
-                else if (st_t == "survey")
+                else if (entryType == "survey")
                 {
                     return TypeOfHeader.Survey;
                 }
-                else if (st_t == "receiving")
+                else if (entryType == "receiving")
                 {
                     return TypeOfHeader.Receiving;
                 }
