@@ -234,8 +234,8 @@ namespace Shared.WebApi.Offline.DB{
 									value = "";
 									List<Dictionary<string, object>> allrows = cmd.ExecuteQuery ();
 									if (allrows.Count > 0) {
-										KeyValuePair<string,object> patattr = allrows [0].First ();
-										value = patattr.Value == null ? "" : patattr.Value.ToString ();
+										KeyValuePair<string,object> firstColumn = allrows [0].First ();
+										value = firstColumn.Value == null ? "" : firstColumn.Value.ToString ();
 									}
 								} else {
 									value = value.Replace ("'", "");
