@@ -478,16 +478,16 @@ namespace Shared.ViewModels.Items
                 Item substituteItem = new Item();
                 substituteItem.Number = item.Details.Substitute;
                 WebApiItem api = new WebApiItem(settings);
-                ItemDetailResponseRev se = await api.Lookup(settings.User, order, substituteItem);
+                ItemDetailResponseRev substituteResponse = await api.Lookup(settings.User, order, substituteItem);
                 // An empty lookup result is treated as not found. The wait screen is hidden before
                 // returning.
-                if (se.ItemDetails.Count == 0)
+                if (substituteResponse.ItemDetails.Count == 0)
                 {
                     await DisplayAlert("Unknown Substitute", "Sorry, but we were unable to get the substitute information.  Please check your connection and try again later.", "Okay");
                     await HideWaitScreen();
                     return;
                 }
-                ItemDetail detail = se.ItemDetails[0];
+                ItemDetail detail = substituteResponse.ItemDetails[0];
                 if (await DisplayAlert("Substitute Item", "There is a substitute for this item.\r\n\r\n" + detail.Number + "\r\n" + detail.Description + "\r\n\r\nWould you like to use this item?", "Yes", "No"))
                 {
                     //really, first remove the existing backer
@@ -508,7 +508,7 @@ namespace Shared.ViewModels.Items
                     if (item == null)
                     {
                         item = new Item(order, substituteItem.Number);
-                        item.ApplyDetails(se.ItemDetails);
+                        item.ApplyDetails(substituteResponse.ItemDetails);
                         item.ListId = listid;
                         item.OriginalItem = itemNumber;
                         item.OriginalDescription = orig;
