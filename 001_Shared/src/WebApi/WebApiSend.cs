@@ -56,8 +56,8 @@ namespace Shared.WebApi
 
                 //Get / update all order information
                 string requestUrl = url + "/send/order";
-				PostResult<SendOrderResponse> erg = await this.Post<SendOrderResponse>(requestUrl, request);
-				response = erg.Value;
+				PostResult<SendOrderResponse> result = await this.Post<SendOrderResponse>(requestUrl, request);
+				response = result.Value;
             }
             catch (Exception)
             {
@@ -104,8 +104,8 @@ namespace Shared.WebApi
                 string requestUrl = url + "/send/items";
 				var jsonRequest = this.contentToJSON(request);
 
-				PostResult<SendItemResponse> erg = await this.Post<SendItemResponse>(requestUrl, request);
-				response = erg.Value;
+				PostResult<SendItemResponse> result = await this.Post<SendItemResponse>(requestUrl, request);
+				response = result.Value;
 			}
 			catch (Exception ex)
             {
@@ -135,8 +135,8 @@ namespace Shared.WebApi
  
                 //Update order information
                 string requestUrl = url + "/check/order";
-				PostResult<CheckOrderResponse> erg = await this.Post<CheckOrderResponse>(requestUrl, request);
-				response = erg.Value;
+				PostResult<CheckOrderResponse> result = await this.Post<CheckOrderResponse>(requestUrl, request);
+				response = result.Value;
 			}
 			catch (Exception)
             {
@@ -196,8 +196,8 @@ namespace Shared.WebApi
 
                 //Get / update all order information
                 string requestUrl = url + "/finish/order";
-				PostResult<FinishOrderResponse> erg = await this.Post<FinishOrderResponse>(requestUrl, request);
-				response = erg.Value;
+				PostResult<FinishOrderResponse> result = await this.Post<FinishOrderResponse>(requestUrl, request);
+				response = result.Value;
 			}
 			catch (Exception ex)
             {
@@ -233,8 +233,8 @@ namespace Shared.WebApi
 
                 //Update ar information
                 string requestUrl = url + "/send/ar";
-				PostResult<SendARResponse> erg = await this.Post<SendARResponse>(requestUrl, request);
-				response = erg.Value;
+				PostResult<SendARResponse> result = await this.Post<SendARResponse>(requestUrl, request);
+				response = result.Value;
 			}
 			catch (Exception ex)
             {
@@ -273,8 +273,8 @@ namespace Shared.WebApi
                 };
                 //Update ar information
                 string requestUrl = url + "/send/payments";
-				PostResult<SendPaymentResponse> erg = await this.Post<SendPaymentResponse>(requestUrl, request);
-				response = erg.Value;
+				PostResult<SendPaymentResponse> result = await this.Post<SendPaymentResponse>(requestUrl, request);
+				response = result.Value;
 			}
 			catch (Exception ex)
             {
@@ -302,8 +302,8 @@ namespace Shared.WebApi
 
                 //Update ar information
                 string requestUrl = url + "/check/ar";
-				PostResult<CheckARResponse> erg = await this.Post<CheckARResponse>(requestUrl, request);
-				response = erg.Value;
+				PostResult<CheckARResponse> result = await this.Post<CheckARResponse>(requestUrl, request);
+				response = result.Value;
 			}
 			catch (Exception ex)
             {
@@ -333,8 +333,8 @@ namespace Shared.WebApi
 
                 //Update ar information
                 string requestUrl = url + "/finish/ar";
-				PostResult<FinishARResponse> erg = await this.Post<FinishARResponse>(requestUrl, request);
-				response = erg.Value;
+				PostResult<FinishARResponse> result = await this.Post<FinishARResponse>(requestUrl, request);
+				response = result.Value;
 			}
 			catch (Exception ex)
             {
@@ -366,8 +366,8 @@ namespace Shared.WebApi
  
                 //Get / update all order information
                 string requestUrl = url + "/delete/order";
-				PostResult<SendOrderResponse> erg = await this.Post<SendOrderResponse>(requestUrl, request);
-				response = erg.Value;
+				PostResult<SendOrderResponse> result = await this.Post<SendOrderResponse>(requestUrl, request);
+				response = result.Value;
 			}
 			catch (Exception ex)
             {
@@ -408,8 +408,8 @@ namespace Shared.WebApi
 
                 //Update order information
                 string requestUrl = url + "/delete/items";
-				PostResult<SendItemResponse> erg = await this.Post<SendItemResponse>(requestUrl, request);
-				response = erg.Value;
+				PostResult<SendItemResponse> result = await this.Post<SendItemResponse>(requestUrl, request);
+				response = result.Value;
 			}
 			catch (Exception ex)
             {
@@ -438,8 +438,8 @@ namespace Shared.WebApi
 
                 //Update ar information
                 string requestUrl = url + "/delete/ar";
-				PostResult<SendARResponse> erg = await this.Post<SendARResponse>(requestUrl, request);
-				response = erg.Value;
+				PostResult<SendARResponse> result = await this.Post<SendARResponse>(requestUrl, request);
+				response = result.Value;
 			}
 			catch (Exception ex)
             {
@@ -479,8 +479,8 @@ namespace Shared.WebApi
                 };
                 //Update ar information
                 string requestUrl = url + "/delete/payments";
-				PostResult<SendPaymentResponse> erg = await this.Post<SendPaymentResponse>(requestUrl, request);
-				response = erg.Value;
+				PostResult<SendPaymentResponse> result = await this.Post<SendPaymentResponse>(requestUrl, request);
+				response = result.Value;
 			}
 			catch (Exception)
             {
@@ -518,8 +518,8 @@ namespace Shared.WebApi
                 };
                 string requestUrl = url + "/send/favorites";
 
-				PostResult<SendFavoriteResponse> erg = await this.Post<SendFavoriteResponse>(requestUrl, request);
-				response = erg.Value;
+				PostResult<SendFavoriteResponse> result = await this.Post<SendFavoriteResponse>(requestUrl, request);
+				response = result.Value;
 			}
 			catch (Exception)
             {

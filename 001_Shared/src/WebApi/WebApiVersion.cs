@@ -46,8 +46,8 @@ namespace Shared.WebApi
 
                 string requestUrl = url + "/version/get";
 
-				PostResult<VersionResponse> erg = await this.Post<VersionResponse>(requestUrl, request);
-				response = erg.Value;
+				PostResult<VersionResponse> result = await this.Post<VersionResponse>(requestUrl, request);
+				response = result.Value;
 			}
 
 			catch (System.Net.WebException)
