@@ -56,7 +56,7 @@ namespace Shared.ViewModels.Items
             }
         }
 
-        public override object PrintableObject => can;
+        public override object PrintableObject => currentOrder;
 
         /// <summary>
         /// itemSet must not be null, since its SetParameters is read without a check.
@@ -105,7 +105,7 @@ namespace Shared.ViewModels.Items
 
                 // A locked order gets no add, remove or tag printing entries; setup and help
                 // entries remain.
-                if (!can.Locked)
+                if (!currentOrder.Locked)
                 {
                     if (parameterReader.AllowAddAll)
                     {
@@ -140,6 +140,6 @@ namespace Shared.ViewModels.Items
             }
         }
 
-        public override Order CurrentOrder => can;
+        public override Order CurrentOrder => currentOrder;
     }
 }

@@ -82,7 +82,7 @@ namespace Shared.ViewModels.Items
         public override bool AllowItemActions => false;
         public override bool ShowDoneButton => false;
 
-        public override object PrintableObject => can;
+        public override object PrintableObject => currentOrder;
 
         public override ObservableCollection<HamburgerMenuItem> HamburgerMenuItems
         {
@@ -94,7 +94,7 @@ namespace Shared.ViewModels.Items
                 menuItems.Add(new HamburgerMenuItem(""));
 
                 // A locked order gets no add, remove or tag printing entries.
-                if (!can.Locked)
+                if (!currentOrder.Locked)
                 {
                     if (parameterReader.AllowAddAll)
                     {
@@ -129,6 +129,6 @@ namespace Shared.ViewModels.Items
             }
         }
 
-        public override Order CurrentOrder => can;
+        public override Order CurrentOrder => currentOrder;
     }
 }

@@ -51,7 +51,7 @@ namespace Shared.ViewModels.Items
 
         public OnCameraVisibilityDelegate CameraVisisbilityApplied;
 
-        protected Order can;
+        protected Order currentOrder;
         protected ItemSetDisplay itemSetDisplay;
 
         protected ParameterReader parameterReader;
@@ -66,9 +66,9 @@ namespace Shared.ViewModels.Items
                 // exists.
                 if (audioPlayer == null)
                 {
-                    if (can != null)
+                    if (currentOrder != null)
                     {
-                        audioPlayer = new AudioPlayer(settings, can.ParameterReader);
+                        audioPlayer = new AudioPlayer(settings, currentOrder.ParameterReader);
                     }
                     else
                     {
@@ -237,7 +237,7 @@ namespace Shared.ViewModels.Items
         private bool keepCameralAlive
         {
             get {
-                if (can != null)
+                if (currentOrder != null)
                 {
                     if (allowCameraScanning)
                     {
@@ -291,9 +291,9 @@ namespace Shared.ViewModels.Items
             {
                 // The first customer's name is shown when the order has any customers. Otherwise
                 // the base header is used.
-                if (can.Customers.Count > 0)
+                if (currentOrder.Customers.Count > 0)
                 {
-                    return can.Customers[0].DisplayName;
+                    return currentOrder.Customers[0].DisplayName;
                 }
                 return base.PrimaryHeaderDisplayString;
             }
@@ -322,7 +322,7 @@ namespace Shared.ViewModels.Items
                 items.Add(new HamburgerMenuItem("", ""));
 
                 // A locked order shows no add-all or remove-all entries.
-                if (!can.Locked)
+                if (!currentOrder.Locked)
                 {
                     if (parameterReader.AllowAddAll)
                     {
@@ -348,7 +348,7 @@ namespace Shared.ViewModels.Items
         {
             get
             {
-                return can;
+                return currentOrder;
             }
         }
         public bool ShowTotals { get; set; } = true;
@@ -446,7 +446,7 @@ namespace Shared.ViewModels.Items
                 }
                 var factory2 = new DataTemplate(() =>
                 {
-                    var icf2 = new ItemViewCellFactory(can);
+                    var icf2 = new ItemViewCellFactory(currentOrder);
                     return icf2.Create();
                 });
 
@@ -551,7 +551,7 @@ namespace Shared.ViewModels.Items
                 {
                     // Built lazily from the order on first use and cached for the life of this
                     // view model.
-                    scanConfiguration = ScanConfiguration.Get(can);
+                    scanConfiguration = ScanConfiguration.Get(currentOrder);
                 }
                 return scanConfiguration;
             }
@@ -741,7 +741,7 @@ namespace Shared.ViewModels.Items
         public ItemListViewModel(INavigation navigation, Order order, ItemSetDisplay itemSetDisplay = null)
                             : base(navigation)
         {
-            can = order;
+            currentOrder = order;
 
             this.itemSetDisplay = itemSetDisplay;
 
@@ -1036,7 +1036,7 @@ namespace Shared.ViewModels.Items
                 await ShowWaitScreen("preparing filter...");
 
                 WebApiCategory catService = new WebApiCategory(settings);
-                CategoryResponseRev response = await catService.Get(settings.User, can, filter.Categories);
+                CategoryResponseRev response = await catService.Get(settings.User, currentOrder, filter.Categories);
                 categories.AddRange(response.Categories);
 
                 await HideWaitScreen();
@@ -1092,7 +1092,7 @@ namespace Shared.ViewModels.Items
             //search
 
             WebApiItem searchService = new WebApiItem(settings);
-            ItemSearchResponseRev response = await searchService.Search(settings.User, can, newFilter, SearchText);
+            ItemSearchResponseRev response = await searchService.Search(settings.User, currentOrder, newFilter, SearchText);
             if (response != null)
             {
                 if (response.ItemDetails != null)
@@ -1257,7 +1257,7 @@ namespace Shared.ViewModels.Items
             allItems.Clear();
             ListItems.Clear();
 
-            ItemViewCellModelFactory factory = new ItemViewCellModelFactory(can);
+            ItemViewCellModelFactory factory = new ItemViewCellModelFactory(currentOrder);
             foreach (ItemDetail detail in itemDetails)
             {
                 Item item = null;
@@ -1266,7 +1266,7 @@ namespace Shared.ViewModels.Items
                 // becomes a new item added to the order, even if that number is already there.
                 if (!parameterReader.AllowMultipleItemInstances && !parameterReader.AllowMultipleItemInstancesNonSequential)
                 {
-                    item = can.Find(detail.Number, true);
+                    item = currentOrder.Find(detail.Number, true);
                 }
 
                 if (item != null)
@@ -1297,11 +1297,11 @@ namespace Shared.ViewModels.Items
                     // away so the row edits a live order item. If the user never saves it, its ID
                     // stays at or below zero and removeUnsavedItems takes it out again on back or
                     // done.
-                    item = new Item(can, detail.Number);
+                    item = new Item(currentOrder, detail.Number);
                     item.ApplyDetails(detail);
 
                     //apply the ones from the response...
-                    can.Add(item);
+                    currentOrder.Add(item);
                 }
 
 
@@ -1329,7 +1329,7 @@ namespace Shared.ViewModels.Items
         private void onActionClicked(Item item, Controls.Buttons.TileActionViewModel model)
         {
             ItemActionHelper helper = new ItemActionHelper();
-            helper.ShowItems(navigation, settings, can, item, model);
+            helper.ShowItems(navigation, settings, currentOrder, item, model);
         }
 
         public override void BackMethod()
@@ -1374,12 +1374,12 @@ namespace Shared.ViewModels.Items
             // Items with an ID of zero or less count as never saved. Only those added after this
             // screen opened are removed. Unsaved items that were already on the order when the
             // screen was built are kept, because they are in originalItems.
-            List<Item> items = can.All().FindAll(x => x.ID <= 0);
+            List<Item> items = currentOrder.All().FindAll(x => x.ID <= 0);
             foreach (Item i in items)
             {
                 if (!originalItems.Contains(i))
                 {
-                    can.Remove(i);
+                    currentOrder.Remove(i);
                 }
             }
         }
@@ -1400,15 +1400,15 @@ namespace Shared.ViewModels.Items
             else
             {
                 //we need to do a lookup...
-                Item item = can.Find(itemNumber, false);
+                Item item = currentOrder.Find(itemNumber, false);
                 if (item == null)
                 {
-                    item = new Item(can, itemNumber);
-                    can.Add(item);
-                    InstantLookupHandler lookup = new InstantLookupHandler(navigation, can, settings);
+                    item = new Item(currentOrder, itemNumber);
+                    currentOrder.Add(item);
+                    InstantLookupHandler lookup = new InstantLookupHandler(navigation, currentOrder, settings);
                     await lookup.Lookup(item, 0);
                 }
-                ItemViewCellModelFactory factory = new ItemViewCellModelFactory(can);
+                ItemViewCellModelFactory factory = new ItemViewCellModelFactory(currentOrder);
                 model = factory.Create(item, onActionClicked, AllowItemActions);
 
                 model.ShowDeletePrompt = false;
@@ -1444,7 +1444,7 @@ namespace Shared.ViewModels.Items
                 Item substitute = new Item();
                 substitute.Number = item.Details.Substitute;
                 WebApiItem iService = new WebApiItem(settings);
-                ItemDetailResponseRev response = await iService.Lookup(settings.User, can, substitute);
+                ItemDetailResponseRev response = await iService.Lookup(settings.User, currentOrder, substitute);
                 // An empty lookup result is taken as a failed request. The wait screen is closed
                 // before returning.
                 if (response.ItemDetails.Count == 0)
@@ -1460,7 +1460,7 @@ namespace Shared.ViewModels.Items
                 if (await DisplayAlert("Substitute Item", "There is a substitute for this item.\r\n\r\n" + detail.Number + "\r\n" + detail.Description + "\r\n\r\nWould you like to use this item?", "Yes", "No"))
                 {
                     //replace the model - and remove the original
-                    can.Remove(item);
+                    currentOrder.Remove(item);
 
                     int index = -1;
                     ItemGroupViewCellModel group = null;
@@ -1477,18 +1477,18 @@ namespace Shared.ViewModels.Items
                     // If the substitute is already on the order, that item is reused and only its
                     // original-item details are updated. Otherwise a new one is built from the
                     // full lookup response.
-                    item = can.Find(substitute.Number, true);
+                    item = currentOrder.Find(substitute.Number, true);
                     if (item == null)
                     {
 
-                        item = new Item(can, substitute.Number);
+                        item = new Item(currentOrder, substitute.Number);
                         item.ApplyDetails(response.ItemDetails);
                         item.ListId = listId;
 
                         item.OriginalItem = originalNumber;
                         item.OriginalDescription = originalDescription;
 
-                        can.Add(item);
+                        currentOrder.Add(item);
                     }
                     else
                     {
@@ -1496,7 +1496,7 @@ namespace Shared.ViewModels.Items
                         item.OriginalDescription = originalDescription;
                     }
 
-                    ItemViewCellModelFactory factory = new ItemViewCellModelFactory(can);
+                    ItemViewCellModelFactory factory = new ItemViewCellModelFactory(currentOrder);
                     // Item actions are always off for substitute rows, whatever AllowItemActions
                     // returns.
                     ItemViewCellModel model = factory.Create(item, onActionClicked, false);
@@ -1536,7 +1536,7 @@ namespace Shared.ViewModels.Items
             }
             else
             {
-                DetailView view = new DetailView(can, item);
+                DetailView view = new DetailView(currentOrder, item);
                 view.OnItemDeleted = OnItemDeleted;
                 view.OnItemModified = OnItemModified;
                 await navigation.PushAsync(view, false);

@@ -39,7 +39,7 @@ namespace Shared.ViewModels.Items
 			var itemController = new WebApiItem(settings);
 			// The search runs on SearchText alone with a null filter. The results replace the
 			// list.
-			var searchResponse = await itemController.Search(settings.User, can, null, SearchText);
+			var searchResponse = await itemController.Search(settings.User, currentOrder, null, SearchText);
 			itemSetDisplay = searchResponse.ItemSetDisplay;
             this.constructItemList(searchResponse.ItemDetails);
             // A null property name raises a change for every binding.
