@@ -75,7 +75,7 @@ namespace Shared.Ordering.Starters
                 await LoadingPage.Hide();
             }
 
-            var handler = new SettingsReader(settings);
+            var settingsReader = new SettingsReader(settings);
 
             // Browse header wins over the HomeScreen setting; only non-browse orders look at
             // "dashboard".
@@ -102,27 +102,27 @@ namespace Shared.Ordering.Starters
                     browsableItems = new BrowsableItems();
                 }
 
-                MOBIContentPage otherPageTwo = new ItemBrowseView(order, browsableItems);
-                await navigation.PushAsync(otherPageTwo, false);
+                MOBIContentPage itemBrowseView = new ItemBrowseView(order, browsableItems);
+                await navigation.PushAsync(itemBrowseView, false);
                 // The loading page is hidden after the push, so it covers the page construction as
                 // well.
                 await LoadingPage.Hide();
             }
-            else if (handler.HomeScreen == "dashboard")
+            else if (settingsReader.HomeScreen == "dashboard")
             {
                 await refreshInitialItems(order);
 
                 // Create view for main screen
-                MOBIContentPage otherPage = new OrderDashboardView(order, null);
-                await navigation.PushAsync(otherPage, false);
+                MOBIContentPage dashboardView = new OrderDashboardView(order, null);
+                await navigation.PushAsync(dashboardView, false);
             }
             else
             {
                 await refreshInitialItems(order);
 
                 // Create view for main screen
-                MOBIContentPage otherPage = OrderViewFactory.Create(order);
-                await navigation.PushAsync(otherPage, false);
+                MOBIContentPage orderView = OrderViewFactory.Create(order);
+                await navigation.PushAsync(orderView, false);
             }
         }
 
