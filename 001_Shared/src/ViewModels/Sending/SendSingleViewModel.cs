@@ -389,8 +389,8 @@ namespace Shared.ViewModels.Sending
                         }
 
                         Filter filter = new Filter(itemCategories);
-                        WebApiItem wait = new WebApiItem(settings);
-                        ItemSearchResponseRev items = await wait.Search(settings.User, header as Order, filter, "");
+                        WebApiItem webApiItem = new WebApiItem(settings);
+                        ItemSearchResponseRev items = await webApiItem.Search(settings.User, header as Order, filter, "");
 
                         CheckOrderResultItemListView resultsView = new CheckOrderResultItemListView(header as Order, itemCategories.Last(), filter, items.ItemSetDisplay, items.ItemDetails);
                         // Closing the item list returns this page to the ready state.
