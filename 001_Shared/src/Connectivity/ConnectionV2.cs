@@ -209,8 +209,8 @@ namespace Shared.Connectivity
                 // device in the same pass.
                 if (updated.IsDisabled)
                 {
-                    DisableHelper context = new DisableHelper();
-                    context.DisableDevice();
+                    DisableHelper disableHelper = new DisableHelper();
+                    disableHelper.DisableDevice();
                 }
                 else
                 {
