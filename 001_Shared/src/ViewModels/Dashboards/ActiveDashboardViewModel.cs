@@ -193,9 +193,9 @@ namespace Shared.ViewModels.Dashboards
             Header header = model.Header;
 
             // Uses the header's first customer; a header with no customers throws here.
-            var navigation = new OrderTypeHelper(header.Customers.First(), settings, header);
-            navigation.ShowAlertBeforeNavigating = false;
-            navigation.Navigate(this.navigation);
+            var orderTypeHelper = new OrderTypeHelper(header.Customers.First(), settings, header);
+            orderTypeHelper.ShowAlertBeforeNavigating = false;
+            orderTypeHelper.Navigate(this.navigation);
         }
 
         /// <summary>
