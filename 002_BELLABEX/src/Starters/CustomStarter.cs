@@ -30,8 +30,8 @@ namespace BELLABEX.Starters
             // Survey header type takes priority over a mileage header value.
             if (order.ParameterReader.TypeOfHeader == Shared.Ordering.Enums.TypeOfHeader.Survey)
             {
-                var customerListView = new CustomSurveyDashboardView(order);
-                await navigation.PushAsync(customerListView, false);
+                var surveyDashboardView = new CustomSurveyDashboardView(order);
+                await navigation.PushAsync(surveyDashboardView, false);
             }
             else if (hv.ToLower() == "mileage")
             {
