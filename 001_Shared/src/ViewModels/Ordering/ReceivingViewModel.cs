@@ -206,8 +206,8 @@ namespace Shared.ViewModels.Ordering
             // to the base class.
             if (obj.ToString().ToLower().ToLower() == "totals")
             {
-                OrderTotalView ordersView = new OrderTotalView(order);
-                await navigation.PushAsync(ordersView, false);
+                OrderTotalView totalView = new OrderTotalView(order);
+                await navigation.PushAsync(totalView, false);
             }
             else
             {
