@@ -287,8 +287,8 @@ namespace Shared.Ordering.Senders
 
                     // After a successful send, the app can leave offline mode if
                     // OfflineStopPostSend is set.
-                    var sh = new SettingsReader(settings);
-                    if (sh.OfflineStopPostSend)
+                    var settingsReader = new SettingsReader(settings);
+                    if (settingsReader.OfflineStopPostSend)
                     {
                         Settings.Instance.IsOffline = false;
                         Settings.Instance.Save();
