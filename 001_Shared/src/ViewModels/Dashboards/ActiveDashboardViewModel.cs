@@ -165,8 +165,6 @@ namespace Shared.ViewModels.Dashboards
 
         public override async Task SlideoutAction(object obj)
         {
-            // Read but unused; the base handles every slideout action.
-            var offline = settings.IsOffline;
             await base.SlideoutAction(obj);
         }
 

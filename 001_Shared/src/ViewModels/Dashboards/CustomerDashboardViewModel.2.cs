@@ -131,8 +131,6 @@ namespace Shared.ViewModels.Dashboards
 
         public override async Task SlideoutAction(object obj)
         {
-            var isOffline = settings.IsOffline;
-
             await base.SlideoutAction(obj);
         }
 
