@@ -163,8 +163,6 @@ namespace Shared.ViewModels.Base
       { 
         if (App.Customizer != null)
         { 
-          Color col = App.Customizer.HeaderFontColor; 
-
           // An alpha of 0 means the customizer colour is left unset, so the theme colour below is
           // used instead. The same rule applies to the back and fore colours.
           if (App.Customizer.HeaderFontColor.A > 0)
@@ -189,8 +187,6 @@ namespace Shared.ViewModels.Base
       { 
         if (App.Customizer != null)
         { 
-          Color col = App.Customizer.HeaderBackColor; 
-
           if (App.Customizer.HeaderBackColor.A > 0)
           { 
             return App.Customizer.HeaderBackColor; 
@@ -210,8 +206,6 @@ namespace Shared.ViewModels.Base
       { 
         if (App.Customizer != null)
         { 
-          Color col = App.Customizer.HeaderForeColor; 
-
           if (App.Customizer.HeaderForeColor.A > 0)
           { 
             return App.Customizer.HeaderForeColor; 
