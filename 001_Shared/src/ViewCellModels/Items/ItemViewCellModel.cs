@@ -263,8 +263,6 @@ namespace Shared.ViewCellModels.Items
                                 htmlDetails += "<br/>";
                             }
                         }
-
-                        bool ios = Device.RuntimePlatform == Device.iOS;
                     }
                     htmlDisplay = htmlDetails;
                 }
@@ -373,8 +371,6 @@ namespace Shared.ViewCellModels.Items
                             }
                             htmlDetail += "<br/>";
                         }
-
-                        bool ios = Device.RuntimePlatform == Device.iOS;
                     }
                     htmlDisplay = htmlDetail;
                 }
@@ -432,7 +428,6 @@ namespace Shared.ViewCellModels.Items
                         }
                     }
 
-                    bool ios = Device.RuntimePlatform == Device.iOS;
                     htmlSquareDisplay = htmlSquareDetails;
                 }
                 return htmlSquareDisplay;
@@ -463,10 +458,6 @@ namespace Shared.ViewCellModels.Items
 
             output = replaceVariables(output);
 
-            if (editForOs)
-            {
-                bool ios = Device.RuntimePlatform == Device.iOS;
-            }
             // Runs last so the spaces added by padding become &nbsp; and are not collapsed by the
             // HTML renderer.
             return adjustHtmlString(output);
