@@ -44,8 +44,6 @@ namespace Shared.WebApi
         {
             SendOrderRequest request = null;
             SendOrderResponse response = null;
-			DateTime timeStart = DateTime.Now;
-
             try
             {
                 request = new SendOrderRequest()
@@ -82,8 +80,6 @@ namespace Shared.WebApi
         {
             SendItemRequest request = null;
             SendItemResponse response = null;
-            DateTime timeStart = DateTime.Now;
-
             try
             {
                 // Each line is packed into an ItemPackage before sending; the request never
@@ -123,8 +119,6 @@ namespace Shared.WebApi
         {
             CheckOrderRequest request = null;
 			CheckOrderResponse response = null;
-			DateTime timeStart = DateTime.Now;
-
             try
             {
                 request = new CheckOrderRequest()
@@ -184,8 +178,6 @@ namespace Shared.WebApi
         {
             FinishOrderRequest request = null;
 			FinishOrderResponse response = null;
-			DateTime timeStart = DateTime.Now;
-
             try
             {
                 request = new FinishOrderRequest()
@@ -221,8 +213,6 @@ namespace Shared.WebApi
         {
             SendARRequest request = null;
             SendARResponse response = null;
-            DateTime timeStart = DateTime.Now;
-
             try
             {
                 request = new SendARRequest()
@@ -256,8 +246,6 @@ namespace Shared.WebApi
         {
 			SendPaymentRequest request = null;
 			SendPaymentResponse response = null;
-			DateTime timeStart = DateTime.Now;
-
             try
             {
                 List<PaymentPackage> paymentPackages = new List<PaymentPackage>();
@@ -290,8 +278,6 @@ namespace Shared.WebApi
         {
 			CheckARRequest request = null;
             CheckARResponse response = null;
-            DateTime timeStart = DateTime.Now;
-
             try
             {
                 request = new CheckARRequest()
@@ -321,8 +307,6 @@ namespace Shared.WebApi
         {
 			FinishARRequest request = null;
             FinishARResponse response = null;
-            DateTime timeStart = DateTime.Now;
-
             try
             {
                 request = new FinishARRequest()
@@ -354,8 +338,6 @@ namespace Shared.WebApi
         {
             SendOrderRequest request = null;
             SendOrderResponse response = null;
-            DateTime timeStart = DateTime.Now;
-
             try
             {
                 request = new SendOrderRequest()
@@ -390,8 +372,6 @@ namespace Shared.WebApi
 		{
             SendItemRequest request = null;
             SendItemResponse response = null;
-            DateTime timeStart = DateTime.Now;
-
             try
             {
                 List<ItemPackage> itemPackages = new List<ItemPackage>();
@@ -426,8 +406,6 @@ namespace Shared.WebApi
         {
             SendARRequest request = null;
             SendARResponse response = null;
-            DateTime timeStart = DateTime.Now;
-
             try
             {
                 request = new SendARRequest()
@@ -461,7 +439,6 @@ namespace Shared.WebApi
         /// </summary>
         public async Task<SendPaymentResponse> DeletePayments(Setup.Config.User user, Ordering.Headers.AR ar, List<Ordering.Elements.Payment> payments)
         {
-            DateTime timeStart = DateTime.Now;
             SendPaymentRequest request = null;
 			SendPaymentResponse response = null;
 			try
@@ -506,7 +483,6 @@ namespace Shared.WebApi
         /// </summary>
         public async Task<SendFavoriteResponse> SendFavorites(Setup.Config.User user, List<Ordering.Favorites.Favorite> favorites)
         {
-            DateTime timeStart = DateTime.Now;
             SendFavoriteRequest request = null;
             SendFavoriteResponse response = null;
             try
