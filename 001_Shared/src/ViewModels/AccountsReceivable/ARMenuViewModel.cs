@@ -262,7 +262,7 @@ namespace Shared.ViewModels.AccountsReceivable
         {
             // The match ignores case, so "Instructions" and "instructions" both open the
             // instruction list.
-            if (obj?.ToString()?.ToLower().ToLower() == "instructions")
+            if (obj?.ToString()?.ToLower() == "instructions")
             {
                 Shared.Views.Instructions.InstructionView view =
                 new Views.Instructions.InstructionView(ar);

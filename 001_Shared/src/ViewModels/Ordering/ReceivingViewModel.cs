@@ -204,7 +204,7 @@ namespace Shared.ViewModels.Ordering
         {
             // "totals" opens the totals view, matched case-insensitively. Every other action goes
             // to the base class.
-            if (obj.ToString().ToLower().ToLower() == "totals")
+            if (obj.ToString().ToLower() == "totals")
             {
                 OrderTotalView totalView = new OrderTotalView(order);
                 await navigation.PushAsync(totalView, false);
