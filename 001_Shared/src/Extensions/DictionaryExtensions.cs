@@ -14,7 +14,7 @@ namespace Shared.Extensions
 		{
 			if (!dic.ContainsKey(key)) return false;
 			U value = dic[key];
-			return Change.ToBool((object)(value?.ToString() ?? ""));
+			return Change.ToBool(value?.ToString() ?? "");
 		}
 
 		/// <summary>
