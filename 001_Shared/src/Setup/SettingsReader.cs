@@ -1060,9 +1060,9 @@ namespace Shared.Setup
                 return Color.Black;
             }
             return new Color(
-                (double)color.Value.R / 2,
-                (double)color.Value.G / 2,
-                (double)color.Value.B / 2);
+                color.Value.R / 2,
+                color.Value.G / 2,
+                color.Value.B / 2);
         }
 
         public double TileButtonCornerRadius
