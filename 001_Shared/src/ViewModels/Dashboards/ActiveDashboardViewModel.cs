@@ -187,7 +187,6 @@ namespace Shared.ViewModels.Dashboards
             }
 
             var model = obj as DashboardTypeViewCellModel;
-            var item = model.Item;
             Header header = model.Header;
 
             // Uses the header's first customer; a header with no customers throws here.
