@@ -567,8 +567,6 @@ namespace Shared.WebApi.Offline.DB{
 				if (ja != null) {
 					foreach (JObject item in ja) {
 						foreach (JProperty prop in item.Properties()) {
-							string nameval = prop.Value.ToString().ToLower ();
-							string searchval = searchvalue.ToLower ();
 							if (string.Equals (prop.Name, searchfield, StringComparison.OrdinalIgnoreCase) && prop.Value.ToString ().ToLower () == searchvalue.ToLower ()) {
 								result = item.ToString ();
 							}
