@@ -211,10 +211,6 @@ namespace Shared.ViewModels.AccountsReceivable
             CheckAmount = ar.Check.ToString("F2");
             CheckNumber = ar.CheckNumber;
 
-            // These two locals are not used after being set.
-            float cashAmount = Converters.Change.ToFloat(CashAmount);
-            float checkAmount = Converters.Change.ToFloat(CheckAmount);
-
             DoneCommand = new TapCommand(doneMethod, 1000);
             TextChangedCommand = new Xamarin.Forms.Command(textChangedMethod);
             FieldFocusedCommand = new Xamarin.Forms.Command(fieldFocusedMethod);
@@ -225,9 +221,6 @@ namespace Shared.ViewModels.AccountsReceivable
             float cashAmount = Converters.Change.ToFloat(CashAmount);
             float checkAmount = Converters.Change.ToFloat(CheckAmount);
             float newAmount = cashAmount + checkAmount;
-
-            // This sum is not used. Balance is worked out from the Total string instead.
-            float paid = ar.All().Where(x => x.Paid != 0.0f).Sum(x => x.Paid);
 
             // Balance is recalculated only when a field gains focus. While typing, only Paid is
             // recalculated.
