@@ -57,7 +57,6 @@ namespace Shared.WebApi.Offline.DB{
 		private User user;
 		private SettingsReader settingsReader;
 		public SQLiteProcedure(string fileName, bool runPostProcessing=true){
-			this.user = user;
 			settingsReader = new SettingsReader (Settings.Instance);
 
 			this.fileName = fileName;
