@@ -28,9 +28,8 @@ namespace Shared.ViewCellModels.Offline
 		public bool Selected
 		{
 			get { return selected; }
-			// Raises only Selected, even when the value is unchanged; Unselected refreshes through
-			// ReportChanges.
-			set { selected = value; PropertyChanged?.Invoke(this, new PropertyChangedEventArgs("Selected")); }
+			// Raises Unselected too because it derives from Selected, even when the value is unchanged.
+			set { selected = value; PropertyChanged?.Invoke(this, new PropertyChangedEventArgs("Selected")); PropertyChanged?.Invoke(this, new PropertyChangedEventArgs("Unselected")); }
 		}
 
 		public bool Unselected { get { return !Selected; } }
